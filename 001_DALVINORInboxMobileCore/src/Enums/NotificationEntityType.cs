@@ -1,0 +1,12 @@
+namespace DALVINOR.Inbox.Mobile.Core.Enums
+{
+    public enum NotificationEntityType
+    {
+        /// <summary>
+        /// None is 0, the default.
+        /// </summary>
+        None,
+        NotificationCategory,
+        NotificationSubcategory
+    }
+}

@@ -1,0 +1,12 @@
+using DALVINOR.Inbox.Mobile.Core.Interfaces;
+
+
+namespace DALVINOR.Inbox.Mobile.Core.Messages
+{
+	/// <summary>
+	/// Message is triggered to refresh the state of the component on the notification details page.
+	/// </summary>
+	public class NotificationPageStateHasChangedMessage : IWeakReferenceMessage
+    {
+    }
+}

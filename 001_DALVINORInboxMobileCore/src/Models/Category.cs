@@ -1,0 +1,10 @@
+namespace DALVINOR.Inbox.Mobile.Core.Models
+{
+    public class Category
+    {
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+        public bool IsChecked { get; set; }
+    }
+}

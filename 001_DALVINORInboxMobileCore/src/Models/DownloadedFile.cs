@@ -1,0 +1,8 @@
+namespace DALVINOR.Inbox.Mobile.Core.Models
+{
+    public class DownloadedFile
+    {
+        public string Name { get; set; }
+        public byte[] FileBytes { get; set; }
+    }
+}

@@ -1,0 +1,67 @@
+using System.ComponentModel;
+using DALVINOR.Inbox.Mobile.Papyrus.Models;
+using DALVINOR.Inbox.Mobile.Papyrus.ViewModels;
+
+namespace DALVINOR.Inbox.Mobile.Papyrus.DataTemplates;
+
+public partial class FolderView : ContentView
+{
+    private DocumentFolderViewModel ViewModel => BindingContext as DocumentFolderViewModel;
+
+    public FolderView()
+    {
+        InitializeComponent();
+    }
+
+    protected override void OnBindingContextChanged()
+    {
+        // Unsubscribe from the old view model before base resets BindingContext; at this point
+        // ViewModel still returns the previous context, so skipping this leaves the old one
+        // holding a handler.
+        if (ViewModel != null)
+        {
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+        }
+        
+        base.OnBindingContextChanged();
+
+        if (ViewModel != null)
+        {
+            RefreshBackgroundColor();
+            ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+        }
+
+        var iconBindingPropertyName = "FolderIcon";
+
+        // Favorites folders bind to the favorite icon instead of the folder icon; the check is on
+        // the runtime type.
+        if (this.BindingContext is FavoritesDocumentFolderViewModel)
+        {
+            iconBindingPropertyName = "FavoriteIcon";
+        }
+        
+        IconImage.SetBinding(Image.SourceProperty, $"ThemeViewModel.{iconBindingPropertyName}");
+    }
+
+    private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == nameof(DocumentFolderViewModel.IsSelected))
+        {
+            RefreshBackgroundColor();
+        }
+    }
+
+    private void RefreshBackgroundColor()
+    {
+        // Rebinding by name keeps the color following theme changes; a null or non-folder context
+        // gets the unselected background.
+        var fillPropertyName = (ViewModel?.IsSelected ?? false) ? "PrimarySelectionColor" : "TertiaryBackgroundColor";
+
+        this.FolderFrame.SetBinding(Frame.BackgroundColorProperty, $"ThemeViewModel.{fillPropertyName}");
+    }
+
+    protected override async void OnSizeAllocated(double width, double height)
+    {
+        base.OnSizeAllocated(width, height);
+    }
+}

@@ -1,0 +1,40 @@
+using DALVINOR.Inbox.Mobile.Core.Models;
+using DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.Envirovment;
+using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
+
+namespace DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.BuildConfiguration
+{
+    /// <summary>
+    /// Choices for debug builds, covering all four environments.
+    /// </summary>
+    public class DebugConfiguration : IBuildConfiguration
+    {
+        private readonly ILogger _logger;
+
+        public DebugConfiguration(ILogger logger)
+        {
+            _logger = logger;
+        }
+        /// <summary>
+        /// Each call builds a fresh list, Development first and Production last.
+        /// </summary>
+        public List<EnvironmentConfiguration> AvailableEnvironments()
+        {
+            return
+            [
+                InfrastructureSetup.GetServers(EnvironmentType.Development, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.Test, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.Train, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.Production, _logger)
+            ];
+        }
+
+        /// <summary>
+        /// Development is used when no saved environment exists.
+        /// </summary>
+        public EnvironmentConfiguration DefaultEnvironment()
+        {
+			return InfrastructureSetup.GetServers(EnvironmentType.Development, _logger);
+		}
+    }
+}
