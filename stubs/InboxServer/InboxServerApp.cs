@@ -1,0 +1,31 @@
+// Stand-in for the app's back ends: builds the server. Each back end's routes live in their own
+// file under Routes/ and are mapped here; all of them share the state in State/.
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using InboxServer.Routes;
+using InboxServer.State;
+
+namespace InboxServer;
+
+public static class InboxServerApp
+{
+    /// <summary>
+    /// Builds the server from its settings, given as --name=value: port (0 takes a free one),
+    /// state (the JSON file the state is kept in), cert and key (the PEM files make-cert.sh makes).
+    /// It listens on 127.0.0.1 over HTTPS only.
+    /// </summary>
+    public static WebApplication Create(string[] args)
+    {
+        WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+        IConfiguration settings = builder.Configuration;
+        int port = settings.GetValue("port", 5443);
+        X509Certificate2 certificate = X509Certificate2.CreateFromPemFile(settings["cert"] ?? ".local/server.crt", settings["key"] ?? ".local/server.key");
+        builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(certificate)));
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        builder.Services.AddSingleton(new ServerState(settings["state"] ?? ".local/state.json"));
+
+        WebApplication app = builder.Build();
+        app.MapTableRoutes();
+        return app;
+    }
+}

@@ -1,0 +1,54 @@
+using System.Text;
+using InboxServer;
+using Microsoft.AspNetCore.Builder;
+
+namespace DALVINOR.Inbox.Mobile.Tests.Server;
+
+/// <summary>
+/// Starts the back-end stand-in (stubs/InboxServer) in the test process on a free port of
+/// 127.0.0.1, over HTTPS, with its state in a temp file. Tests share one through
+/// [Collection(InboxServerFixture.Collection)].
+/// </summary>
+public sealed class InboxServerFixture : IAsyncLifetime
+{
+    public const string Collection = "InboxServer";
+
+    private WebApplication _app;
+
+    public string Url { get; private set; }
+
+    public string StateFile { get; } = Path.GetTempFileName();
+
+    public async Task InitializeAsync()
+    {
+        // .ci/run makes the certificate and exports SSL_CERT_FILE before the test process starts
+        // (a process cannot change the trust store it has begun with).
+        string bundle = Environment.GetEnvironmentVariable("SSL_CERT_FILE")
+            ?? throw new InvalidOperationException("Export SSL_CERT_FILE=$(bash stubs/InboxServer/make-cert.sh) first, as .ci/run does.");
+        string local = Path.GetDirectoryName(bundle);
+        _app = InboxServerApp.Create(["--port=0", $"--state={StateFile}", $"--cert={local}/server.crt", $"--key={local}/server.key"]);
+        await _app.StartAsync();
+        Url = _app.Urls.First();
+    }
+
+    public async Task DisposeAsync()
+    {
+        if (_app != null)
+        {
+            await _app.DisposeAsync();
+        }
+        File.Delete(StateFile);
+    }
+
+    /// <summary>An unsigned JWT that names the user as the app's access tokens do.</summary>
+    public static string TokenFor(string userId, string accountName)
+    {
+        static string Part(string json) => Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        return $"{Part("{\"alg\":\"none\",\"typ\":\"JWT\"}")}.{Part($"{{\"apaempid\":\"{userId}\",\"winaccountname\":\"{accountName}\"}}")}.";
+    }
+}
+
+[CollectionDefinition(InboxServerFixture.Collection)]
+public sealed class InboxServerCollection : ICollectionFixture<InboxServerFixture>
+{
+}
