@@ -9,8 +9,8 @@ using Microsoft.Extensions.Logging;
 namespace Microsoft.AspNetCore.Components.WebView.Maui;
 
 /// <summary>
-/// Renders like HtmlRenderer, but as in a web view each batch counts as shown, so components get
-/// OnAfterRender; every pending task (of components and of navigations) is kept until it ends,
+/// Renders like HtmlRenderer, but as in a web view it is interactive and each batch counts as
+/// shown, so components get OnAfterRender; every pending task (of components and of navigations) is kept until it ends,
 /// and exceptions are kept for the BlazorWebView to throw.
 /// </summary>
 internal sealed class WebViewRenderer : StaticHtmlRenderer
@@ -25,6 +25,8 @@ internal sealed class WebViewRenderer : StaticHtmlRenderer
     {
         _logger = loggerFactory.CreateLogger<BlazorWebView>();
     }
+
+    protected override RendererInfo RendererInfo { get; } = new("WebView", isInteractive: true);
 
     protected override Task UpdateDisplayAsync(in RenderBatch renderBatch) => Task.CompletedTask;
 
