@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel.DataAnnotations;
+using DALVINOR.Inbox.Mobile.Core.Models.FeaturePopup;
 
 namespace DALVINOR.Inbox.Mobile.Infrastructure
 {

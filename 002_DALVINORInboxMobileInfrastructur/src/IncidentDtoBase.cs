@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System;
 using System.ComponentModel.DataAnnotations;
+using DALVINOR.Inbox.Mobile.Infrastructure.ServiceMonitor;
 
 namespace DALVINOR.Inbox.Mobile.Infrastructure
 {

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
+using DALVINOR.Inbox.Mobile.Core.Enums;
 
 namespace DALVINOR.Inbox.Mobile.Infrastructure
 {

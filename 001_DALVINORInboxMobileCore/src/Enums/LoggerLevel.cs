@@ -7,6 +7,7 @@ namespace DALVINOR.Inbox.Mobile.Core.Enums
     {
         Warning,
         Error,
-        Information
+        Information,
+        Verbose
     }
 }

@@ -173,7 +173,7 @@ public class DataSyncClient : IDataSyncClient
         {
             // The returned task is not awaited, so the handler does not block the push pipeline.
             // Failures of this call are not observed here.
-            _synchronizationService.InformToSynchronizeAsync(Core.Enums.PushNotificationAction.Subscribed);
+            _synchronizationService.InformToSynchronizeAsync(Core.Enums.PushNotificationAction.RefreshSubscriptions);
             _keepWatching = false;
         }
     }
@@ -726,7 +726,7 @@ public class DataSyncClient : IDataSyncClient
             // the time filter is applied in memory. Only items strictly newer than
             // lastSeenNotificationTime count, so an item received at exactly that instant is
             // treated as seen.
-            List<DataSyncNotificationDto> notifications = await _offlineNotifications.Where(s => s.Priority == Priority.Prioritized && !s.IsRead).ToListAsync();
+            List<DataSyncNotificationDto> notifications = await _offlineNotifications.Where(s => s.Priority == Core.Enums.NotificationsPriorityType.High && !s.IsRead).ToListAsync();
             List<DataSyncNotificationDto> unSeenNotifications = new List<DataSyncNotificationDto>();
 
             foreach (DataSyncNotificationDto notification in notifications)

@@ -37,6 +37,30 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.ServiceMonitor
 
     }
 
+    /// <summary>
+    /// Calls the service monitor API over HTTP, the same way the Inbox API client does.
+    /// </summary>
+    public class InboxServiceMonitorApiClientService : InboxBaseApiSpecClientService, IInboxServiceMonitorApiClientService
+    {
+        /// <summary>
+        /// The API's route, relative to BaseUrl; {version} is the API version ("1.0").
+        /// </summary>
+        public static class Routes
+        {
+            public const string CurrentUserIncidents = "api/v{version}/incidents/currentUser";
+        }
+
+        public InboxServiceMonitorApiClientService(string baseUrl, HttpClient httpClient) : base(baseUrl, httpClient)
+        {
+        }
+
+        public Task<IncidentDtoBaseIncidentsSummary> CurrentUserAsync(string version)
+            => CurrentUserAsync(version, CancellationToken.None);
+
+        public Task<IncidentDtoBaseIncidentsSummary> CurrentUserAsync(string version, CancellationToken cancellationToken)
+            => SendAsync<IncidentDtoBaseIncidentsSummary>(HttpMethod.Get, Routes.CurrentUserIncidents, version, cancellationToken: cancellationToken);
+    }
+
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.20.0.0 (NJsonSchema v10.9.0.0 (Newtonsoft.Json v12.0.0.0))")]
     public enum Severity
     {

@@ -8,6 +8,7 @@ using log4net.Layout;
 using log4net.Repository.Hierarchy;
 using Newtonsoft.Json;
 using System.Reflection;
+using ILogger = DALVINOR.Inbox.Mobile.Infrastructure.Logger.ILogger;
 
 namespace DALVINOR.Inbox.Mobile.Infrastructure.UserApplications
 {

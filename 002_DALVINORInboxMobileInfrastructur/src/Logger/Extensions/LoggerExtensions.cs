@@ -3,7 +3,7 @@ using DALVINOR.Inbox.Mobile.Core.Enums;
 namespace DALVINOR.Inbox.Mobile.Infrastructure.Logger.Extensions
 {
     /// <summary>
-    /// Maps LogLevel to LoggerLevel; any value other than Verbose or Error becomes Info.
+    /// Maps LogLevel to LoggerLevel; any value other than Verbose or Error becomes Information.
     /// </summary>
     public static class LoggerExtensions
     {
@@ -13,7 +13,7 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Logger.Extensions
             {
                 LogLevel.Verbose => LoggerLevel.Verbose,
                 LogLevel.Error => LoggerLevel.Error,
-                _ => LoggerLevel.Info
+                _ => LoggerLevel.Information
             };
         }
     }

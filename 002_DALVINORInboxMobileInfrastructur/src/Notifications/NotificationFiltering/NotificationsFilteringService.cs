@@ -31,7 +31,7 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFilteri
 
         private Expression<Func<DataSyncNotificationDto, bool>> ApplyCommonFilter(List<NotificationsFilterType> importantUnreadFlaggedFilters, Expression<Func<DataSyncNotificationDto, bool>> compositeFilter)
         {
-            // Multiple flags are ANDed; for example, UnreadOnly plus FlaggedOnly keeps only items
+            // Multiple flags are ANDed; for example, Unread plus Flagged keeps only items
             // that are both unread and flagged.
             if (importantUnreadFlaggedFilters.Any())
             {
@@ -39,15 +39,15 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFilteri
                 {
                     switch (filter)
                     {
-                        case NotificationsFilterType.ImportantOnly:
+                        case NotificationsFilterType.Important:
                             compositeFilter = AddFilterConditions(compositeFilter,
-                                item => item.Priority == NotificationsPriorityType.Important, nameof(FilterOperator.AND));
+                                item => item.Priority == NotificationsPriorityType.High, nameof(FilterOperator.AND));
                             break;
-                        case NotificationsFilterType.UnreadOnly:
+                        case NotificationsFilterType.Unread:
                             compositeFilter = AddFilterConditions(compositeFilter,
                                 item => !item.IsRead, nameof(FilterOperator.AND));
                             break;
-                        case NotificationsFilterType.FlaggedOnly:
+                        case NotificationsFilterType.Flagged:
                             compositeFilter = AddFilterConditions(compositeFilter,
                                 item => item.IsFlagged, nameof(FilterOperator.AND));
                             break;
@@ -103,13 +103,12 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFilteri
                         item => item.WhenReceived.Year == DateTime.Now.Year, nameof(FilterOperator.AND));
 
                     return compositeFilter;
-                case DateFilter.CurrentWeek:
+                case DateFilter.ThisWeek:
                     DateTime firstSunday = DateTime.Now.StartOfWeek(DayOfWeek.Sunday);
-                    // toDate is midnight Saturday, so with the inclusive upper bound, items later
-                    // on Saturday fall outside the week.
-                    DateTime lastSaturday = firstSunday.AddDays(6);
+                    // One second before next Sunday, so all of Saturday is within the week.
+                    DateTime lastSaturday = firstSunday.AddDays(7).AddSeconds(-1);
                     return DateWithin(firstSunday, lastSaturday, compositeFilter);
-                case DateFilter.CurrentMonth:
+                case DateFilter.ThisMonth:
                     DateTime firstDayOfMonth = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                     // One second before next month's first day; for example, March 1 gives March
                     // 31 23:59:59.
@@ -119,7 +118,7 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFilteri
                     var fromDateLast6Months = DateTime.Now.AddMonths(-6);
                     var toDateLast6Months = DateTime.Now;
                     return DateWithin(fromDateLast6Months, toDateLast6Months, compositeFilter);
-                case DateFilter.AllTime:
+                case DateFilter.AnyTime:
                     return compositeFilter;
                 default:
                     // An unknown enum value throws instead of silently returning no filter.
@@ -157,16 +156,25 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFilteri
 
             if (logicalOperator == FilterOperator.AND.ToString())
             {
-                // Reuses the composite's parameter while taking filterCondition's body, which
-                // still refers to its own lambda parameter. The result only works if that
-                // parameter is bound by a visitor or by the consumer of the expression.
+                // Reuses the composite's parameter; filterCondition's body is rebound to it.
                 return Expression.Lambda<Func<DataSyncNotificationDto, bool>>(
-                Expression.AndAlso(compositeFilter.Body, filterCondition.Body), compositeFilter.Parameters);
+                Expression.AndAlso(compositeFilter.Body, RebindBody(filterCondition, compositeFilter.Parameters[0])), compositeFilter.Parameters);
             }
 
             // Any operator string other than "AND" falls through to OR.
             return Expression.Lambda<Func<DataSyncNotificationDto, bool>>(
-                Expression.OrElse(compositeFilter.Body, filterCondition.Body), compositeFilter.Parameters);
+                Expression.OrElse(compositeFilter.Body, RebindBody(filterCondition, compositeFilter.Parameters[0])), compositeFilter.Parameters);
+        }
+
+        /// <summary>
+        /// The condition's body with its own parameter replaced by the given one.
+        /// </summary>
+        private static Expression RebindBody(Expression<Func<DataSyncNotificationDto, bool>> condition, ParameterExpression parameter)
+            => new ParameterRebinder(condition.Parameters[0], parameter).Visit(condition.Body);
+
+        private class ParameterRebinder(ParameterExpression from, ParameterExpression to) : ExpressionVisitor
+        {
+            protected override Expression VisitParameter(ParameterExpression node) => node == from ? to : node;
         }
 
         enum FilterOperator

@@ -101,7 +101,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                 {
                     _retryPolicy.ExecuteAsync(async () =>
                     {
-                        await _inboxApiSpecClientService.DeleteInstallationAsync("1.0", infrastructureDeviceInstallation.InstallationId);
+                        await _inboxApiSpecClientService.DeleteInstallationAsync(infrastructureDeviceInstallation.InstallationId, "1.0");
                     });
                 }
                 _retryPolicy.ExecuteAsync(async () =>

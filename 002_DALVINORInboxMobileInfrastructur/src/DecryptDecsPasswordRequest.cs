@@ -1,0 +1,7 @@
+namespace DALVINOR.Inbox.Mobile.Infrastructure
+{
+    public partial class DecryptDecsPasswordRequest
+    {
+        public string? EncodedDecsPassword { get; set; }
+    }
+}

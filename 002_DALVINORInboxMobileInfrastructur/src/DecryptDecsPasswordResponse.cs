@@ -1,0 +1,7 @@
+namespace DALVINOR.Inbox.Mobile.Infrastructure
+{
+    public partial class DecryptDecsPasswordResponse
+    {
+        public string? Password { get; set; }
+    }
+}

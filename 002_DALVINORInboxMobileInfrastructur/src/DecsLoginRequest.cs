@@ -1,0 +1,7 @@
+namespace DALVINOR.Inbox.Mobile.Infrastructure
+{
+    public partial class DecsLoginRequest
+    {
+        public string? DecsPassword { get; set; }
+    }
+}

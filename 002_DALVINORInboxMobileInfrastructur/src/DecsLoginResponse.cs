@@ -1,0 +1,7 @@
+namespace DALVINOR.Inbox.Mobile.Infrastructure
+{
+    public partial class DecsLoginResponse
+    {
+        public string? EncryptedPassword { get; set; }
+    }
+}
