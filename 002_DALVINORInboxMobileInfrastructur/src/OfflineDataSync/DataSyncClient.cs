@@ -157,7 +157,7 @@ public class DataSyncClient : IDataSyncClient
     }
 
     /// <summary>
-    /// Sends one "Subscribed" sync signal per push, not one per item. A successful push of any
+    /// Sends one "RefreshSubscriptions" sync signal per push, not one per item. A successful push of any
     /// subscriptions item sets the flag, and the flag is only acted on and cleared when the whole
     /// push finishes. For example, pushing three subscription changes raises the signal once.
     /// </summary>
