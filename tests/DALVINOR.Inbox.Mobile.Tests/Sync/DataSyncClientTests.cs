@@ -21,8 +21,9 @@ namespace DALVINOR.Inbox.Mobile.Tests.Sync;
 /// and the conflict resolution of refused pushes.
 /// </summary>
 [Collection(InboxServerFixture.Collection)]
-public class DataSyncClientTests(InboxServerFixture server)
+public class DataSyncClientTests(InboxServerFixture server) : IDisposable
 {
+    private readonly string _dbFolder = Directory.CreateTempSubdirectory().FullName;
     private readonly ILogger _logger = Fake<ILogger>.Create();
     private readonly ISynchronizationService _synchronization = Fake<ISynchronizationService>.Create();
 
@@ -38,13 +39,15 @@ public class DataSyncClientTests(InboxServerFixture server)
             Fake<IDeviceInstallationService>.Create(), _logger, Fake<IUserAccountService>.Create(), _synchronization,
             Fake<IUserProfileService>.Create(), Fake<IPreferencesService>.Create(new() { ["Get"] = args => args[1] }));
         ApiConfiguration.BASE_URL = server.Url;
-        await client.InitializeOfflineClient(Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}_inboxOfflineData.db"), []);
+        await client.InitializeOfflineClient(Path.Combine(_dbFolder, $"{userId}_inboxOfflineData.db"), []);
         Assert.True(client.IsReadyForOperations());
 
         var http = new HttpClient { BaseAddress = new Uri(server.Url) };
         http.DefaultRequestHeaders.Authorization = new("Bearer", token);
         return (client, http);
     }
+
+    public void Dispose() => Directory.Delete(_dbFolder, recursive: true);
 
     private static async Task AddAsync(HttpClient http, string table, object item) =>
         (await http.PostAsJsonAsync($"/api/v1.0/currentUser/{table}", item)).EnsureSuccessStatusCode();
