@@ -31,7 +31,8 @@ public class BlazorWebView : View
     public ObservableCollection<RootComponent> RootComponents { get; } = new();
 
     /// <summary>
-    /// Raised once when the view starts, before its components first render.
+    /// Raised once when the view starts, with its platform web view, before its components first
+    /// render.
     /// </summary>
     public event EventHandler<BlazorWebViewInitializedEventArgs> BlazorWebViewInitialized;
 
@@ -77,7 +78,9 @@ public class BlazorWebView : View
         _renderer = new WebViewRenderer(Services, Services.GetService<ILoggerFactory>() ?? NullLoggerFactory.Instance);
         _navigationManager.Attach(_renderer);
 
-        BlazorWebViewInitialized?.Invoke(this, new BlazorWebViewInitializedEventArgs());
+        var webView = new global::Android.Webkit.WebView(global::Android.App.Application.Context);
+        BlazorWebViewInitialized?.Invoke(this, new BlazorWebViewInitializedEventArgs { WebView = webView });
+        webView.LoadUrl(_navigationManager.Uri);
 
         await _renderer.Dispatcher.InvokeAsync(() =>
         {
