@@ -11,8 +11,10 @@ public static class InboxServerApp
 {
     /// <summary>
     /// Builds the server from its settings, given as --name=value: port (0 takes a free one),
-    /// state (the JSON file the state is kept in), cert and key (the PEM files make-cert.sh makes).
-    /// It listens on 127.0.0.1 over HTTPS only.
+    /// state (the JSON file the state is kept in), seed (the JSON file an empty state starts from,
+    /// see seed.json), cert and key (the PEM files make-cert.sh makes).
+    /// It listens on 127.0.0.1 over HTTPS only: on that port, and on 443 for MSAL's authority check
+    /// (AdfsRoutes.WebFingerSocket).
     /// </summary>
     public static WebApplication Create(string[] args)
     {
@@ -20,12 +22,31 @@ public static class InboxServerApp
         IConfiguration settings = builder.Configuration;
         int port = settings.GetValue("port", 5443);
         X509Certificate2 certificate = X509Certificate2.CreateFromPemFile(settings["cert"] ?? ".local/server.crt", settings["key"] ?? ".local/server.key");
-        builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(certificate)));
+        ulong? webFinger = AdfsRoutes.WebFingerSocket();
+        builder.WebHost.ConfigureKestrel(kestrel =>
+        {
+            kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(certificate));
+            if (webFinger is ulong socket)
+            {
+                kestrel.ListenHandle(socket, listen => listen.UseHttps(certificate));
+            }
+        });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
-        builder.Services.AddSingleton(new ServerState(settings["state"] ?? ".local/state.json"));
+        var state = new ServerState(settings["state"] ?? ".local/state.json");
+        if (settings["seed"] is string seed)
+        {
+            Seed.Apply(state, seed);
+        }
+        builder.Services.AddSingleton(state);
 
         WebApplication app = builder.Build();
         app.MapTableRoutes();
+        app.MapInboxApiRoutes();
+        app.MapServiceMonitorRoutes();
+        app.MapPapyrusRoutes();
+        app.MapAdfsRoutes();
+        app.MapTascRoutes();
+        app.MapAdminRoutes();
         return app;
     }
 }

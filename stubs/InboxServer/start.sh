@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts the server stand-in on https://127.0.0.1 (port 5443 unless --port=N; state in
-# .local/state.json unless --state=FILE) after making its certificate; prints its address.
+# .local/state.json unless --state=FILE; an empty state seeded from --seed=FILE, e.g. seed.json;
+# paths relative to this folder) after making its certificate; prints its address.
 set -euo pipefail
 cd "$(dirname "$0")"
 bash make-cert.sh >/dev/null

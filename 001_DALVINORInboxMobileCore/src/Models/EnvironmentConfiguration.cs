@@ -1,6 +1,8 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Extensions;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
+using DALVINOR.Inbox.Mobile.Core.Utilities;
+using System.Text.RegularExpressions;
 
 namespace DALVINOR.Inbox.Mobile.Core.Models
 {
@@ -101,6 +103,13 @@ namespace DALVINOR.Inbox.Mobile.Core.Models
                 default:
                     throw new ArgumentException(nameof(EnvironmentType));
             }
+
+            // The back ends, pointed at the server stand-in where INBOX_SERVER_URL is set.
+            ApiConfiguration_BASE_URL = HttpUrlUtilities.ToInboxServer(ApiConfiguration_BASE_URL);
+            ApiServiceMonitorConfiguration_BASE_URL = HttpUrlUtilities.ToInboxServer(ApiServiceMonitorConfiguration_BASE_URL);
+            MsalConfiguration_OIDC_AUTHORITY = HttpUrlUtilities.ToInboxServer(MsalConfiguration_OIDC_AUTHORITY);
+            MsalConfiguration_SABRE_TASK_BASE_URL = HttpUrlUtilities.ToInboxServer(MsalConfiguration_SABRE_TASK_BASE_URL);
+            ApplicationInsightsConnectionString = Regex.Replace(ApplicationInsightsConnectionString, "https://[^;]+", endpoint => HttpUrlUtilities.ToInboxServer(endpoint.Value));
         }
 
         /// <summary>

@@ -5,6 +5,26 @@ namespace DALVINOR.Inbox.Mobile.Core.Utilities
         private const string SENTINEL_PATH = @"sentinel";
         private const string COMMUTE_PATH = @"commute";
         private const string MYOT_PATH = @"myot";
+        private const string INBOX_SERVER_URL = "INBOX_SERVER_URL";
+
+        /// <summary>
+        /// Where the environment variable INBOX_SERVER_URL is set (the server stand-in), the URL
+        /// keeps its path and query and takes that server's scheme, host and port; a URL written
+        /// without a scheme ("auth.example/adfs") stays without one. Unset, the URL is returned as
+        /// it is.
+        /// </summary>
+        public static string ToInboxServer(string url)
+        {
+            var server = Environment.GetEnvironmentVariable(INBOX_SERVER_URL);
+            if (string.IsNullOrEmpty(server) || string.IsNullOrEmpty(url))
+            {
+                return url;
+            }
+            var serverUri = new Uri(server);
+            var schemeEnd = url.IndexOf("://", StringComparison.Ordinal);
+            var pathStart = url.IndexOfAny(['/', '?', '#'], schemeEnd < 0 ? 0 : schemeEnd + 3);
+            return (schemeEnd < 0 ? string.Empty : serverUri.Scheme + "://") + serverUri.Authority + (pathStart < 0 ? string.Empty : url[pathStart..]);
+        }
 
         /// <summary>
         /// Local file URLs count as PDFs only by their extension. Other URLs are cut at

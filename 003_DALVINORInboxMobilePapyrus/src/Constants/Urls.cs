@@ -1,3 +1,5 @@
+using DALVINOR.Inbox.Mobile.Core.Utilities;
+
 namespace DALVINOR.Inbox.Mobile.Papyrus.Constants;
 
 internal static class Urls
@@ -30,25 +32,26 @@ internal static class Urls
     public const string DELETE_FAVORITES_ENDPOINT = $"{FAVORITES_API}/remove-favorites";
 
     /// <summary>
-    /// Plain concatenation, so the input must start with a slash, as the endpoint constants do.
+    /// Plain concatenation, so the input must start with a slash, as the endpoint constants do;
+    /// where INBOX_SERVER_URL is set, the host is the server stand-in's.
     /// </summary>
     public static string OnQA(string input)
     {
-        return $"{QA}{input}";
+        return HttpUrlUtilities.ToInboxServer($"{QA}{input}");
     }
 
     public static string OnInteg(string input)
     {
-        return $"{INTEG}{input}";
+        return HttpUrlUtilities.ToInboxServer($"{INTEG}{input}");
     }
 
     public static string OnUat(string input)
     {
-        return $"{UAT}{input}";
+        return HttpUrlUtilities.ToInboxServer($"{UAT}{input}");
     }
 
     public static string OnProd(string input)
     {
-        return $"{PROD}{input}";
+        return HttpUrlUtilities.ToInboxServer($"{PROD}{input}");
     }
 }

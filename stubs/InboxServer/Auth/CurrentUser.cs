@@ -1,6 +1,5 @@
 // Stand-in for the app's back ends: who a request comes from, read from its bearer token.
-using System.Buffers.Text;
-using System.Text.Json.Nodes;
+using InboxServer.State;
 
 namespace InboxServer.Auth;
 
@@ -10,8 +9,8 @@ public static class CurrentUser
     public const string UserIdClaim = "apaempid";
 
     /// <summary>
-    /// The user named by the request's bearer token, a JWT; null without one. The signature is
-    /// not checked here.
+    /// The user named by the request's bearer token, a JWT that this server issued (Tokens) and
+    /// that has not expired; null without one.
     /// </summary>
     public static string Of(HttpContext http)
     {
@@ -20,15 +19,7 @@ public static class CurrentUser
         {
             return null;
         }
-        string[] parts = header["Bearer ".Length..].Trim().Split('.');
-        try
-        {
-            return parts.Length > 1 ? JsonNode.Parse(Base64Url.DecodeFromChars(parts[1]))?[UserIdClaim]?.ToString() : null;
-        }
-        catch (Exception ex) when (ex is FormatException or System.Text.Json.JsonException)
-        {
-            return null;
-        }
+        return Tokens.Read(http.RequestServices.GetRequiredService<ServerState>(), header["Bearer ".Length..].Trim())?[UserIdClaim]?.ToString();
     }
 
     /// <summary>Answers 401 to requests of a group that come without a user.</summary>

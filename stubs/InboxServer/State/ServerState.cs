@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace InboxServer.State;
 
-public sealed class StateData
+public sealed partial class StateData
 {
     /// <summary>The Datasync tables' rows, by table name.</summary>
     public Dictionary<string, List<TableRow>> Tables { get; set; } = new();
