@@ -1,5 +1,4 @@
 using DALVINOR.Inbox.Mobile.Core.Messages;
-using DALVINOR.Inbox.Mobile.Infrastructure.Controls;
 using DALVINOR.Inbox.Mobile.Papyrus.Controls;
 using DALVINOR.Inbox.Mobile.Papyrus.Helpers;
 using DALVINOR.Inbox.Mobile.Papyrus.Repositories;
@@ -32,14 +31,16 @@ public static class MauiProgramExtentions
             if (view is not Label) return;
             // Android-only call; long label text is cut at the end with an ellipsis instead of
             // wrapping or clipping.
-            handler.PlatformView.Ellipsize = Android.Text.TextUtils.TruncateAt.End;
+            ((Android.Widget.TextView)handler.PlatformView).Ellipsize = Android.Text.TextUtils.TruncateAt.End;
         });
 
         mauiAppBuilder.ConfigureMauiHandlers(events =>
         {
             // Without this handler mapping, PdfViewWithSearch has no platform view and cannot
-            // render.
+            // render. The handler overrides Android-typed members, so it is built for Android only.
+#if ANDROID
             events.AddHandler<PdfViewWithSearch, PdfViewWithSearchHandler>();
+#endif
         });
 
         return mauiAppBuilder;

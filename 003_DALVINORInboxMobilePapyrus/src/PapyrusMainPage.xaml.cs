@@ -22,7 +22,7 @@ public partial class PapyrusMainPage : NavigationPage, IRecipient<MAUIPageBackBu
         var barColor = Color.FromArgb("#0D3C61");
         // System theme counts as dark only when the platform currently reports dark.
         if (appTheme == ApplicationTheme.Dark
-            || (appTheme == ApplicationTheme.System && Application.Current.RequestedTheme == AppTheme.Dark))
+            || (appTheme == ApplicationTheme.Auto && Application.Current.RequestedTheme == AppTheme.Dark))
         {
             barColor = Color.FromArgb("#3E3E3E");
         }

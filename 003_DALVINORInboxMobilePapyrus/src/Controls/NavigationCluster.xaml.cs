@@ -177,7 +177,7 @@ public partial class NavigationCluster
         {
             // Rebinding the whole path keeps the icon following theme changes rather than copying
             // the current image once.
-            var iconName = ViewModel.IsSortingButtonHighlighted ? nameof( PapyrusThemeViewModel.HighlightedSortButtonIcon) : nameof(PapyrusThemeViewModel.SortButtonIcon);
+            var iconName = ViewModel.IsSortingButtonHighlighted ? nameof( ThemeViewModel.HighlightedSortButtonIcon) : nameof(ThemeViewModel.SortButtonIcon);
             sorting.SetBinding(
                                ImageButton.SourceProperty,
                                $"{nameof(DocumentsListViewModel.ThemeViewModel)}.{iconName}");

@@ -115,7 +115,7 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Controls
             }
             else
             {
-                SearchState = searchResult.SearchSuccesful ? SearchStateType.Success : SearchStateType.Failed;
+                SearchState = searchResult.SearchSuccesful ? SearchStateType.Found : SearchStateType.NotFound;
                 CanGoBack = searchResult.CanGoBack;
                 CanGoForward = searchResult.CanGoForward;
                 // Command buttons only re-read CanGoBack and CanGoForward after ChangeCanExecute,

@@ -57,7 +57,7 @@ public partial class FolderView : ContentView
         // gets the unselected background.
         var fillPropertyName = (ViewModel?.IsSelected ?? false) ? "PrimarySelectionColor" : "TertiaryBackgroundColor";
 
-        this.FolderFrame.SetBinding(Frame.BackgroundColorProperty, $"ThemeViewModel.{fillPropertyName}");
+        this.FolderFrame.SetBinding(VisualElement.BackgroundColorProperty, $"ThemeViewModel.{fillPropertyName}");
     }
 
     protected override async void OnSizeAllocated(double width, double height)

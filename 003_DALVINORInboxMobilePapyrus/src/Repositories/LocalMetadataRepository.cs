@@ -187,7 +187,7 @@ public class LocalMetadataRepository : ILocalMetadataRepository
         {
             RecordType = FavoritesRecordType.Document,
             Value = documentMetadataRecord.Id,
-            FavoritesRecordAction = documentMetadataRecord.IsFavorite ? FavoritesRecordAction.Add : FavoritesRecordAction.Remove
+            FavoritesRecordAction = documentMetadataRecord.IsFavorite ? FavoritesRecordAction.Favorite : FavoritesRecordAction.Unfavorite
         };
 
         await _unsentFavoritesDatabase.Create(record);
@@ -205,7 +205,7 @@ public class LocalMetadataRepository : ILocalMetadataRepository
         {
             RecordType = FavoritesRecordType.Folder,
             Value = folderMetadataRecord.FolderPath,
-            FavoritesRecordAction = folderMetadataRecord.IsFavorite ? FavoritesRecordAction.Add : FavoritesRecordAction.Remove
+            FavoritesRecordAction = folderMetadataRecord.IsFavorite ? FavoritesRecordAction.Favorite : FavoritesRecordAction.Unfavorite
         };
 
         await _unsentFavoritesDatabase.Create(record);

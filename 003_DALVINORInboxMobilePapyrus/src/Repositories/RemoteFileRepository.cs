@@ -34,9 +34,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
             // ArgumentNullException.
             var url = this._configurationManager!.ServerContext!.Current.DiscoveryEnvironment switch
             {
-                EnvironmentType.Integration => $"{Urls.OnInteg("/api/v1/Documents/get-document")}?documentId={documentId}",
+                EnvironmentType.Integ => $"{Urls.OnInteg("/api/v1/Documents/get-document")}?documentId={documentId}",
                 EnvironmentType.QA => $"{Urls.OnQA("/api/v1/Documents/get-document")}?documentId={documentId}",
-                EnvironmentType.UserAcceptenceTest => $"{Urls.OnUat("/api/v1/Documents/get-document")}?documentId={documentId}",
+                EnvironmentType.UAT => $"{Urls.OnUat("/api/v1/Documents/get-document")}?documentId={documentId}",
                 EnvironmentType.Production => $"{Urls.OnProd("/api/v1/Documents/get-document")}?documentId={documentId}",
                 _ => default(string),
             };

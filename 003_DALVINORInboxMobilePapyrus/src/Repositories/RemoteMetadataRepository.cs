@@ -42,9 +42,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
             // Any environment not listed gives a null url, which makes the Uri constructor throw.
             string? url = serverContext.Current.DiscoveryEnvironment switch
             {
-                EnvironmentType.Integration => Urls.OnInteg("/api/v1/Documents/get-documents-metadata"),
+                EnvironmentType.Integ => Urls.OnInteg("/api/v1/Documents/get-documents-metadata"),
                 EnvironmentType.QA => Urls.OnQA("/api/v1/Documents/get-documents-metadata"),
-                EnvironmentType.UserAcceptenceTest => Urls.OnUat("/api/v1/Documents/get-documents-metadata"),
+                EnvironmentType.UAT => Urls.OnUat("/api/v1/Documents/get-documents-metadata"),
                 EnvironmentType.Production => Urls.OnProd("/api/v1/Documents/get-documents-metadata"),
                 _ => default(string),
             };
@@ -69,9 +69,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
             var serverContext = _configurationManager.ServerContext;
             string? url = serverContext.Current.DiscoveryEnvironment switch
             {
-                EnvironmentType.Integration => Urls.OnInteg("/api/v1/Favorites/get-favorites"),
+                EnvironmentType.Integ => Urls.OnInteg("/api/v1/Favorites/get-favorites"),
                 EnvironmentType.QA => Urls.OnQA("/api/v1/Favorites/get-favorites"),
-                EnvironmentType.UserAcceptenceTest => Urls.OnUat("/api/v1/Favorites/get-favorites"),
+                EnvironmentType.UAT => Urls.OnUat("/api/v1/Favorites/get-favorites"),
                 EnvironmentType.Production => Urls.OnProd("/api/v1/Favorites/get-favorites"),
                 _ => default(string),
             };
@@ -95,9 +95,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
             var serverContext = _configurationManager.ServerContext;
             string? url = serverContext.Current.DiscoveryEnvironment switch
             {
-                EnvironmentType.Integration => Urls.OnInteg("/api/v1/Favorites/add-favorites"),
+                EnvironmentType.Integ => Urls.OnInteg("/api/v1/Favorites/add-favorites"),
                 EnvironmentType.QA => Urls.OnQA("/api/v1/Favorites/add-favorites"),
-                EnvironmentType.UserAcceptenceTest => Urls.OnUat("/api/v1/Favorites/add-favorites"),
+                EnvironmentType.UAT => Urls.OnUat("/api/v1/Favorites/add-favorites"),
                 EnvironmentType.Production => Urls.OnProd("/api/v1/Favorites/add-favorites"),
                 _ => default(string),
             };
@@ -123,9 +123,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
             var serverContext = _configurationManager.ServerContext;
             string? url = serverContext.Current.DiscoveryEnvironment switch
             {
-                EnvironmentType.Integration => Urls.OnInteg("/api/v1/Favorites/remove-favorites"),
+                EnvironmentType.Integ => Urls.OnInteg("/api/v1/Favorites/remove-favorites"),
                 EnvironmentType.QA => Urls.OnQA("/api/v1/Favorites/remove-favorites"),
-                EnvironmentType.UserAcceptenceTest => Urls.OnUat("/api/v1/Favorites/remove-favorites"),
+                EnvironmentType.UAT => Urls.OnUat("/api/v1/Favorites/remove-favorites"),
                 EnvironmentType.Production => Urls.OnProd("/api/v1/Favorites/remove-favorites"),
                 _ => default(string),
             };

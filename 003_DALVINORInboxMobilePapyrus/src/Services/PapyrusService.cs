@@ -463,11 +463,11 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Services
                 }
 
                 var favoritesSendRequest = new FavoritesModel();
-                favoritesSendRequest.Files.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.File && x.FavoritesRecordAction == FavoritesRecordAction.Favorite).Select(x => x.Value));
+                favoritesSendRequest.Files.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.Document && x.FavoritesRecordAction == FavoritesRecordAction.Favorite).Select(x => x.Value));
                 favoritesSendRequest.Folders.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.Folder && x.FavoritesRecordAction == FavoritesRecordAction.Favorite).Select(x => x.Value));
 
                 var favoritesDeleteRequest = new FavoritesModel();
-                favoritesDeleteRequest.Files.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.File && x.FavoritesRecordAction == FavoritesRecordAction.Unfavorite).Select(x => x.Value));
+                favoritesDeleteRequest.Files.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.Document && x.FavoritesRecordAction == FavoritesRecordAction.Unfavorite).Select(x => x.Value));
                 favoritesDeleteRequest.Folders.AddRange(favoritesDelta.Where(x => x.RecordType == FavoritesRecordType.Folder && x.FavoritesRecordAction == FavoritesRecordAction.Unfavorite).Select(x => x.Value));
 
                 var isFavoritesUpdatedSuccesfully = false;

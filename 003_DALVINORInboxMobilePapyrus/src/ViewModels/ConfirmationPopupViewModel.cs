@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Infrastructure.Shared.ViewModels;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DALVINOR.Inbox.Mobile.Papyrus.ViewModels;

@@ -2,7 +2,6 @@ using DALVINOR.Inbox.Mobile.Core.Constants;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Core.Utilities;
-using DALVINOR.Inbox.Mobile.Core.ViewModels;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Papyrus.Models;
 using DALVINOR.Inbox.Mobile.Papyrus.Repositories;

@@ -296,7 +296,7 @@ public partial class DocumentsListViewModel : ViewModelBase,
                 {
                     // Page text search across all metadata, capped at 20 hits. Several hits can
                     // belong to one document, so they are grouped by document id.
-                    var findInPages = await _localMetadataRepository.FindMetadataForText(text, 20);
+                    var findInPages = await _localMetadataRepository.FindMetadataForText(text, 20, token);
 
                     foreach (var documentGroup in findInPages.GroupBy(x => x.DocumentId))
                     {
@@ -331,7 +331,7 @@ public partial class DocumentsListViewModel : ViewModelBase,
                     var metadata = viewModelsToSearch.Select(x => x.DocumentRecord);
                     // Same as the root branch, but the text search is limited to the metadata of
                     // the documents in this folder.
-                    var findInPages = await _localMetadataRepository.FindMetadataForText(text, 20, metadata);
+                    var findInPages = await _localMetadataRepository.FindMetadataForText(text, 20, metadata, token);
 
                     foreach (var documentGroup in findInPages.GroupBy(x => x.DocumentId))
                     {
@@ -789,7 +789,7 @@ public partial class DocumentsListViewModel : ViewModelBase,
             // and enable back navigation.
             FolderName = documentFolder.IsRoot ? "Documents" : documentFolder.Title;
             CanGoback = !documentFolder.IsRoot;
-            DocumentListPageState = CanGoback ? DocumentListPageState.Navigating : DocumentListPageState.Default;
+            DocumentListPageState = CanGoback ? DocumentListPageState.NavigaionEnabled : DocumentListPageState.Default;
 
             // Order the items by document type first
             IEnumerable<IDocumentViewModel> documentsToAdd = documentFolder.GetNodes();

@@ -1,20 +1,12 @@
 #if ANDROID
 using Android.Graphics;
 #endif
-using DALVINOR.Inbox.Mobile.Infrastructure.Clients;
-using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Services;
-using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Services.Files;
-using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Services.Notifications;
-using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Services.Scanning;
-using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Services.Security;
-using DALVINOR.Inbox.Mobile.Infrastructure.Services;
 using DALVINOR.Inbox.Mobile.Papyrus.Controls;
 using DALVINOR.Inbox.Mobile.Papyrus.DataTemplates;
 using DALVINOR.Inbox.Mobile.Papyrus.Selectors;
 using DALVINOR.Inbox.Mobile.Papyrus.Triggers;
 using DALVINOR.Inbox.Mobile.Papyrus.ViewModels;
 using CommunityToolkit.Maui.Behaviors;
-using CommunityToolkit.Maui.Core.Primitives;
 using Microsoft.Maui.Controls.Shapes;
 using System.Timers;
 
@@ -22,6 +14,8 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Views;
 
 public partial class DocumentsListPage : ContentPage
 {
+    private const int LIST_VERTICAL_PADDING = 8;
+
     private RowDefinition TopRow;
     private RowDefinition firstRow;
     private CollectionView DocumentsCollectionView;
@@ -38,10 +32,37 @@ public partial class DocumentsListPage : ContentPage
         InitializeComponent();
     }
 
+    public DocumentsListPage(DocumentsListViewModel viewModel) : this()
+    {
+        // Bindings built in InitializeComponent resolve against this injected view model.
+        BindingContext = viewModel;
+    }
+
+    private object LoadFolderViewTemplate() => new FolderView();
+
+    private object LoadDocumentViewTemplate() => new DocumentView();
+
+    private object LoadDocumentResultViewTemplate() => new DocumentResultView();
+
+    private object LoadRecentlyViewedDocumentViewTemplate() => new RecentlyViewedDocumentView();
+
+    private void OnSelectionGridLoaded(object sender, EventArgs e)
+    {
+        // The selection bar slides up into view while anything is selected and back below the
+        // list when nothing is; it starts out of sight unless a selection already exists.
+        var hiddenOffset = InnerSelectionGrid.HeightRequest;
+        SelectionGridShowTriggerAction.TranslationY = 0;
+        SelectionGridHideTriggerAction.TranslationY = hiddenOffset;
+        if (BindingContext is not DocumentsListViewModel { IsAnySelected: true })
+        {
+            ((VisualElement)sender).TranslationY = hiddenOffset;
+        }
+    }
+
     private void InitializeComponent()
     {
         var papyrusStyles = new ResourceDictionary();
-        papyrusStyles.SetAndLoadSource(
+        ResourceDictionaryHelpers.LoadFromSource(papyrusStyles,
             new Uri("/Resources/Styles/PapyrusStyles.xaml;assembly=DALVINOR.Inbox.Mobile.Papyrus", UriKind.RelativeOrAbsolute),
             "Resources/Styles/PapyrusStyles.xaml",
             typeof(DocumentsListPage).Assembly,
