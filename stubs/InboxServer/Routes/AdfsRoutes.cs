@@ -6,6 +6,7 @@ using System.Buffers.Text;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 using InboxServer.Auth;
 using InboxServer.State;
@@ -63,7 +64,7 @@ public static class AdfsRoutes
     private static async Task<IResult> Token(HttpContext http, ServerState state)
     {
         IFormCollection form = await http.Request.ReadFormAsync();
-        string clientId = form["client_id"];
+        string clientId = ClientId(http, form);
         switch (form["grant_type"].ToString())
         {
             case "password":
@@ -137,6 +138,18 @@ public static class AdfsRoutes
         ["given_name"] = user.GivenName,
         ["family_name"] = user.FamilyName,
     };
+
+    /// <summary>
+    /// The client's id: in the form, or as the user of a Basic authorization header (as
+    /// IdentityModel, which the UI's TokenService uses, sends it).
+    /// </summary>
+    public static string ClientId(HttpContext http, IFormCollection form)
+    {
+        string header = http.Request.Headers.Authorization;
+        return form.ContainsKey("client_id") || header?.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase) != true
+            ? form["client_id"]
+            : Uri.UnescapeDataString(Encoding.UTF8.GetString(Convert.FromBase64String(header["Basic ".Length..].Trim())).Split(':')[0]);
+    }
 
     /// <summary>The employee number of a sign-in name: "12345@domain" or "12345".</summary>
     public static string EmployeeNumber(string userName) => userName?.Split('@')[0].Trim();
