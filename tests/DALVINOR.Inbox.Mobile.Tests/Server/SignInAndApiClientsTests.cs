@@ -1,33 +1,30 @@
 using System.IdentityModel.Tokens.Jwt;
-using System.Reflection;
-using DALVINOR.Inbox.Mobile.Core.Enums;
+using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
 using DALVINOR.Inbox.Mobile.Infrastructure.Incidents;
+using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
+using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.MsalClient;
 using DALVINOR.Inbox.Mobile.Infrastructure.ServiceMonitor;
+using DALVINOR.Inbox.Mobile.Papyrus.Models;
+using DALVINOR.Inbox.Mobile.Papyrus.Repositories;
+using DALVINOR.Inbox.Mobile.Papyrus.Services;
+using DALVINOR.Inbox.Mobile.Tests.Sync;
 using Microsoft.Identity.Client;
 
 namespace DALVINOR.Inbox.Mobile.Tests.Server;
 
 /// <summary>
-/// Sign-in through the app's PcaWrapper (MSAL against the ADFS stand-in) and the API clients with
-/// the token it gives, all at the URLs the environment configuration takes from INBOX_SERVER_URL.
+/// Sign-in through the app's PcaWrapper (MSAL against the ADFS stand-in), and the API clients and
+/// Papyrus's repository with the token it gives, all at the URLs the environment configuration and
+/// Papyrus's Urls take from INBOX_SERVER_URL.
 /// </summary>
 [Collection(InboxServerFixture.Collection)]
 public class SignInAndApiClientsTests(InboxServerFixture server)
 {
     private readonly EnvironmentConfiguration _environment = new(EnvironmentType.Production);
-
-    /// <summary>The authorization service's part the clients use: the signed-in user's token.</summary>
-    public class TokenSource : DispatchProxy
-    {
-        public AccessTokenInfo Token { get; set; }
-
-        protected override object Invoke(MethodInfo method, object[] args) =>
-            method.Name == nameof(IAuthorizationService.GetTokenInfo) ? Task.FromResult(Token) : throw new NotSupportedException(method.Name);
-    }
 
     private PcaWrapper NewPcaWrapper()
     {
@@ -38,6 +35,14 @@ public class SignInAndApiClientsTests(InboxServerFixture server)
         var pca = new PcaWrapper();
         pca.InitializePCAWrapper();
         return pca;
+    }
+
+    /// <summary>The authorization service's part the clients use: the token of the user signed in.</summary>
+    private async Task<IAuthorizationService> SignedInAsync(string employeeNumber, string password)
+    {
+        var pca = NewPcaWrapper();
+        AccessTokenInfo token = await pca.AcquireTokenByUsernamePasswordAsync(pca.Scopes, employeeNumber, password);
+        return Fake<IAuthorizationService>.Create(new() { ["GetTokenInfo"] = _ => Task.FromResult(token) });
     }
 
     [Fact]
@@ -66,9 +71,7 @@ public class SignInAndApiClientsTests(InboxServerFixture server)
     [Fact]
     public async Task ApiClients_ReachTheServerWithTheSignedInUsersToken_AndNotWithout()
     {
-        var pca = NewPcaWrapper();
-        var auth = DispatchProxy.Create<IAuthorizationService, TokenSource>();
-        ((TokenSource)(object)auth).Token = await pca.AcquireTokenByUsernamePasswordAsync(pca.Scopes, "100002", "Inbox#2025");
+        var auth = await SignedInAsync("100002", "Inbox#2025");
 
         var api = new InboxApiSpecClientService(_environment.ApiConfiguration_BASE_URL, new HttpClient()) { AuthorizationService = auth };
         var details = await api.DetailsAsync(ApiConfiguration.API_VERSION);
@@ -80,5 +83,29 @@ public class SignInAndApiClientsTests(InboxServerFixture server)
 
         var anonymous = new InboxApiSpecClientService(_environment.ApiConfiguration_BASE_URL, new HttpClient());
         Assert.Equal(401, (await Assert.ThrowsAsync<ApiException>(() => anonymous.UnreadCountAsync(ApiConfiguration.API_VERSION))).StatusCode);
+    }
+
+    [Fact]
+    public async Task PapyrusRepository_ReadsTheDocumentsAndKeepsTheUsersFavorites()
+    {
+        var repository = new RemoteMetadataRepository(await SignedInAsync("100001", "Inbox#2024"),
+            Fake<IInternetStateProvider>.Create(new() { ["get_IsOnline"] = _ => true }),
+            Fake<IConfigurationManager>.Create(new() { ["get_ServerContext"] = _ => Fake<IServerConfiguration>.Create(new() { ["get_Current"] = _ => _environment }) }),
+            Fake<IPreferencesService>.Create(), new PapyrusHttpClientProvider(new HttpClient()), Fake<ILogger>.Create());
+
+        var documents = await repository.FetchMetadata();
+        Assert.Equal(["Fatigue Risk Guide", "Pay Rates 2024", "Safety Bulletin 24-01"], documents.Select(d => d.Title).Order());
+        Assert.All(documents, d => Assert.True(d.Size > 0 && d.Path.EndsWith($"/{d.Name}")));
+
+        var added = new FavoritesModel();
+        added.Files.AddRange(["file-1", "file-2"]);
+        added.Folders.Add("/Safety");
+        Assert.True(await repository.SetFavorites(added));
+        var removed = new FavoritesModel();
+        removed.Files.Add("file-1");
+        Assert.True(await repository.DeleteFavorites(removed));
+        var favorites = await repository.GetFavorites();
+        Assert.Equal(["file-2"], favorites.Files);
+        Assert.Equal(["/Safety"], favorites.Folders);
     }
 }
