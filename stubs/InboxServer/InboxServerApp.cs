@@ -21,7 +21,7 @@ public static class InboxServerApp
         WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         IConfiguration settings = builder.Configuration;
         int port = settings.GetValue("port", 5443);
-        X509Certificate2 certificate = X509Certificate2.CreateFromPemFile(settings["cert"] ?? ".local/server.crt", settings["key"] ?? ".local/server.key");
+        X509Certificate2 certificate = X509Certificate2.CreateFromPemFile(settings["cert"] ?? "/tmp/inbox-server-cert/server.crt", settings["key"] ?? "/tmp/inbox-server-cert/server.key");
         ulong? webFinger = AdfsRoutes.WebFingerSocket();
         builder.WebHost.ConfigureKestrel(kestrel =>
         {

@@ -4,5 +4,5 @@
 # paths relative to this folder) after making its certificate; prints its address.
 set -euo pipefail
 cd "$(dirname "$0")"
-bash make-cert.sh >/dev/null
-exec dotnet run --project InboxServer.csproj -- "$@"
+cert="$(dirname "$(bash make-cert.sh)")"
+exec dotnet run --project InboxServer.csproj -- --cert="$cert/server.crt" --key="$cert/server.key" "$@"
