@@ -28,6 +28,7 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure
         public bool IsInBetaTesting { get; set; }
 
         public bool IsReportOrDebrief { get; set; }
+        public bool WorksOffline { get; set; }
 
         public bool ListensTheme { get; set; }
 

@@ -438,7 +438,7 @@ namespace DALVINOR.Inbox.Mobile.UI
             var result = await _biometricAuthService?.AuthenticateAsync();
             // Keeps prompting until the result is Success. The overlay stays up, and this method
             // does not return, until then.
-            while (result != BiometricAuthenticationResult.Success)
+            while (result != BiometricAuthenticationResult.Succeeded)
             {
                 result = await _biometricAuthService?.AuthenticateAsync();
             }

@@ -1,6 +1,8 @@
 using DALVINOR.Inbox.Mobile.UI.Controls.CustomizedMauiControls;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services;
+#if ANDROID
 using DALVINOR.Inbox.Mobile.UI.Platforms.Android.Handlers;
+#endif
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Maui;
@@ -37,11 +39,13 @@ public static class MauiProgram
       })
       .ConfigureMauiHandlers(handlers =>
       {
+#if ANDROID
         // These custom controls get their own platform behaviour only through these handler
         // mappings.
         handlers.AddHandler(typeof(CustomizedWebsitesWebView), typeof(WebsitesWebViewHandler));
         handlers.AddHandler(typeof(CustomizedExternalLinksWebView), typeof(ExternalLinksWebViewHandler));
         handlers.AddHandler(typeof(PinCodeEntry), typeof(PinCodeEntryHandler));
+#endif
       });
 
     AppCenterConfig.Configure();

@@ -11,6 +11,7 @@ namespace DALVINOR.Inbox.Mobile.Core.Enums
 		/// </summary>
 		None = 0,
 		SomethingWentWrong,
-		ResetNotifications
+		ResetNotifications,
+		Success
 	}
 }

@@ -28,6 +28,21 @@ namespace DALVINOR.Inbox.Mobile.Core.Enums
 		/// <summary>
 		/// Schedule Change, Payroll, Bid, Preferences, Aptitude Quiz
 		/// </summary>
-		Personal
+		Personal,
+
+		/// <summary>
+		/// Applications under test; their group header gets no toggler
+		/// </summary>
+		testApps,
+
+		/// <summary>
+		/// Papyrus applications; they can't be moved under the office applications
+		/// </summary>
+		PapyrusApps,
+
+		/// <summary>
+		/// Office applications; they can't be moved under the Papyrus applications
+		/// </summary>
+		officeApps
 	}
 }

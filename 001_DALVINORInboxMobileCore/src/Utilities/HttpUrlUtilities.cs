@@ -30,7 +30,7 @@ namespace DALVINOR.Inbox.Mobile.Core.Utilities
         /// Local file URLs count as PDFs only by their extension. Other URLs are cut at
         /// "?redirect_uri=" first, so a ".pdf" inside the redirect target does not match.
         /// </summary>
-        public static bool IsPdfFileUrl(string url)
+        public static bool IsPdfFileUrl(this string url)
         {
             if (url.StartsWith("file:///", StringComparison.OrdinalIgnoreCase) && url.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
             {
@@ -105,7 +105,7 @@ namespace DALVINOR.Inbox.Mobile.Core.Utilities
             }
         }
 
-        public static bool IsAuthorizationUrl(string url)
+        public static bool IsAuthorizationUrl(this string url)
         {
             // These are case-sensitive substring checks, and an empty URL also counts as an
             // authorization URL.

@@ -1,3 +1,4 @@
+using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -42,10 +43,10 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants
         /// A step value of 2 gives "/wizard/2". GetNameByRoute names all such routes "Welcome"
         /// through its substring match on WIZARD.
         /// </summary>
-        public readonly static string WIZARD_WELCOME = $"{WIZARD}/{(int)WizardSteps.Welcome}";
-        public readonly static string WIZARD_PREFERENCES = $"{WIZARD}/{(int)WizardSteps.Preferences}";
-        public readonly static string WIZARD_NOTITIFCATION_SETTINGS = $"{WIZARD}/{(int)WizardSteps.NotificationSettings}";
-        public readonly static string WIZARD_AUTHENTICATION_SETTINGS = $"{WIZARD}/{(int)WizardSteps.AuthenticationSettings}";
+        public readonly static string WIZARD_WELCOME = $"{WIZARD}/{(int)WizardStepType.Welcome}";
+        public readonly static string WIZARD_PREFERENCES = $"{WIZARD}/{(int)WizardStepType.Preferences}";
+        public readonly static string WIZARD_NOTITIFCATION_SETTINGS = $"{WIZARD}/{(int)WizardStepType.NotificationSettings}";
+        public readonly static string WIZARD_AUTHENTICATION_SETTINGS = $"{WIZARD}/{(int)WizardStepType.AuthenticationSettings}";
         public const string AUTHENTICATION_SETTINGS = "/auth-settings";
         public const string SIDE_MENU = "side-menu";
 

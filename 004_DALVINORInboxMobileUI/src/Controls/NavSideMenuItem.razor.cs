@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.Controls;
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
@@ -11,7 +10,7 @@ using System;
 
 namespace DALVINOR.Inbox.Mobile.UI.Controls;
 
-public partial class NavSideMenuItem : LayoutComponentBase, IDisposable
+public partial class NavSideMenuItem : ComponentBase, IDisposable
 {
     [Inject]
     private MainLayoutViewModel ViewModel { get; set; } = null!;

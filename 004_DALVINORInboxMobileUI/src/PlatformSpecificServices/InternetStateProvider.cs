@@ -6,6 +6,7 @@ using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.ApplicationInsights;
 using System.Net;
+using NetworkAccess = Microsoft.Maui.Networking.NetworkAccess;
 
 namespace DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices;
 

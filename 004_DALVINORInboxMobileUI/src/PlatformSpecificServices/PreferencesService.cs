@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.DTO.AppInsightsSettings;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
 using System.Text.Json;

@@ -17,8 +17,8 @@ public class SideMenuItemDataTemplateSelector : DataTemplateSelector
       return (item as NavMenuItemData).ItemType switch
       {
         SideMenuItemType.MenuItem => Application.Current.Resources.TryGetValue("SideMenuItemStyle", out object a) ? a as DataTemplate : null,
-        SideMenuItemType.SectionHeader => Application.Current.Resources.TryGetValue("SideMenuTitleStyle", out object a) ? a as DataTemplate : null,
-        SideMenuItemType.SectionSeparator => Application.Current.Resources.TryGetValue("SideMenuSectionSeparatorStyle", out object a) ? a as DataTemplate : null,
+        SideMenuItemType.MenuSectionTitle => Application.Current.Resources.TryGetValue("SideMenuTitleStyle", out object a) ? a as DataTemplate : null,
+        SideMenuItemType.MenuSectionSeparator => Application.Current.Resources.TryGetValue("SideMenuSectionSeparatorStyle", out object a) ? a as DataTemplate : null,
         _ => new DataTemplate(),
       };
     }
@@ -26,9 +26,9 @@ public class SideMenuItemDataTemplateSelector : DataTemplateSelector
     {
       return (item as ManageableAppItemData).ItemType switch
       {
-        SideMenuItemType.ManageableMenuItem => Application.Current.Resources.TryGetValue("ManagebleAppItemStyle", out object a) ? a as DataTemplate : null,
-        SideMenuItemType.SectionHeader => Application.Current.Resources.TryGetValue("AppsGroupTitleStyle", out object a) ? a as DataTemplate : null,
-        SideMenuItemType.SectionSeparator => Application.Current.Resources.TryGetValue("SideMenuSectionSeparatorStyle", out object a) ? a as DataTemplate : null,
+        SideMenuItemType.ManageableAppItem => Application.Current.Resources.TryGetValue("ManagebleAppItemStyle", out object a) ? a as DataTemplate : null,
+        SideMenuItemType.MenuSectionTitle => Application.Current.Resources.TryGetValue("AppsGroupTitleStyle", out object a) ? a as DataTemplate : null,
+        SideMenuItemType.MenuSectionSeparator => Application.Current.Resources.TryGetValue("SideMenuSectionSeparatorStyle", out object a) ? a as DataTemplate : null,
         _ => new DataTemplate(),
       };
     }

@@ -9,7 +9,6 @@ using DALVINOR.Inbox.Mobile.Core.Utilities;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
-using DALVINOR.Inbox.Mobile.Infrastructure.DTOs.Responses;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
@@ -251,7 +250,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Shared
                     // The dialog is shown at most once. Both flags are set inside the lock, so
                     // several concurrent ResetInbox messages produce one dialog. Messages of any
                     // other type are ignored.
-                    if (message.Type == InfoViewType.ResetInbox && !NotificationListViewModel.IsResetNotificationsDialogueShown && !NotificationListViewModel.WasResetActivated)
+                    if (message.Type == InfoViewType.ResetNotifications && !NotificationListViewModel.IsResetNotificationsDialogueShown && !NotificationListViewModel.WasResetActivated)
                     {
                         NotificationListViewModel.IsResetNotificationsDialogueShown = true;
                         NotificationListViewModel.WasResetActivated = true;
@@ -590,7 +589,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Shared
                     UserApplicationsDtoV2? userApp = MainLayoutViewModel.UserApplications.FirstOrDefault(x => x.RedirectUrl == menuItemDetail.Route);
                     bool isPdfFile = menuItemDetail.Route.ToLower().Contains("privacy");
                     bool isLoadInWebView =
-                        (userApp is not null && userApp.BrowserType == ApplicationBrowserType.WebView) ||
+                        (userApp is not null && userApp.BrowserType == ApplicationBrowserType.InAppWebView) ||
                         (userApp is null && (
                              menuItemDetail.Route.Contains("crewunion.example") ||
                              menuItemDetail.Route.Contains("knowncrewmember") ||
@@ -600,7 +599,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Shared
                     // When the application is launched outside, the selection is restored to the
                     // previous page. If the launcher cannot open the route, the user gets a
                     // snackbar and the failure is logged.
-                    if (userApp is not null && userApp.BrowserType == ApplicationBrowserType.ExternalApp)
+                    if (userApp is not null && userApp.BrowserType == ApplicationBrowserType.External)
                     {
                         if (await Launcher.CanOpenAsync(menuItemDetail.Route))
                         {

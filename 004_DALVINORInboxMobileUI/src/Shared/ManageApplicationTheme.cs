@@ -3,7 +3,6 @@ using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.UI.Controls;
 using DALVINOR.Inbox.Mobile.UI.Controls.ControlsGroup;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
-using DALVINOR.Inbox.Mobile.UI.Views.Pages;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -84,7 +84,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
                     _logger.LogError(error, "Error while computing hash for new PIN.", nameof(SetAuthorizationOptionsAsync));
                 }
             }
-            else if (type == AuthenticationType.Biometric)
+            else if (type == AuthenticationType.Biometry)
             {
                 var isBiometricAvailable = await _biometricAuthenticationService.IsBiometricAvailableAsync();
 
@@ -115,7 +115,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
             catch (Exception error)
             {
                 _logger.LogError(error, "Error while computing hash during PIN verification.", nameof(VerifyEnteredPinCodeAsync));
-                return PinCodeCheckResult.HasError;
+                return PinCodeCheckResult.LoginFailure;
             }
 
             if (enteredPinCodeHash == Options?.PinCodeHash)
@@ -125,7 +125,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
 
                 StoreOptions();
 
-                return PinCodeCheckResult.Successful;
+                return PinCodeCheckResult.LoginSuccess;
             }
 
             // The decrement is persisted before the zero check, so failed tries count across
@@ -139,10 +139,10 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
             {
                 ResetPinCode();
 
-                return PinCodeCheckResult.Failed;
+                return PinCodeCheckResult.Logout;
             }
 
-            return PinCodeCheckResult.HasError;
+            return PinCodeCheckResult.LoginFailure;
         }
 
         public bool IsAuthorizationRequired()
@@ -164,7 +164,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
 
         public bool IsBiometryEnabled()
         {
-            return GetAuthenticationType() == AuthenticationType.Biometric;
+            return GetAuthenticationType() == AuthenticationType.Biometry;
         }
 
         public bool IsPinCodeEnabled()

@@ -220,7 +220,7 @@ public class AuthorizationViewModel : ViewModelBase
                 }
                 SetUserAppPreferences(userConfigurationDto);
 
-                _mainLayoutViewModel.ExpandNavMenu(updateNotifications: false);
+                _mainLayoutViewModel.ExpandNavMenu();
             }
 
             // Existing users get the route chosen by application version. New users always get the
@@ -261,9 +261,9 @@ public class AuthorizationViewModel : ViewModelBase
             await _dataSyncClient.CreateConfigurationForCurrentUserAsync(new DataSyncUserConfigurationDto
             {
                 UserId = currentUserTokenInfo.UserId,
-                Theme = ApplicationTheme.Default,
-                FontSize = ApplicationFontSizes.Default,
-                NotificationSettings = PushNotificationType.Everything,
+                Theme = ApplicationTheme.Light,
+                FontSize = ApplicationFontSizes.Medium,
+                NotificationSettings = PushNotificationType.All,
                 LoggedInFromDalvinorMobile = true,
                 LoggedInFromSentinel = false,
                 LoggedInFromCommuteInfo = false,

@@ -4,10 +4,8 @@ using Microsoft.IdentityModel.Tokens;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using DALVINOR.Inbox.Mobile.UI.HelperServices;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.AspNetCore.Components.Forms;
-using DALVINOR.Inbox.Mobile.UI.Messages;
 using System.Threading.Tasks;
 using DALVINOR.Inbox.Mobile.UI.Services;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
@@ -18,12 +16,9 @@ using DALVINOR.Inbox.Mobile.UI.Converters;
 using DALVINOR.Inbox.Mobile.UI.Models;
 using SQLite;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks;
-using DALVINOR.Inbox.Mobile.Infrastructure.Pai.Profile;
 using log4net.Core;
-using DALVINOR.Inbox.Mobile.UI.Models.Pai;
 using Microsoft.Datasync.Client.Offline;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
-using DALVINOR.Inbox.Mobile.Infrastructure.Pai;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 
 namespace DALVINOR.Inbox.Mobile.UI.ViewModels

@@ -1,7 +1,5 @@
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
-using DALVINOR.Inbox.Mobile.Core.Keys;
-using DALVINOR.Inbox.Mobile.Infrastructure.ApplicationInsightsService;
-using DALVINOR.Inbox.Mobile.Infrastructure.ApplicationInsightsService.Enums;
+using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Incidents;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
@@ -9,8 +7,6 @@ using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
-using DALVINOR.Inbox.Mobile.UI.ViewModels.Popup;
-using DALVINOR.Inbox.Mobile.UI.Views.Popup;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Mopups.Pages;

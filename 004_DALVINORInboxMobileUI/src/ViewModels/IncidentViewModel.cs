@@ -62,13 +62,13 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
             // Any severity other than these three leaves all badge properties at their defaults.
             switch (severity)
             {
-                case Severity.info:
+                case Severity.Info:
                     SetInfoAppearance();
                     break;
-                case Severity.critical:
+                case Severity.Critical:
                     SetCriticalAppearance();
                     break;
-                case Severity.warning:
+                case Severity.Warning:
                     SetWarningAppearance();
                     break;
             }

@@ -150,7 +150,7 @@ public class IndexViewModel : ViewModelBase
 
             if (notPerformOnlineOperations)
             {
-                WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isDefault: true));
+                WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isWebsiteNavBarBackground: true));
                 _applicationThemeManager.SetAppThemeToDeviceTheme();
 
                 _logger.LogInformation($"{nameof(InitializeApplicationAsync)} isLoggedIn={isLoggedIn}, notPerformOnlineOperations={notPerformOnlineOperations}", nameof(InitializeApplicationAsync));
@@ -207,7 +207,7 @@ public class IndexViewModel : ViewModelBase
         {
             _logger.LogError(ex, $"{nameof(InitializeApplicationAsync)}: Something went wrong.", nameof(InitializeApplicationAsync));
             _mainLayoutViewModel.CollapseNavMenu();
-            WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isDefault: true));
+            WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isWebsiteNavBarBackground: true));
             _applicationThemeManager.SetAppThemeToDeviceTheme();
             return "/dashboard";
         }

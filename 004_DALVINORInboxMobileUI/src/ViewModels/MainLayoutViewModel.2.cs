@@ -4,19 +4,14 @@ using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.AppInsightsSettings;
-using DALVINOR.Inbox.Mobile.Infrastructure.EngagementNotifications;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
-using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Extensions;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.UI.Constants;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
-using DALVINOR.Inbox.Mobile.UI.Services.InternetConnectivity;
 using DALVINOR.Inbox.Mobile.UI.Services.StatusIndicator;
-using DALVINOR.Inbox.Mobile.UI.Specifics;
-using DALVINOR.Inbox.Mobile.UI.Specifics.UISync;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Graphics;
 
@@ -275,7 +270,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 				IsInBetaTesting = app.IsInBetaTesting, 
 				IconSource = UserApplicationConfiguration.IsDark ? app.DarkModeIconUrl : app.LightModeIconUrl, 
 				Order = app.DefaultOrder, 
-				ItemType = SideMenuItemType.Item,
+				ItemType = SideMenuItemType.MenuItem,
 				ItemDefaultGroup = app.DefaultGroupId, 
 				ItemCurrentGroup = app.DefaultGroupId
 			}).ToList();
@@ -385,13 +380,13 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 				ShevronRightIconSource = userConfiguration.IsDark ? "shevron_right_dark" : "shevron_right";
 				// Font size L maps to the large value, S to the small value and anything else to
 				// the medium value, e.g. an icon size of 26, 22 or 24.
-				SideMenuIconSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 26 : userConfiguration.FontSize == ApplicationFontSizes.S ? 22 : 24;
-				SideMenuItemFontSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 18 : userConfiguration.FontSize == ApplicationFontSizes.S ? 14 : 16;
-				OffLineAlertTextFontSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 16 : userConfiguration.FontSize == ApplicationFontSizes.S ? 12 : 14;
-				SmallTextSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 14 : userConfiguration.FontSize == ApplicationFontSizes.S ? 10 : 12;
-				TinyTextSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 12 : userConfiguration.FontSize == ApplicationFontSizes.S ? 8 : 10;
-				PopupInfoTitleFontSize = userConfiguration.FontSize == ApplicationFontSizes.L ? 20 : userConfiguration.FontSize == ApplicationFontSizes.S ? 16 : 18;
-				PopupSwitchWidth = userConfiguration.FontSize == ApplicationFontSizes.L ? 46 : userConfiguration.FontSize == ApplicationFontSizes.S ? 38 : 42;
+				SideMenuIconSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 26 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 22 : 24;
+				SideMenuItemFontSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 18 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 14 : 16;
+				OffLineAlertTextFontSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 16 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 12 : 14;
+				SmallTextSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 14 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 10 : 12;
+				TinyTextSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 12 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 8 : 10;
+				PopupInfoTitleFontSize = userConfiguration.FontSize == ApplicationFontSizes.Large ? 20 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 16 : 18;
+				PopupSwitchWidth = userConfiguration.FontSize == ApplicationFontSizes.Large ? 46 : userConfiguration.FontSize == ApplicationFontSizes.Small ? 38 : 42;
 				DalvinorLogoIconSourceMAUI = userConfiguration.IsDark ? "dalvinor_logo_dark" : "dalvinor_logo";
 				DalvinorLogoSplashIconSourceMAUI = userConfiguration.IsDark ? "dalvinor_logo_splash_dark" : "dalvinor_logo_splash";
 
@@ -422,9 +417,9 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
 	public double GetNavBarHeight(UserConfiguration userConfiguration)
 	{
-		if (userConfiguration.FontSize == ApplicationFontSizes.L)
+		if (userConfiguration.FontSize == ApplicationFontSizes.Large)
 			return 72;
-		else if (userConfiguration.FontSize == ApplicationFontSizes.S)
+		else if (userConfiguration.FontSize == ApplicationFontSizes.Small)
 			return 52;
 		else
 			return 64;

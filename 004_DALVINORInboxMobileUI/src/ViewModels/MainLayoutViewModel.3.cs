@@ -8,19 +8,13 @@ using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
-using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Enums;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.Papyrus;
 using DALVINOR.Inbox.Mobile.UI.Constants;
 using DALVINOR.Inbox.Mobile.UI.Converters;
-using DALVINOR.Inbox.Mobile.UI.Core.Data;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.WeakReferenceMessengerWrapper;
-using DALVINOR.Inbox.Mobile.UI.Resources.Strings;
-using DALVINOR.Inbox.Mobile.UI.Services.DataSyncApplicationsService;
-using DALVINOR.Inbox.Mobile.UI.Services.UserApplicationsService;
-using DALVINOR.Inbox.Mobile.UI.Utilities;
 using Microsoft.Datasync.Client;
 using DataSyncApplicationGroupDto = DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models.DataSyncApplicationGroupDto;
 using ManageableAppItemData = DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models.ManageableAppItemData;
@@ -124,8 +118,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
                         itemToMove == null ||
                         itemToInsertBefore == null ||
                         itemToMove == itemToInsertBefore ||
-                        (itemToInsertBefore.ItemType == SideMenuItemType.GroupHeader && itemToInsertBefore.ItemDefaultGroup == 1) ||
-                        (itemToInsertBefore.ItemType == SideMenuItemType.GroupHeader && ManageableAppItems.Where(x => x.ItemCurrentGroup == itemToInsertBefore.ItemDefaultGroup).ToList().Count == 0)
+                        (itemToInsertBefore.ItemType == SideMenuItemType.MenuSectionTitle && itemToInsertBefore.ItemDefaultGroup == 1) ||
+                        (itemToInsertBefore.ItemType == SideMenuItemType.MenuSectionTitle && ManageableAppItems.Where(x => x.ItemCurrentGroup == itemToInsertBefore.ItemDefaultGroup).ToList().Count == 0)
                     ) return;
                     if (!IsPossibleToMove(indexOfItemToInsertBefore, itemToMove)) return;
                     // The target group is expanded before the move so the moved row does not end
@@ -155,7 +149,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         // Only acts when the target is a group header and not every row now in its group is
         // already expanded.
         if (itemToInsertBefore != null
-            && itemToInsertBefore.ItemType == SideMenuItemType.GroupHeader
+            && itemToInsertBefore.ItemType == SideMenuItemType.MenuSectionTitle
             && ManageableAppItems.Any(serviceGroup => serviceGroup.ItemDefaultGroup == itemToInsertBefore.ItemDefaultGroup)
             && !ManageableAppItems.Where(service => service.ItemCurrentGroup == itemToInsertBefore.ItemDefaultGroup).All(x => x.IsUnCollapsed))
         {
@@ -180,7 +174,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             // first.
             var manageableApps = ManageableAppItems
                 .Where(x =>
-                    x.ItemType == SideMenuItemType.ApplicationRow &&
+                    x.ItemType == SideMenuItemType.ManageableAppItem &&
                     x.Title != "Dashboard" &&
                     x.ItemCurrentGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id))
                 .ToList();
@@ -324,8 +318,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
     void BuildPersonalMenuItems()
     {
-        SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.Divider });
-        SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "PERSONAL", ItemType = SideMenuItemType.GroupHeader });
+        SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.MenuSectionSeparator });
+        SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "PERSONAL", ItemType = SideMenuItemType.MenuSectionTitle });
         foreach (var personalItem in PersonalGroupItems)
         {
             // Changes the type of the shared PersonalGroupItems instances in place.
@@ -339,7 +333,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         foreach (var appGroup in NonSpecificGroupsList)
         {
             var filteredAppsOfGroup = ManageableAppItems.Where(app =>
-                app.ItemType == SideMenuItemType.ApplicationRow
+                app.ItemType == SideMenuItemType.ManageableAppItem
                     && !app.IsHidden
                     && app.ItemCurrentGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id)
             ).ToList();
@@ -348,8 +342,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             // rows under it.
             if (filteredAppsOfGroup.Count == 0) continue;
 
-            SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.Divider });
-            SidebarInWebViewItems.Add(new NavMenuItemData() { Title = appGroup.Name, ItemType = SideMenuItemType.GroupHeader });
+            SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.MenuSectionSeparator });
+            SidebarInWebViewItems.Add(new NavMenuItemData() { Title = appGroup.Name, ItemType = SideMenuItemType.MenuSectionTitle });
             foreach (var app in filteredAppsOfGroup)
             {
                 // Route is set to the title. The same instance goes into both collections.
@@ -373,8 +367,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     {
         if (WebsiteAndExternalLinksItems.Count > 0)
         {
-            SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.Divider });
-            SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "WEBSITE AND EXTERNAL LINKS", ItemType = SideMenuItemType.GroupHeader });
+            SidebarInWebViewItems.Add(new NavMenuItemData() { ItemType = SideMenuItemType.MenuSectionSeparator });
+            SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "WEBSITE AND EXTERNAL LINKS", ItemType = SideMenuItemType.MenuSectionTitle });
             // Copies to a list first, so the source collection is not enumerated while items are
             // added elsewhere.
             WebsiteAndExternalLinksItems.ToList().ForEach(SidebarInWebViewItems.Add);
@@ -383,7 +377,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
     void BuildAppsMenuItems()
     {
-        SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "APPS", ItemType = SideMenuItemType.GroupHeader });
+        SidebarInWebViewItems.Add(new NavMenuItemData() { Title = "APPS", ItemType = SideMenuItemType.MenuSectionTitle });
         foreach (var navLink in AppsGroupItemsInBlazorSidebar)
         {
             SidebarInWebViewItems.Add(navLink);
@@ -415,7 +409,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             var groupManageableAppItem = new ManageableAppItemData()
             {
                 Title = appGroup.Name,
-                ItemType = SideMenuItemType.GroupHeader,
+                ItemType = SideMenuItemType.MenuSectionTitle,
                 CanBeDragged = false,
                 ItemDefaultGroup = appGroupIdInt,
                 IsGroupTogglerVisible = appGroup.Name != "APPS"
@@ -442,7 +436,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
                 Route = "/dashboard",
                 IconSource = "lock",
                 CanBeDragged = false,
-                ItemType = SideMenuItemType.ApplicationRow,
+                ItemType = SideMenuItemType.ManageableAppItem,
                 ItemDefaultGroup = 1,
                 ItemCurrentGroup = 1,
                 ItemVisibilityIconSource = string.Empty
@@ -467,7 +461,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
                 IconSource = "drag_indicator",
                 DashIconSource = app.IconSource,
                 CanBeDragged = true,
-                ItemType = SideMenuItemType.ApplicationRow,
+                ItemType = SideMenuItemType.ManageableAppItem,
                 ItemDefaultGroup = app.ItemDefaultGroup,
                 ItemCurrentGroup = app.ItemCurrentGroup,
                 ItemVisibilityIconSource = app.IsHidden ? UserApplicationConfiguration.IsDark ? "eye_off_dark" : "eye_off" : UserApplicationConfiguration.IsDark ? "eye_dark" : "eye",
@@ -483,7 +477,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     {
         ManageableAppItems.Add(new ManageableAppItemData()
         {
-            ItemType = SideMenuItemType.Divider,
+            ItemType = SideMenuItemType.MenuSectionSeparator,
             ItemDefaultGroup = applicationGroupId,
             ItemCurrentGroup = applicationGroupId
         });
@@ -500,7 +494,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             }
             // Only visible rows now in group 1 feed the dashboard tiles and the APPS sidebar
             // section.
-            var manageableAppItems = ManageableAppItems?.Where(x => x.ItemCurrentGroup == 1 && !x.IsHidden && x.ItemType == SideMenuItemType.ApplicationRow).ToList();
+            var manageableAppItems = ManageableAppItems?.Where(x => x.ItemCurrentGroup == 1 && !x.IsHidden && x.ItemType == SideMenuItemType.ManageableAppItem).ToList();
             if (manageableAppItems == null)
             {
                 logger.LogInformation("Filtered manageableAppItems is null");

@@ -19,17 +19,11 @@ using Mopups.Interfaces;
 using Microsoft.Maui.ApplicationModel;
 
 using DALVINOR.Inbox.Mobile.Infrastructure;
-using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Extensions;
-using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Interfaces;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 
 using MauiPage = Microsoft.Maui.Controls.Page;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
-using DALVINOR.Inbox.Mobile.Core.Interfaces.Services;
-using ILifecycleEvents = DALVINOR.Inbox.Mobile.UI.Interfaces.ILifecycleEvents;
-using DALVINOR.Inbox.Mobile.UI.Controls.Popup;
 using DALVINOR.Inbox.Mobile.Core.Messages;
-using DALVINOR.Inbox.Mobile.UI.Utilities;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using Microsoft.Datasync.Client;
 using Microsoft.Maui.Graphics.Platform;
@@ -69,13 +63,13 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
         // The test apps group never gets a toggler. A group header's toggler shows only while at
         // least one link currently belongs to that group, so emptied groups hide it.
-        foreach (var appGroup in _applicationGroups.Where(g => !(ParseStringToNumberUtilities.GetIntFromString(g.Id) == (int)ApplicationGroups.testApps)))
+        foreach (var appGroup in _applicationGroups.Where(g => !(ParseStringToNumberUtilities.GetIntFromString(g.Id) == (int)ManageableAppItemGroup.testApps)))
         {
-            var group = ManageableAppItems.FirstOrDefault(x => x.ItemDefaultGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id) && x.ItemType == SideMenuItemType.Group);
+            var group = ManageableAppItems.FirstOrDefault(x => x.ItemDefaultGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id) && x.ItemType == SideMenuItemType.MenuSectionTitle);
 
             if (group is not null)
             {
-                var hasGroupMembers = ManageableAppItems.Any(app => app.ItemCurrentGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id) && app.ItemType == SideMenuItemType.Link);
+                var hasGroupMembers = ManageableAppItems.Any(app => app.ItemCurrentGroup == ParseStringToNumberUtilities.GetIntFromString(appGroup.Id) && app.ItemType == SideMenuItemType.ManageableAppItem);
                 group.IsGroupTogglerVisible = hasGroupMembers;
             }
         }
@@ -98,7 +92,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         {
             var itemAfter = ManageableAppItems[insertAtIndex + 1];
 
-            if (itemAfter.ItemType == SideMenuItemType.DashboardShortCut || itemToMoveIndex > insertAtIndex) itemToInsertBefore = itemAfter;
+            if (itemAfter.ItemType == SideMenuItemType.ManageableAppItem || itemToMoveIndex > insertAtIndex) itemToInsertBefore = itemAfter;
         }
 
         // Look the index up again because the target may have been swapped for the item after it.
@@ -110,7 +104,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             // item first shifts the target up by one, so the index is reduced to keep the item
             // before the target. For example, moving index 2 before index 5 removes at 2 and
             // inserts at 4. Other targets, or a target directly below, land one slot after it.
-            if ((itemToMoveIndex + 1) < insertAtIndex && itemToInsertBefore.ItemType == SideMenuItemType.DashboardShortCut) insertAtIndex--;
+            if ((itemToMoveIndex + 1) < insertAtIndex && itemToInsertBefore.ItemType == SideMenuItemType.ManageableAppItem) insertAtIndex--;
 
             ManageableAppItems.Remove(itemToMove);
             ManageableAppItems.Insert(insertAtIndex, itemToMove);
@@ -140,7 +134,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         {
             item = ManageableAppItems[index];
 
-            if (item.ItemType == SideMenuItemType.Group && IsNotMovableItem(item, itemToMove))
+            if (item.ItemType == SideMenuItemType.MenuSectionTitle && IsNotMovableItem(item, itemToMove))
             {
                 _nativeSnackbarService.ShowSnackbarAsync("Item can't leave section");
                 _logger.LogInformation("Item can't leave section", nameof(IsPossibleToMove));
@@ -148,7 +142,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             }
 
             index--;
-        } while (item.ItemType != SideMenuItemType.Group);
+        } while (item.ItemType != SideMenuItemType.MenuSectionTitle);
 
         _logger.LogInformation("Is possible to move item on Manage apps true", nameof(IsPossibleToMove));
 
@@ -159,11 +153,11 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     {
         // && binds tighter than ||, so this is true only for a Papyrus app dropped under the
         // office header, or an office app dropped under the Papyrus header.
-        return itemToInsertBefore.ItemType == SideMenuItemType.Group &&
-                                (itemToInsertBefore.ItemDefaultGroup == (int)ApplicationGroups.PapyrusApps
-                              && itemToMove.ItemDefaultGroup == (int)ApplicationGroups.officeApps
-                              || itemToInsertBefore.ItemDefaultGroup == (int)ApplicationGroups.officeApps
-                              && itemToMove.ItemDefaultGroup == (int)ApplicationGroups.PapyrusApps
+        return itemToInsertBefore.ItemType == SideMenuItemType.MenuSectionTitle &&
+                                (itemToInsertBefore.ItemDefaultGroup == (int)ManageableAppItemGroup.PapyrusApps
+                              && itemToMove.ItemDefaultGroup == (int)ManageableAppItemGroup.officeApps
+                              || itemToInsertBefore.ItemDefaultGroup == (int)ManageableAppItemGroup.officeApps
+                              && itemToMove.ItemDefaultGroup == (int)ManageableAppItemGroup.PapyrusApps
                                 );
     }
 
@@ -340,7 +334,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         // Order matters: sync with the server, read the local data, rebuild the menus, then
         // highlight again because the rebuilt items lost their selection, and finally tell
         // listeners.
-        await PushPullApplicationsDetailsAsync();
+        await PushApplicationsDetailsAsync();
+        await PullApplicationsDetailsAsync();
 
         await RetrieveApplicationsDetailsAsync();
 

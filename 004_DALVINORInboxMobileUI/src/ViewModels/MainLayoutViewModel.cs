@@ -1,12 +1,13 @@
 using DALVINOR.Inbox.Mobile.Core;
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
+using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
-using DALVINOR.Inbox.Mobile.Core.Models.PushNotifications;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.AppInsightsSettings;
 using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
+using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure.UserApplications;
@@ -14,11 +15,10 @@ using DALVINOR.Inbox.Mobile.Papyrus.Helpers;
 using DALVINOR.Inbox.Mobile.Papyrus.Services;
 using DALVINOR.Inbox.Mobile.Papyrus.ViewModels;
 using DALVINOR.Inbox.Mobile.UI.Constants;
-using DALVINOR.Inbox.Mobile.UI.Enums;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
-using DALVINOR.Inbox.Mobile.UI.Messages;
+using DALVINOR.Inbox.Mobile.UI.Models;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.WeakReferenceMessengerWrapper;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Factories;
@@ -26,7 +26,10 @@ using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
 using DALVINOR.Inbox.Mobile.UI.Services;
 using DALVINOR.Inbox.Mobile.UI.Services.StatusIndicator;
 
+using System.Collections.ObjectModel;
+
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 
 using Mopups.Services;
 
@@ -38,6 +41,10 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels;
 
 /// <summary>
 /// Provides view model for main layout page.
+/// The class is partial because each [ObservableProperty] field gets a generated public
+/// property that raises change notifications. That property is named without the underscore and
+/// starts with an upper-case letter. Assign through the property, not the field, or bindings
+/// never hear of the change.
 /// </summary>
 public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 {
@@ -84,7 +91,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     private bool _isInformationalCardModalOpened;
 
     /// <summary>
-    /// Field _isWebViewKeepNavigatingBack.
+    /// Field _isWebViewKeepNavigatingBack. Setting a flag to the value it already holds raises no
+    /// notification.
     /// </summary>
     [ObservableProperty]
     private bool _isWebViewKeepNavigatingBack;
@@ -135,6 +143,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     /// Field _isStatusIncedentTimeVisibility.
     /// </summary>
     [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(IsCommonIncidentVisible))]
     private bool _isStatusIncedentTimeVisibility;
 
     /// <summary>
@@ -300,7 +309,8 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     private ManageableAppItemData _itemBeingDragged;
 
     /// <summary>
-    /// Field _activeTheme.
+    /// Field _activeTheme. Only reassigning ActiveTheme notifies listeners. Changing members of the
+    /// MudTheme it already holds raises nothing.
     /// </summary>
     [ObservableProperty]
     private MudTheme _activeTheme;
@@ -310,6 +320,113 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     /// </summary>
     [ObservableProperty]
     private Color _externalLinksNavBarBackground;
+
+    /// <summary>
+    /// Field _appsMenuTitle.
+    /// </summary>
+    [ObservableProperty]
+    private string _appsMenuTitle;
+
+    /// <summary>
+    /// Field _manageAppsButtonTitle.
+    /// </summary>
+    [ObservableProperty]
+    private string _manageAppsButtonTitle;
+
+    /// <summary>
+    /// Field _personalMenuTitle.
+    /// </summary>
+    [ObservableProperty]
+    private string _personalMenuTitle;
+
+    /// <summary>
+    /// Field _sideMenuTitle.
+    /// </summary>
+    [ObservableProperty]
+    private string _sideMenuTitle;
+
+    /// <summary>
+    /// Field _websiteExternalLinksTitle.
+    /// </summary>
+    [ObservableProperty]
+    private string _websiteExternalLinksTitle;
+
+    /// <summary>
+    /// Field _dalvinorLogoIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _dalvinorLogoIcon;
+
+    /// <summary>
+    /// Field _menuIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _menuIcon;
+
+    /// <summary>
+    /// Field _menuCloseIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _menuCloseIcon;
+
+    /// <summary>
+    /// Field _editIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _editIcon;
+
+    /// <summary>
+    /// Field _shevronLeftIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _shevronLeftIcon;
+
+    /// <summary>
+    /// Field _offlineAlertMessage.
+    /// </summary>
+    [ObservableProperty]
+    private string _offlineAlertMessage;
+
+    /// <summary>
+    /// Field _statusIndicatorIcon.
+    /// </summary>
+    [ObservableProperty]
+    private string _statusIndicatorIcon;
+
+    /// <summary>
+    /// Field _isWebsiteNavbarBackground.
+    /// </summary>
+    [ObservableProperty]
+    private bool _isWebsiteNavbarBackground;
+
+    /// <summary>
+    /// Field _dalvinorLogoIconSource.
+    /// </summary>
+    [ObservableProperty]
+    private string _dalvinorLogoIconSource;
+
+    /// <summary>
+    /// Field _dalvinorLogoIconSourceMAUI.
+    /// </summary>
+    [ObservableProperty]
+    private string _dalvinorLogoIconSourceMAUI;
+
+    /// <summary>
+    /// Field _dalvinorLogoSplashIconSourceMAUI.
+    /// </summary>
+    [ObservableProperty]
+    private string _dalvinorLogoSplashIconSourceMAUI;
+
+    /// <summary>
+    /// Field _manageableAppItems.
+    /// </summary>
+    [ObservableProperty]
+    private ObservableCollection<ManageableAppItemData> _manageableAppItems = new ObservableCollection<ManageableAppItemData>();
+
+    /// <summary>
+    /// Field _userApplications.
+    /// </summary>
+    private static List<UserApplicationsDtoV2> _userApplications = new List<UserApplicationsDtoV2>();
 
     /// <summary>
     /// Field _currentPageName.
@@ -448,6 +565,58 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     private bool _isOnDeviceLogsEnabled;
 
     private bool _disposed;
+
+    /// <summary>
+    /// Field _isNavSideMenuCollapsed. The side menu starts closed.
+    /// </summary>
+    [ObservableProperty]
+    private bool _isNavSideMenuCollapsed = true;
+
+    /// <summary>
+    /// Field _personalGroupItems.
+    /// </summary>
+    [ObservableProperty]
+    private ObservableCollection<NavMenuItemData> _personalGroupItems = new();
+
+    /// <summary>
+    /// Field _applicationGroups: the application groups from the offline table.
+    /// </summary>
+    private List<DataSyncApplicationGroupDto> _applicationGroups;
+
+    /// <summary>
+    /// Field _userApplicationsOrders: the user's own order, group and hidden flag per application,
+    /// from the offline table.
+    /// </summary>
+    private List<DataSyncUserApplicationsOrderDto> _userApplicationsOrders;
+
+    /// <summary>
+    /// Field _manageableItemsForSave: the rows changed on the app managing page and not saved yet.
+    /// </summary>
+    private readonly List<ManageableAppItemData> _manageableItemsForSave = new();
+
+    /// <summary>
+    /// Field _privacyPolicyDetails.
+    /// </summary>
+    private UserApplicationsDtoV2 _privacyPolicyDetails;
+
+    /// <summary>
+    /// Field _defaultApplicationGroupIds: the groups with sections of their own (APPS, website,
+    /// external links, personal). Any other group is listed as a section after them.
+    /// </summary>
+    private readonly List<int> _defaultApplicationGroupIds = new()
+    {
+        (int)ManageableAppItemGroup.AppGroup,
+        (int)ManageableAppItemGroup.WebsiteGroup,
+        (int)ManageableAppItemGroup.ExternalLinksGroup,
+        (int)ManageableAppItemGroup.Personal
+    };
+
+    /// <summary>
+    /// The logger of ViewModelBase, under the names the partial files use.
+    /// </summary>
+    private ILogger logger => _logger;
+
+    private ILogger AppLogger => _logger;
 
     /// <summary>
     /// Clears the filters after logout.
@@ -798,20 +967,20 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
     /// <summary>
     /// Items count only while not hidden. ItemCurrentGroup is compared with the numeric value of
-    /// ApplicationGroup.Website, so it must use the same numbering as that enum.
+    /// ManageableAppItemGroup.WebsiteGroup, so it must use the same numbering as that enum.
     /// IsManageAppsButtonVisible combines this check with &amp;&amp; before the ||. That means it
     /// reads as (DashboardItems.Any() &amp;&amp; website &amp;&amp; external links) || non-specific
     /// groups, so a visible non-specific group alone shows the button even when DashboardItems is
     /// empty.
     /// </summary>
-    private bool AreAnyVisibleWebsite => AllSortedNavMenuItems.Any((app) => app.IsHidden == false && app.ItemCurrentGroup.Equals((int)ApplicationGroup.Website));
+    private bool AreAnyVisibleWebsite => AllSortedNavMenuItems.Any((app) => app.IsHidden == false && app.ItemCurrentGroup.Equals((int)ManageableAppItemGroup.WebsiteGroup));
 
     /// <summary>
-    /// Same rule as the website check, but for ApplicationGroup.ExternalLinks. Both this check and
+    /// Same rule as the website check, but for ManageableAppItemGroup.ExternalLinksGroup. Both this check and
     /// the website check must be true, together with a non-empty DashboardItems, for that branch of
     /// IsManageAppsButtonVisible to show the button.
     /// </summary>
-    private bool AreAnyVisibleExternalLinks => AllSortedNavMenuItems.Any((app) => app.IsHidden == false && app.ItemCurrentGroup.Equals((int)ApplicationGroup.ExternalLinks));
+    private bool AreAnyVisibleExternalLinks => AllSortedNavMenuItems.Any((app) => app.IsHidden == false && app.ItemCurrentGroup.Equals((int)ManageableAppItemGroup.ExternalLinksGroup));
 
     /// <summary>
     /// NonSpecificGroupsList is rebuilt and every group Id is parsed again for each item tested, so
@@ -906,4 +1075,259 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     /// Gets or sets the Incidents View Model for global search.
     /// </summary>
     public FeedbackViewModel IncidentsViewModel { get; set; }
+
+    /// <summary>
+    /// Gets the changes of the open settings page that are not saved yet.
+    /// </summary>
+    public UnSavedSettingsChanges UnSavedSettingsChanges { get; } = new();
+
+    /// <summary>
+    /// Gets the user's applications: ordered by group and order, with the user's own order, groups
+    /// and hidden flags applied.
+    /// </summary>
+    public ObservableCollection<NavMenuItemData> AllSortedNavMenuItems { get; } = new();
+
+    /// <summary>
+    /// Gets the dashboard tiles: the visible applications of the APPS group.
+    /// </summary>
+    public ObservableCollection<DashboardItemData> DashboardItems { get; } = new();
+
+    /// <summary>
+    /// Gets the side menu of the MAUI pages: APPS, website and links, the other groups, personal.
+    /// </summary>
+    public ObservableCollection<NavMenuItemData> SidebarInWebViewItems { get; } = new();
+
+    /// <summary>
+    /// Gets the website and external links entries, each shown when it has visible links.
+    /// </summary>
+    public ObservableCollection<NavMenuItemData> WebsiteAndExternalLinksItems { get; } = new();
+
+    /// <summary>
+    /// Gets the APPS section of the Blazor side menu.
+    /// </summary>
+    public ObservableCollection<NavMenuItemData> AppsGroupItemsInBlazorSidebar { get; } = new();
+
+    /// <summary>
+    /// Gets the visible applications of the groups without sections of their own.
+    /// </summary>
+    public ObservableCollection<NavMenuItemData> NonSpecificAppGroupInBlazorSidebar { get; } = new();
+
+    /// <summary>
+    /// Gets or sets the Trip Info application.
+    /// </summary>
+    public UserApplicationsDtoV2 TripInfoDetails { get; set; }
+
+    /// <summary>
+    /// Gets a value indicating whether an incident (or the offline state) is shown.
+    /// </summary>
+    public bool IsCommonIncidentVisible => IsStatusIncedentTimeVisibility;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="MainLayoutViewModel"/> class.
+    /// </summary>
+    public MainLayoutViewModel(
+        IMainPageNavigationWrapper mainPageNavigation,
+        IDataSyncClient dataSyncClient,
+        IPreferencesService preferencesService,
+        IApplicationLifeCycleState applicationLifeCycleState,
+        ILogger logger,
+        IUserConfigurationService userConfigurationService,
+        IThemeResourceProvider themeResourceProvider,
+        IAppInsightsSettingsService appInsightsSettingsService,
+        IPapyrusService papyrusService,
+        INativeSnackbarService nativeSnackbarService,
+        IUserAccountService userAccountService,
+        IInternetStateProvider internetState,
+        IAuthorizationService authorizationService,
+        IDataSyncInitializer dataSyncInitializer,
+        IPushNotificationRegistrationService pushNotificationRegistrationService,
+        IConfigurationManager configurationManager,
+        IWeakReferenceMessengerWrapper weakReferenceMessengerWrapper,
+        INotificationsService notificationsService,
+        IMAUIDevice device,
+        IContactListService contactListService,
+        IStatusIndicatorServive statusIndicatorServive,
+        IUserApplicationsService userApplicationsService,
+        IFileLoggerConfigurationService onDeviceLoggerConfigurationService,
+        IApplicationThemeManager applicationThemeManager,
+        ICleanupService cleanupService,
+        IFeedbackService feedbackService)
+        : base(mainPageNavigation, dataSyncClient, preferencesService, applicationLifeCycleState, logger, userConfigurationService, themeResourceProvider)
+    {
+        _mainPageNavigation = mainPageNavigation;
+        _dataSyncClient = dataSyncClient;
+        _preferencesService = preferencesService;
+        _userConfigurationService = userConfigurationService;
+        _themeResourceProvider = themeResourceProvider;
+        _appInsightsSettingsService = appInsightsSettingsService;
+        _papyrusService = papyrusService;
+        _nativeSnackbarService = nativeSnackbarService;
+        _userAccountService = userAccountService;
+        _internetState = internetState;
+        _authorizationService = authorizationService;
+        _dataSyncInitializer = dataSyncInitializer;
+        _pushNotificationRegistrationService = pushNotificationRegistrationService;
+        _configurationManager = configurationManager;
+        _weakReferenceMessengerWrapper = weakReferenceMessengerWrapper;
+        _notificationsService = notificationsService;
+        _device = device;
+        _contactListService = contactListService;
+        _statusIndicatorServive = statusIndicatorServive;
+        _userApplicationsService = userApplicationsService;
+        _onDeviceLoggerConfigurationService = onDeviceLoggerConfigurationService;
+        _applicationThemeManager = applicationThemeManager;
+        _cleanupService = cleanupService;
+        _feedbackService = feedbackService;
+
+        // The status indicator writes its icons and incident flag to this view model.
+        _statusIndicatorServive.MainViewModel = this;
+        _isInternetAvailable = _internetState.IsOnline;
+    }
+
+    /// <summary>
+    /// Loads the side menu and the dashboard after sign-in, on start and when the device is back
+    /// online: the user's applications (from the API), their groups and the user's order (from the
+    /// offline tables) are pulled when online and read, then the configuration is applied.
+    /// </summary>
+    public async Task InitializeAsync()
+    {
+        try
+        {
+            SubscribeToMessages();
+            IsInternetAvailable = _internetState.IsOnline;
+
+            if (IsInternetAvailable)
+            {
+                await PullApplicationsDetailsAsync();
+            }
+
+            await RetrieveApplicationsDetailsAsync();
+
+            IsOnDeviceLogsEnabled = (await _onDeviceLoggerConfigurationService.GetLoggerConfigurationFromLocalStoreAsync()).IsEnabled;
+
+            SetUserConfigurationFromPreferences();
+            SetApplicationConfiguration(UserApplicationConfiguration);
+        }
+        catch (Exception ex)
+        {
+            AppLogger.LogError(ex, "Error initializing the main layout.", nameof(InitializeAsync));
+        }
+    }
+
+    /// <summary>
+    /// Pulls the application groups and the user's order (offline tables) and the user's
+    /// applications (API).
+    /// </summary>
+    public async Task PullApplicationsDetailsAsync()
+    {
+        await _dataSyncClient.PullApplicationGroupsAsync();
+        await _dataSyncClient.PullUserApplicationsOrderAsync();
+        await _userApplicationsService.PullApplicationsFromRemoteAsync();
+    }
+
+    /// <summary>
+    /// Pushes the user's order changes made on the app managing page.
+    /// </summary>
+    public async Task PushApplicationsDetailsAsync()
+    {
+        await _dataSyncClient.PushUserApplicationsOrderAsync();
+    }
+
+    /// <summary>
+    /// Reads the groups, the user's order and the user's applications from the local stores.
+    /// </summary>
+    public async Task RetrieveApplicationsDetailsAsync()
+    {
+        _applicationGroups = await _dataSyncClient.GetApplicationGroupsAsync();
+        _userApplicationsOrders = await _dataSyncClient.GetUserApplicationsOrderAsync();
+
+        _userApplications.Clear();
+        await SetUserApplicationsIfNeed();
+
+        TripInfoDetails = await GetTripInfoObjectDetailsAsync(_userApplications);
+        await GetPrivacyPolicyObjectDetailsAsync(_userApplications);
+    }
+
+    /// <summary>
+    /// The user's applications from the local store, without the reports and debriefs (their own
+    /// page lists them); once groups are known, only the applications of known groups.
+    /// </summary>
+    public async Task<List<UserApplicationsDtoV2>> GetUserApplicationsAsync(List<DataSyncApplicationGroupDto> applicationGroups)
+    {
+        var applications = await _userApplicationsService.GetApplicationsFromLocalStoreAsync();
+        var groupIds = applicationGroups?.Select(group => ParseStringToNumberUtilities.GetIntFromString(group.Id)).ToList();
+
+        return applications
+            .Where(app => !app.IsReportOrDebrief)
+            .Where(app => groupIds is null || groupIds.Count == 0 || groupIds.Contains(app.DefaultGroupId))
+            .ToList();
+    }
+
+    /// <summary>
+    /// Sets the privacy policy entry of the personal menu: the "Privacy policy" application, or
+    /// the app's own page (order 5) when the user has none.
+    /// </summary>
+    public Task<UserApplicationsDtoV2> GetPrivacyPolicyObjectDetailsAsync(List<UserApplicationsDtoV2> userApplications)
+    {
+        _privacyPolicyDetails = userApplications?.FirstOrDefault(a => string.Equals(a.Name, "Privacy policy", StringComparison.CurrentCultureIgnoreCase))
+            ?? new UserApplicationsDtoV2
+            {
+                Name = "Privacy policy",
+                RedirectUrl = ApplicationRoutes.PRIVACY_POLICY,
+                DefaultOrder = 5
+            };
+
+        return Task.FromResult(_privacyPolicyDetails);
+    }
+
+    /// <summary>
+    /// Gets the count of unread notifications in the local store.
+    /// </summary>
+    public async Task<long> GetUnreadNotificationsCountAsync()
+    {
+        return await _dataSyncClient.GetUnreadNotificationsCountAsync();
+    }
+
+    /// <summary>
+    /// Pulls the notifications, then sets the unread badge and tells the count to subscribers.
+    /// </summary>
+    public async Task UpdateUnreadNotificationsCountFromRemoteTableAsync()
+    {
+        try
+        {
+            await _dataSyncClient.PullNotificationsAsync();
+            var count = await GetUnreadNotificationsCountAsync();
+            HasUnreadNotifications = count > 0;
+            WeakReferenceMessenger.Default.Send(new CountOfUnreadNotificationsChangedMessage { CountOfUnreadNotifications = count });
+        }
+        catch (Exception ex)
+        {
+            AppLogger.LogError(ex, "Error updating the count of unread notifications.", nameof(UpdateUnreadNotificationsCountFromRemoteTableAsync));
+        }
+    }
+
+    /// <summary>
+    /// A tap on the side menu of a MAUI page: the current page's entry only closes the menu; any
+    /// other navigates to its route.
+    /// </summary>
+    public async Task SideMenuItemClickedAsync(NavMenuItemData item)
+    {
+        if (item.Title == CurrentPageName)
+        {
+            _weakReferenceMessengerWrapper.SendMessage(new CloseNavSideMenuMessage());
+            return;
+        }
+
+        await _device.RunOnMainThreadAsync(() => NavigateToMenuItem.Execute(item));
+    }
+
+    /// <summary>
+    /// Whether the address belongs to one of the user's applications that open in the app's
+    /// web view (browser type one).
+    /// </summary>
+    public bool IsAppFromTypeOneBrowser(string url)
+    {
+        var applicationName = ApplicationRoutes.GetNameByRoute(url);
+        return UserApplications.Any(app => app.Name == applicationName && app.BrowserType == ApplicationBrowserType.InAppWebView);
+    }
 }

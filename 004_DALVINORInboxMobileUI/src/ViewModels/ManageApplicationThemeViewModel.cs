@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Infrastructure.Message;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

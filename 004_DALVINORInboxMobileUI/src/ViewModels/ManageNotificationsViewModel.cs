@@ -522,7 +522,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
 
         switch (_notificationEntityType)
         {
-            case NotificationEntityType.Category:
+            case NotificationEntityType.NotificationCategory:
                 {
                     // A category toggle cascades the same allowed value and styling to every one
                     // of its subcategories.
@@ -541,7 +541,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
                     break;
                 }
 
-            case NotificationEntityType.SubCategory:
+            case NotificationEntityType.NotificationSubcategory:
                 {
                     _subCategoryToChange.IsChecked = message.IsAllowed;
                     _subCategoryToChange.TitleColor = message.IsAllowed ? TitleColor : InformationTextColor;
@@ -588,7 +588,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
 
         switch (_notificationEntityType)
         {
-            case NotificationEntityType.Category:
+            case NotificationEntityType.NotificationCategory:
                 {
                     // Category-level priority is pushed down to all of its subcategories.
                     _categoryToChange.IsImportant = message.IsImportant;
@@ -600,7 +600,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
                     break;
                 }
 
-            case NotificationEntityType.SubCategory:
+            case NotificationEntityType.NotificationSubcategory:
                 {
                     _subCategoryToChange.IsImportant = message.IsImportant;
 
@@ -791,7 +791,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
         // Clearing the subcategory and setting the type makes the message handlers apply popup
         // changes to the whole category.
         _subCategoryToChange = null;
-        _notificationEntityType = NotificationEntityType.Category;
+        _notificationEntityType = NotificationEntityType.NotificationCategory;
 
         _mainLayoutViewModel.IsCategoryPopup = true;
         _mainLayoutViewModel.IsNotificationsAllowed = category.IsChecked;
@@ -819,7 +819,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
         }
 
         _subCategoryToChange = subCategory;
-        _notificationEntityType = NotificationEntityType.SubCategory;
+        _notificationEntityType = NotificationEntityType.NotificationSubcategory;
         // The parent category is kept as well, so the sound page receives both.
         _categoryToChange = Categories
             .Where(x => x.Id == subCategory.NotificationCategoryId)
@@ -852,7 +852,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
 
             _categoryToChange = category;
             _subCategoryToChange = null;
-            _notificationEntityType = NotificationEntityType.Category;
+            _notificationEntityType = NotificationEntityType.NotificationCategory;
 
             // Navigation runs on the main thread, and IsLoading keeps Save disabled until
             // OpenPageAsync completes.
@@ -877,7 +877,7 @@ public partial class ManageNotificationsViewModel : ViewModelBase, IDisposable
         {
             var subcategoryId = p as string;
             _subCategoryToChange = Categories.SelectMany(s => s.NotificationSubCategories).Where(x => x.Id == subcategoryId).FirstOrDefault();
-            _notificationEntityType = NotificationEntityType.SubCategory;
+            _notificationEntityType = NotificationEntityType.NotificationSubcategory;
             _categoryToChange = Categories
             .Where(x => x.Id == _subCategoryToChange.NotificationCategoryId)
             .FirstOrDefault();

@@ -1,7 +1,5 @@
-using DALVINOR.Inbox.Mobile.Core.Handlers;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Models;
-using DALVINOR.Inbox.Mobile.Infrastructure.DataService.Interfaces;
 using Microsoft.Extensions.Logging;
 using System.Runtime.CompilerServices;
 

@@ -6,6 +6,7 @@ using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.UI.Constants;
+using Labels = DALVINOR.Inbox.Mobile.UI.Constants.Labels;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using CommunityToolkit.Mvvm.ComponentModel;

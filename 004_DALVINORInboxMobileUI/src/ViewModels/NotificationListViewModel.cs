@@ -19,6 +19,7 @@ using DALVINOR.Inbox.Mobile.Infrastructure.Notifications.NotificationFiltering;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.UI.Constants;
+using Labels = DALVINOR.Inbox.Mobile.UI.Constants.Labels;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks;
@@ -379,17 +380,7 @@ public partial class NotificationListViewModel: ViewModelBase, IDisposable
             bulkParams.Important = ImportantUnreadFlaggedFilters.Contains(NotificationsFilterType.Important);
             bulkParams.Flagged = ImportantUnreadFlaggedFilters.Contains(NotificationsFilterType.Flagged);
             bulkParams.Unread = ImportantUnreadFlaggedFilters.Contains(NotificationsFilterType.Unread);
-            // Maps the UI date filter onto the infrastructure enum. Any value not listed, None
-            // included, maps to None.
-            bulkParams.DateFilter = SelectedDateFilter switch
-            {
-                DateFilter.LastYear => Infrastructure.DateFilter.LastYear,
-                DateFilter.Last90Days => Infrastructure.DateFilter.Last90Days,
-                DateFilter.Last30Days => Infrastructure.DateFilter.Last30Days,
-                DateFilter.Last7Days => Infrastructure.DateFilter.Last7Days,
-                DateFilter.Today => Infrastructure.DateFilter.Today,
-                _ => Infrastructure.DateFilter.None,
-            };
+            bulkParams.DateFilter = SelectedDateFilter;
             bulkParams.Categories = SelectedCategoriesId;
         }
         else
@@ -507,7 +498,7 @@ public partial class NotificationListViewModel: ViewModelBase, IDisposable
     {
         // Reads the range (0, 1) without filters and stores the newest WhenReceived as the
         // last-seen time. Nothing is stored when the range is empty.
-        var notifications = (await _dataSyncClient.GetAllNotificationsForCurrentUserByRangeAsync(0, 1))
+        var notifications = (await _dataSyncClient.GetAllNotificationsForCurrentUserByRangeAsync(0, 1, null))
             .ToList();
         var newestImportantNotification = notifications.Count > 0 ? notifications
             .MaxBy(x => x.WhenReceived) : null;
@@ -730,7 +721,7 @@ public partial class NotificationListViewModel: ViewModelBase, IDisposable
     private void ResetCategoryFilters()
     {
         SelectedCategoriesId.Clear();
-        SelectedDateFilter = DateFilter.None;
+        SelectedDateFilter = DateFilter.AnyTime;
         _preferencesService.RemoveByKey
             ("selectedCategorySubFilter");
         _preferencesService.RemoveByKey

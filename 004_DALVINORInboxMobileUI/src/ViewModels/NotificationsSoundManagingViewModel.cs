@@ -317,7 +317,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
         /// </summary>
         private void UpdateSoundIcon()
         {
-            if (NotificationEntityType == NotificationEntityType.Category)
+            if (NotificationEntityType == NotificationEntityType.NotificationCategory)
             {
                 if (Category.SoundName == "Off")
                 {
@@ -333,7 +333,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
                     }
                 }
             }
-            if (NotificationEntityType == NotificationEntityType.SubCategory)
+            if (NotificationEntityType == NotificationEntityType.NotificationSubcategory)
             {
                 SetIconToChecked(SubCategory.SoundName);
             }
@@ -369,7 +369,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
 
             switch (NotificationEntityType)
             {
-                case NotificationEntityType.Category:
+                case NotificationEntityType.NotificationCategory:
                     // Applying to a category overwrites every subcategory with the chosen sound.
                     foreach (var subCategory in Category.NotificationSubCategories)
                     {
@@ -380,7 +380,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
 
                     _mainLayoutViewModel.PopupBtnSoundSource = sound.SoundName != "off" ? _mainLayoutViewModel.PopupSoundButtonOnIconSource : _mainLayoutViewModel.PopupSoundButtonOffIconSource;
                     break;
-                case NotificationEntityType.SubCategory:
+                case NotificationEntityType.NotificationSubcategory:
                     SubCategory.SoundName = sound.SoundName;
                     SubCategory.DisplayName = sound.DisplayName;
                     SubCategory.SoundIcon = sound.SoundName != "off" ? "sound" : "sound_off";

@@ -78,12 +78,12 @@ public partial class SettingsViewModel : ViewModelBase, IDisposable
             // SetProperty is not checked.
             if (value == true)
             {
-                _preferencesService.Set<bool>("isBioEnabled", true);
+                _preferencesService.SetToDefault<bool>("isBioEnabled", true);
                 OnShowHideSnackBar?.Invoke(true);
             }
             else
             {
-                _preferencesService.Set<bool>("isBioEnabled", false);
+                _preferencesService.SetToDefault<bool>("isBioEnabled", false);
                 IsConfirmationPopupVisible = true;
             }
         }
@@ -129,8 +129,8 @@ public partial class SettingsViewModel : ViewModelBase, IDisposable
         // This goes through the property setter. A stored false therefore also sets
         // IsConfirmationPopupVisible, which is why the reset below must come after this line. A
         // stored true invokes OnShowHideSnackBar, but nothing can be subscribed yet.
-        IsBiometricEnabled = _preferencesService.Get<bool>("isBioEnabled", false);
-        HasResAccount = _preferencesService.Get<bool>("hasRESAccount", false);
+        IsBiometricEnabled = _preferencesService.GetFromDefault<bool>("isBioEnabled", false);
+        HasResAccount = _preferencesService.GetFromDefault<bool>("hasRESAccount", false);
         IsConfirmationPopupVisible = false;
         IsResPasswordSetupConfirmationPopupVisible = false;
     }
@@ -139,7 +139,7 @@ public partial class SettingsViewModel : ViewModelBase, IDisposable
     {
         // Re-reads the stored flag, because the value read in the constructor is not refreshed
         // anywhere else.
-        HasResAccount = _preferencesService.Get<bool>("hasRESAccount", false);
+        HasResAccount = _preferencesService.GetFromDefault<bool>("hasRESAccount", false);
         return HasResAccount;
     }
 

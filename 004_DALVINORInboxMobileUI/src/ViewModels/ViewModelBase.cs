@@ -62,6 +62,11 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// The logger, for the view models that log through this name.
+        /// </summary>
+        protected ILogger Logger => _logger;
+
         public bool HasUnreadNotifications
         {
             get { return _hasUnreadNotifications; }

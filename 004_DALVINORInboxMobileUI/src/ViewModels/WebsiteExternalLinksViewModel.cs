@@ -6,7 +6,6 @@ using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Core.Utilities;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
-using DALVINOR.Inbox.Mobile.Papyrus.ColorsAndStyles;
 using DALVINOR.Inbox.Mobile.UI.CrossAppMessageHandlers;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services;
@@ -147,7 +146,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
                     var urlKey = urlKeys.Where(routeUrl.Contains).First();
                     switch (customUrlObject.CommandType)
                     {
-                        case CustomUrlHandlerCommandType.PatternMatchingDoubleCommand:
+                        case CustomUrlHandlerCommandType.SplitCommand:
                             // Split cuts at every occurrence of the key. For example,
                             // "docs/view/42" with key "/view/" gives "docs" and "42" for the two
                             // route params.

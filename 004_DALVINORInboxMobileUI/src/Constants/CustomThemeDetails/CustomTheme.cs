@@ -12,7 +12,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
     {
         /// <summary>
         /// This is declared first because static field initializers run in textual order and the
-        /// two themes below read DefaultTheme.Palette. Declared after them, it would still be null
+        /// two themes below read DefaultTheme.PaletteLight. Declared after them, it would still be null
         /// at that point and type initialisation would throw. The light palette leaves Background
         /// unset, so MudBlazor's default applies there; the dark palette sets it. Line heights are
         /// unitless multipliers of the font size: Body1 at 16px × 1.34 gives about 21.4px. Button
@@ -22,7 +22,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
         public static readonly MudTheme DefaultTheme = new MudTheme()
         {
 
-            Palette = new Palette()
+            PaletteLight = new PaletteLight()
             {
                 Primary = "#1C80CF",
                 Secondary = "#35454C",
@@ -111,7 +111,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
                     LineHeight = FontDetails.BODY1_DEFAULT_LINE_HEIGHT,
                     FontWeight = 400
                 },
-                Button = new Button()
+                Button = new MudBlazor.Button()
                 {
                     TextTransform = "none",
                     FontSize = FontDetails.BUTTON_DEFAULT_FONT_SIZE,
@@ -128,14 +128,14 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
         };
 
         /// <summary>
-        /// Palette and PaletteDark are assigned by reference from DefaultTheme, so a colour changed
+        /// PaletteLight and PaletteDark are assigned by reference from DefaultTheme, so a colour changed
         /// at runtime on any theme shows in all three. Each style takes its _LARGE_ constants
         /// except H3, which keeps the default size and line height in every theme. Body1 here is
         /// 18px × 1.55, about 27.9px per line against about 21.4px in the default theme.
         /// </summary>
         public static readonly MudTheme LargeFontsTheme = new MudTheme
         {
-            Palette = DefaultTheme.Palette,
+            PaletteLight = DefaultTheme.PaletteLight,
             PaletteDark = DefaultTheme.PaletteDark,
 
             Typography = new Typography()
@@ -190,7 +190,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
                     LineHeight = FontDetails.BODY1_LARGE_LINE_HEIGHT,
                     FontWeight = 400
                 },
-                Button = new Button
+                Button = new MudBlazor.Button
                 {
                     TextTransform = "none",
                     FontSize = FontDetails.BUTTON_LARGE_FONT_SIZE,
@@ -213,7 +213,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
         /// </summary>
         public static readonly MudTheme SmallFontsTheme = new MudTheme
         {
-            Palette = DefaultTheme.Palette,
+            PaletteLight = DefaultTheme.PaletteLight,
             PaletteDark = DefaultTheme.PaletteDark,
 
             Typography = new Typography()
@@ -268,7 +268,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails
                     LineHeight = FontDetails.BODY1_SMALL_LINE_HEIGHT,
                     FontWeight = 400
                 },
-                Button = new Button
+                Button = new MudBlazor.Button
                 {
                     TextTransform = "none",
                     FontSize = FontDetails.BUTTON_SMALL_FONT_SIZE,

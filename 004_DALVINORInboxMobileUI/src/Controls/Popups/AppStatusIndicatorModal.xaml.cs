@@ -103,7 +103,7 @@ public partial class AppstatusIndicatorModal : ContentPage
             // pushed onto the root MainPage, not through the navigation wrapper.
             await CloseAsync();
 
-            if (_context.ButtonType == AppStatusIndicatorPopupButtonType.FeedbackForm)
+            if (_context.ButtonType == AppStatusIndicatorPopupButtonType.ViewAll)
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {

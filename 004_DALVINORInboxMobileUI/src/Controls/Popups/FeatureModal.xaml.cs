@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.UI.ExtensionHelpers;
 
 using System.Drawing;
 using Color = Microsoft.Maui.Graphics.Color;

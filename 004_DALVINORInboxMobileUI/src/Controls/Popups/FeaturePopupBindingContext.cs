@@ -1,4 +1,5 @@
 using System.Drawing;
+using PointF = System.Drawing.PointF;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Models.FeaturePopup;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;

@@ -19,24 +19,24 @@ namespace DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.BuildConfiguration
         }
 
         /// <summary>
-        /// Each call builds a fresh list of Development, Test and Train.
+        /// Each call builds a fresh list of Integ, QA and UAT.
         /// </summary>
         public List<EnvironmentConfiguration> AvailableEnvironments()
         {
             return
             [
-                InfrastructureSetup.GetServers(EnvironmentType.Development, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Test, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Train, _logger)
+                InfrastructureSetup.GetServers(EnvironmentType.Integ, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.QA, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.UAT, _logger)
             ];
         }
 
         /// <summary>
-        /// Train is used when no saved environment can be restored.
+        /// UAT is used when no saved environment can be restored.
         /// </summary>
         public EnvironmentConfiguration DefaultEnvironment()
         {
-			return InfrastructureSetup.GetServers(EnvironmentType.Train, _logger);
+			return InfrastructureSetup.GetServers(EnvironmentType.UAT, _logger);
 		}
 
         

@@ -16,25 +16,25 @@ namespace DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.BuildConfiguration
             _logger = logger;
         }
         /// <summary>
-        /// Each call builds a fresh list, Development first and Production last.
+        /// Each call builds a fresh list, Integ first and Production last.
         /// </summary>
         public List<EnvironmentConfiguration> AvailableEnvironments()
         {
             return
             [
-                InfrastructureSetup.GetServers(EnvironmentType.Development, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Test, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Train, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.Integ, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.QA, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.UAT, _logger),
                 InfrastructureSetup.GetServers(EnvironmentType.Production, _logger)
             ];
         }
 
         /// <summary>
-        /// Development is used when no saved environment exists.
+        /// Integ is used when no saved environment exists.
         /// </summary>
         public EnvironmentConfiguration DefaultEnvironment()
         {
-			return InfrastructureSetup.GetServers(EnvironmentType.Development, _logger);
+			return InfrastructureSetup.GetServers(EnvironmentType.Integ, _logger);
 		}
     }
 }

@@ -23,17 +23,17 @@ namespace DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.BuildConfiguration
         {
             return
             [
-                InfrastructureSetup.GetServers(EnvironmentType.Development, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Test, _logger),
-                InfrastructureSetup.GetServers(EnvironmentType.Train, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.Integ, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.QA, _logger),
+                InfrastructureSetup.GetServers(EnvironmentType.UAT, _logger),
                 InfrastructureSetup.GetServers(EnvironmentType.Production, _logger)
             ];
         }
 
         public EnvironmentConfiguration DefaultEnvironment()
         {
-            // Beta builds start on Train; all other release builds start on Production.
-            return _isBeta ? InfrastructureSetup.GetServers(EnvironmentType.Train, _logger) : InfrastructureSetup.GetServers(EnvironmentType.Production, _logger);
+            // Beta builds start on UAT; all other release builds start on Production.
+            return _isBeta ? InfrastructureSetup.GetServers(EnvironmentType.UAT, _logger) : InfrastructureSetup.GetServers(EnvironmentType.Production, _logger);
         }
     }
 }

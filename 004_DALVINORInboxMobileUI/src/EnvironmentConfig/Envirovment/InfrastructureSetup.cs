@@ -11,10 +11,10 @@ public static class InfrastructureSetup
     private static Dictionary<EnvironmentType, EnvironmentConfiguration> environments =
         new Dictionary<EnvironmentType, EnvironmentConfiguration>
         {
-            { EnvironmentType.Integration, new EnvironmentConfiguration(EnvironmentType.Integration) },
-            { EnvironmentType.Uat, new EnvironmentConfiguration(EnvironmentType.Uat) },
+            { EnvironmentType.Integ, new EnvironmentConfiguration(EnvironmentType.Integ) },
+            { EnvironmentType.UAT, new EnvironmentConfiguration(EnvironmentType.UAT) },
             { EnvironmentType.Production, new EnvironmentConfiguration(EnvironmentType.Production) },
-            { EnvironmentType.OAC, new EnvironmentConfiguration(EnvironmentType.OAC) }
+            { EnvironmentType.QA, new EnvironmentConfiguration(EnvironmentType.QA) }
         };
 
     /// <summary>

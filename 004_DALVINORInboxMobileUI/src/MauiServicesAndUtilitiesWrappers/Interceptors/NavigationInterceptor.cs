@@ -76,7 +76,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interceptors
             {
                 _mainLayoutViewModel.CurrentPageName = "Dashboard";
                 _mainLayoutViewModel.SelectMenuItemForSidebarInWebView("Dashboard");
-                WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isVisible: true));
+                WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isWebsiteNavBarBackground: true));
             }
             else if (!context.TargetLocation.StartsWith("mailto:")
                      && !context.TargetLocation.StartsWith("/dalvinor-website-external-links"))
@@ -87,7 +87,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interceptors
                 {
                     _mainLayoutViewModel.CurrentPageName = currentPageName;
                     _mainLayoutViewModel.SelectMenuItemForSidebarInWebView(currentPageName);
-                    WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isVisible: !NoUseSettingsAndInboxButtons(context) && currentPageName != "Welcome"));
+                    WeakReferenceMessenger.Default.Send(new UpdateStatusBarMessage(isWebsiteNavBarBackground: !NoUseSettingsAndInboxButtons(context) && currentPageName != "Welcome"));
                 }
             }
         }

@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.Events.System;
 
 namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 

@@ -18,13 +18,13 @@ public class BiometricAuthenticationService : IBiometricAuthenticationService
 	private readonly Dictionary<FingerprintAuthenticationResultStatus, BiometricAuthenticationResult> _authResultMappings = new()
 	{
 		{ FingerprintAuthenticationResultStatus.Unknown, BiometricAuthenticationResult.Unknown },
-		{ FingerprintAuthenticationResultStatus.Succeeded, BiometricAuthenticationResult.Success },
-		{ FingerprintAuthenticationResultStatus.FallbackRequested, BiometricAuthenticationResult.AuthenticationFallbackRequested },
-		{ FingerprintAuthenticationResultStatus.Failed, BiometricAuthenticationResult.AuthenticationFailed },
-		{ FingerprintAuthenticationResultStatus.Canceled, BiometricAuthenticationResult.AuthenticationCanceled },
+		{ FingerprintAuthenticationResultStatus.Succeeded, BiometricAuthenticationResult.Succeeded },
+		{ FingerprintAuthenticationResultStatus.FallbackRequested, BiometricAuthenticationResult.FallbackRequested },
+		{ FingerprintAuthenticationResultStatus.Failed, BiometricAuthenticationResult.Failed },
+		{ FingerprintAuthenticationResultStatus.Canceled, BiometricAuthenticationResult.Canceled },
 		{ FingerprintAuthenticationResultStatus.TooManyAttempts, BiometricAuthenticationResult.TooManyAttempts },
 		{ FingerprintAuthenticationResultStatus.NotAvailable, BiometricAuthenticationResult.NotAvailable },
-		{ FingerprintAuthenticationResultStatus.Denied, BiometricAuthenticationResult.AuthenticationDenied }
+		{ FingerprintAuthenticationResultStatus.Denied, BiometricAuthenticationResult.Denied }
 	};
 
 	public BiometricAuthenticationService(IAppSettingsHelper appSettingsHelper, ILogger logger)

@@ -2,6 +2,7 @@ using DALVINOR.Inbox.Mobile.Core.Exceptions;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.FileWrapper;
+using DALVINOR.Inbox.Mobile.UI.Platforms.Android;
 using DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services;
 using CommunityToolkit.Maui.Storage;
 using Microsoft.Maui.Storage;

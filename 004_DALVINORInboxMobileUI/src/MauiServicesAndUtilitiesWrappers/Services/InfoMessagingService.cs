@@ -29,6 +29,6 @@ public class InfoMessagingService : IInfoMessagingService
 
     public void NotifyAboutResetNeeded()
     {
-        _weakReferenceMessengerWrapper.SendMessage(new ResponseMessage(InfoViewType.ResetPinNeeded));
+        _weakReferenceMessengerWrapper.SendMessage(new ResponseMessage(InfoViewType.ResetNotifications));
     }
 }

@@ -212,15 +212,15 @@ public class NativePopupService : INativePopupService, IFeaturePopupsService
             };
             await popupBindingContext.RecalculateLocation();
 
-            // The settings button appears only for a Down incident whose name contains "Internet"
-            // (case-sensitive); all others get no button.
-            if (_indicatorServive.IncidentForDisplay.Severity == Severity.Down && _indicatorServive.IncidentForDisplay.Name.Contains("Internet"))
+            // The retry button appears only for a Critical incident whose name contains "Internet"
+            // (case-sensitive); all others get the button that lists all incidents.
+            if (_indicatorServive.IncidentForDisplay.Severity == Severity.Critical && _indicatorServive.IncidentForDisplay.Name.Contains("Internet"))
             {
-                popupBindingContext.ButtonType = Core.Enums.AppStatusIndicatorPopupButtonType.SettingButton;
+                popupBindingContext.ButtonType = Core.Enums.AppStatusIndicatorPopupButtonType.Retry;
             }
             else
             {
-                popupBindingContext.ButtonType = Core.Enums.AppStatusIndicatorPopupButtonType.NoButton;
+                popupBindingContext.ButtonType = Core.Enums.AppStatusIndicatorPopupButtonType.ViewAll;
             }
 
             popup = new AppstatusIndicatorModal(popupBindingContext);

@@ -21,10 +21,10 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
         /// </summary>
         private readonly Dictionary<string, PushNotificationAction> _actionMappings = new()
         {
-            { "openNotificationDetails", PushNotificationAction.NoteDetails },
+            { "openNotificationDetails", PushNotificationAction.OpenNotificationDetails },
             { "refreshNotificationsList", PushNotificationAction.RefreshNotificationsList },
-            { "refreshConfiguration", PushNotificationAction.RefreshConfigurationAction },
-            { "refreshSubscriptions", PushNotificationAction.RefreshSubscriptionsList }
+            { "refreshConfiguration", PushNotificationAction.RefreshConfiguration },
+            { "refreshSubscriptions", PushNotificationAction.RefreshSubscriptions }
         };
 
         private readonly Queue<IWeakReferenceMessage> _queuedMessagesToSend = new();
@@ -61,7 +61,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                 return;
             }
 
-            if (actionType == PushNotificationAction.NoteDetails)
+            if (actionType == PushNotificationAction.OpenNotificationDetails)
             {
                 // The id is stored before the message is sent or queued, so it is already in
                 // preferences when the clicked message is handled.
@@ -100,12 +100,12 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                 case PushNotificationAction.RefreshNotificationsList:
                     RefreshNotificationsAsync();
                     break;
-                case PushNotificationAction.RefreshConfigurationAction:
+                case PushNotificationAction.RefreshConfiguration:
                     _dataSyncClient.PullUserConfigurationAsync();
                     // This message does not go through the sync-ready queue.
                     WeakReferenceMessenger.Default.Send(new RefreshConfigurationMessage());
                     break;
-                case PushNotificationAction.RefreshSubscriptionsList:
+                case PushNotificationAction.RefreshSubscriptions:
                     _dataSyncClient.PullSubscriptionsForCurrentUserAsync();
                     break;
             }

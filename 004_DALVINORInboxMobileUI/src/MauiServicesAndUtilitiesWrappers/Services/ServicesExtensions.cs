@@ -1,5 +1,4 @@
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
-using DALVINOR.Inbox.Mobile.Core.MauiServicesAndUtilitiesWrappers.Services;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Core.Services;
 using DALVINOR.Inbox.Mobile.Infrastructure;
@@ -26,10 +25,8 @@ using DALVINOR.Inbox.Mobile.UI.Extensions.FeedbackMetaData;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interceptors;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
-using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.CodeBlockParser;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.FeaturePopups;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.SabreDecRes;
-using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.SpecialActions;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Factories;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.AppVersionWrapper;
@@ -48,9 +45,6 @@ using Plugin.Connectivity.Abstractions;
 using System.Net.Http.Headers;
 using IConnectivity = Plugin.Connectivity.Abstractions.IConnectivity;
 using DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services;
-using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.JsContextServices;
-using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.CrossPlatformKeyboardShortcutHandler;
-using DALVINOR.Inbox.Mobile.UI.Pages.Cleanup.Services;
 
 namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services;
 

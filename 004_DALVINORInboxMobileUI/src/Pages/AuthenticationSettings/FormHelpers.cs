@@ -56,7 +56,7 @@ public class AuthenticationSettingsFormModel
             // None clears neither flag.
             _authenticationType = value;
 
-            if (_authenticationType == AuthenticationType.Biometrics)
+            if (_authenticationType == AuthenticationType.Biometry)
             {
                 _isBiometricEnabled = true;
                 return;
@@ -94,7 +94,7 @@ public class AuthenticationSettingsFormModel
     private void HandleBiometryEnabling()
     {
         IsPinCodeEnabled = false;
-        AuthenticationType = AuthenticationType.Biometrics;
+        AuthenticationType = AuthenticationType.Biometry;
     }
 
     private void HandlePinCodeEnabling()

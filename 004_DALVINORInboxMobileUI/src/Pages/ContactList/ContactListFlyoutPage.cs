@@ -1,5 +1,4 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
-using DALVINOR.Inbox.Mobile.Core.Helpers;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
@@ -7,7 +6,6 @@ using DALVINOR.Inbox.Mobile.UI.Pages.AppsManaging;
 using DALVINOR.Inbox.Mobile.UI.Pages.Common;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Controls;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
-using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.ActivityIndicatorWrapper;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Maui.Core.Platform;
@@ -101,7 +99,7 @@ public class ContactListFlyoutPage : FlyoutPage
             // Item types other than these three add nothing to the menu.
             switch (item.ItemType)
             {
-                case SideMenuItemType.Item:
+                case SideMenuItemType.MenuItem:
                 {
                     SideMenuItemView sideMenuItemView = new()
                     {
@@ -135,7 +133,7 @@ public class ContactListFlyoutPage : FlyoutPage
                     menuItemsList.Children.Add(sideMenuItemView);
                     break;
                 }
-                case SideMenuItemType.SectionTitle:
+                case SideMenuItemType.MenuSectionTitle:
                 {
                     MenuSectionTitleView menuSectionTitleView = new()
                     {
@@ -144,7 +142,7 @@ public class ContactListFlyoutPage : FlyoutPage
                     menuItemsList.Children.Add(menuSectionTitleView);
                     break;
                 }
-                case SideMenuItemType.SectionSeparator:
+                case SideMenuItemType.MenuSectionSeparator:
                 {
                     MenuSectionSeparatorView sectionSeparatorView = new();
                     menuItemsList.Children.Add(sectionSeparatorView);

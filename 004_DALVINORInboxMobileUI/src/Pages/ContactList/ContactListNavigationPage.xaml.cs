@@ -14,7 +14,7 @@ public partial class ContactListNavigationPage : NavigationPage, IRecipient<MAUI
         Color backgroundColor = Color.FromArgb("#0D3C61");
         // The dark colour applies to the Dark setting, or to System while the OS reports dark; any
         // other case keeps the default.
-        if (theme == ApplicationTheme.Dark || (theme == ApplicationTheme.System && Application.Current!.RequestedTheme == AppTheme.Dark))
+        if (theme == ApplicationTheme.Dark || (theme == ApplicationTheme.Auto && Application.Current!.RequestedTheme == AppTheme.Dark))
         {
             backgroundColor = Color.FromArgb("#3e3e3e");
         }

@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.Helpers;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using Microsoft.AspNetCore.Components;

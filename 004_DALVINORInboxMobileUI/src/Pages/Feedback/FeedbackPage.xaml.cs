@@ -1,13 +1,8 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
-using DALVINOR.Inbox.Mobile.Core.HtmlHelpers;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
-using DALVINOR.Inbox.Mobile.Core.Models.CommonObjects;
-using DALVINOR.Inbox.Mobile.Core.Models.SpecialResources;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.UI.Controls.Popups.AppStatusIndicator;
-using DALVINOR.Inbox.Mobile.UI.Controls.Popups.ConfigurablePopup;
-using DALVINOR.Inbox.Mobile.UI.Controls.Popups.ConfigurablePopup.RelayCommandPopup;
 using DALVINOR.Inbox.Mobile.UI.Converters;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.Pages.AppsManaging;
@@ -159,7 +154,7 @@ public partial class FeedbackPage : FlyoutPage
         {
             switch (item.ItemType)
             {
-                case SideMenuItemType.NavItem:
+                case SideMenuItemType.MenuItem:
                     var newItem = new SideMenuItemView { NavMenuItem = item };
                     var gestureRecognizer = new TapGestureRecognizer();
                     // Every nav item sends the same dashboard route as a back press, whatever the
@@ -182,11 +177,11 @@ public partial class FeedbackPage : FlyoutPage
                                 source: _mainLayoutViewModel));
                     menuItemsList.Children.Add(newItem);
                     break;
-                case SideMenuItemType.Section:
+                case SideMenuItemType.MenuSectionTitle:
                     var section = new MenuSectionTitleView { SectionTitle = item.Title };
                     menuItemsList.Children.Add(section);
                     break;
-                case SideMenuItemType.Separator:
+                case SideMenuItemType.MenuSectionSeparator:
                     var separator = new MenuSectionSeparatorView();
                     menuItemsList.Children.Add(separator);
                     break;

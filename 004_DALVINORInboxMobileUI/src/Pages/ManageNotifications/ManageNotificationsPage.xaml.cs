@@ -1,9 +1,7 @@
 using DALVINOR.Inbox.Mobile.Core.Messages;
-using DALVINOR.Inbox.Mobile.UI.Configuration;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services;
 using DALVINOR.Inbox.Mobile.UI.Models;
-using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.AppShellInformation;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
 using DALVINOR.Inbox.Mobile.UI.Shared;

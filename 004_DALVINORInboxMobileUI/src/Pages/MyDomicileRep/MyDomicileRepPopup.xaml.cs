@@ -17,12 +17,12 @@ public partial class MyDomicileRepPopup : Popup
         double desiredHeight = Application.Current.MainPage.Height < 768 ? Application.Current.MainPage.Height * 0.75 : 600;
 
         if (DeviceInfo.Platform == DevicePlatform.iOS)
-            Popup.Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
+            Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
         else
         {
             // A height of -1 leaves the height unset, so the indicator handler's first size change
             // gets through.
-            Popup.Size = new Microsoft.Maui.Graphics.Size(desiredWidth, -1);
+            Size = new Microsoft.Maui.Graphics.Size(desiredWidth, -1);
             DomicileRepContent.SizeChanged += DomicileRepContent_SizedChanged;
             ActivityIndicator.SizeChanged += ActivityIndicator_SizedChanged;
         }
@@ -31,12 +31,12 @@ public partial class MyDomicileRepPopup : Popup
     private void ActivityIndicator_SizedChanged(object sender, EventArgs e)
     {
         // Only the first positive height applies. Later indicator resizes are ignored.
-        if (Popup.Size.Height > 0) return;
+        if (Size.Height > 0) return;
 
         double desiredWidth = Application.Current.MainPage.Width < 600 ? Application.Current.MainPage.Width * 0.9 : 500;
         var desiredHeight = ActivityIndicator.Height;
 
-        Popup.Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
+        Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
     }
 
     private void DomicileRepContent_SizedChanged(object sender, EventArgs e)
@@ -47,6 +47,6 @@ public partial class MyDomicileRepPopup : Popup
         double desiredWidth = Application.Current.MainPage.Width < 600 ? Application.Current.MainPage.Width * 0.9 : 500;
         var desiredHeight = DomicileRepContent.Height + DomicileRepContent.Padding.Bottom + DomicileRepContent.Padding.Top;
 
-        Popup.Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
+        Size = new Microsoft.Maui.Graphics.Size(desiredWidth, desiredHeight);
     }
 }

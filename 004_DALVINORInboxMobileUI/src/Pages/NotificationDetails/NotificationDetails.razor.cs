@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Microsoft.Maui.ApplicationModel.Communication;
 using MudBlazor;
+using SwipeDirection = MudBlazor.SwipeDirection;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
 {
@@ -787,7 +788,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
                 builder.CloseComponent();
                 builder.CloseElement();
             }
-            else if (element.Type is NotificationMessageBodyElementType.InternalLink or NotificationMessageBodyElementType.ExternalLink)
+            else if (element.Type is NotificationMessageBodyElementType.Hyperlink or NotificationMessageBodyElementType.PdfHyperlink)
             {
                 builder.OpenComponent<MudLink>(220);
                 // Links and buttons both go through NavigateToRouteAsync with the element's Href,
@@ -858,7 +859,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
                 }));
                 builder.CloseComponent();
             }
-            else if (element.Type == NotificationMessageBodyElementType.Text && element.Style == "code")
+            else if (element.Type == NotificationMessageBodyElementType.Paragraph && element.Style == "code")
             {
                 // A pre element keeps the body text's whitespace and line breaks. The code-element
                 // class is the selector that fitContent receives after each render.
@@ -868,7 +869,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
                 builder.AddContent(283, element.Display);
                 builder.CloseElement();
             }
-            else if (element.Type == NotificationMessageBodyElementType.Text && element.Style == "code-wrap")
+            else if (element.Type == NotificationMessageBodyElementType.Paragraph && element.Style == "code-wrap")
             {
                 // The extra code-wrap class is the only difference from the plain code block
                 // above.

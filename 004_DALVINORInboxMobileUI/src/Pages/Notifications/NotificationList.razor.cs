@@ -1,16 +1,12 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Messages;
-using DALVINOR.Inbox.Mobile.Core.Notifications.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.Infrastructure.Notifications;
-using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Extensions;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Models;
 using DALVINOR.Inbox.Mobile.UI.Controls;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
-using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Wrappers;
-using DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Extensions;
 using DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Mvvm.Messaging;
@@ -19,6 +15,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
+using Size = MudBlazor.Size;
+using Color = MudBlazor.Color;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications;
 /// <summary>

@@ -1,5 +1,4 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
-using DALVINOR.Inbox.Mobile.Core.Localization;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.UI.Models;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;

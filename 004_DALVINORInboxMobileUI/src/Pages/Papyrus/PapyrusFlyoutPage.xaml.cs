@@ -3,20 +3,14 @@ using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
-using DALVINOR.Inbox.Mobile.UI.ApplicationResources.LocalizedResources;
 using DALVINOR.Inbox.Mobile.UI.Constants;
-using DALVINOR.Inbox.Mobile.UI.Controls.SideBar;
 using DALVINOR.Inbox.Mobile.UI.Extensions;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
-using DALVINOR.Inbox.Mobile.UI.Helpers.CookieManager;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities;
-using DALVINOR.Inbox.Mobile.UI.Pages.AppManaging;
 using DALVINOR.Inbox.Mobile.UI.Pages.AppsManaging;
 using DALVINOR.Inbox.Mobile.UI.Pages.Common;
-using DALVINOR.Inbox.Mobile.UI.Pages.Common.Factories;
 using DALVINOR.Inbox.Mobile.UI.Pages.RES;
-using DALVINOR.Inbox.Mobile.UI.Pages.RES.PasswordChange.Constants;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Controls;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Factories;
@@ -33,21 +27,14 @@ using DALVINOR.Inbox.Mobile.Papyrus.Services;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
 using ILogger = DALVINOR.Inbox.Mobile.Infrastructure.Logger.ILogger;
-using DALVINOR.Inbox.Mobile.Infrastructure.Exceptions;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
-using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Enums;
 using System.Security.Claims;
 using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
-using DALVINOR.Inbox.Mobile.UI.Pages.RES.PasswordChange.Enums;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using CommunityToolkit.Maui.Core.Extensions;
-using DALVINOR.Inbox.Mobile.UI.Pages.Users.Constants;
 using Microsoft.Extensions.Primitives;
 using static Microsoft.Maui.Controls.VisualElement;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
-using CommunityToolkit.Maui.Extensions;
-using DALVINOR.Inbox.Mobile.UI.Helpers.WebHelpers;
-using DALVINOR.Inbox.Mobile.UI.Helpers.WebHelpers.Interfaces;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Papyrus
 {
@@ -199,7 +186,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Papyrus
             {
                 switch (item.ItemType)
                 {
-                    case SideMenuItemType.Navigational:
+                    case SideMenuItemType.MenuItem:
                         SideMenuItemView menuItem = new SideMenuItemView() { NavMenuItem = item };
                         TapGestureRecognizer tapGesture = new TapGestureRecognizer();
                         tapGesture.Tapped += async (s, e) =>
@@ -240,12 +227,12 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Papyrus
                         menuItemsList.Children.Add(menuItem);
                         break;
 
-                    case SideMenuItemType.SectionTitle:
+                    case SideMenuItemType.MenuSectionTitle:
                         MenuSectionTitleView sectionTitle = new MenuSectionTitleView() { SectionTitle = item.Title };
                         menuItemsList.Children.Add(sectionTitle);
                         break;
 
-                    case SideMenuItemType.SectionSeparator:
+                    case SideMenuItemType.MenuSectionSeparator:
                         MenuSectionSeparatorView separator = new MenuSectionSeparatorView();
                         menuItemsList.Children.Add(separator);
                         break;

@@ -10,6 +10,8 @@ using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Factories;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using IView = Microsoft.Maui.IView;
+using Microsoft.AspNetCore.Components;
+using static Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.Application;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.ReportsAndDebriefs;
 
@@ -140,7 +142,7 @@ public partial class ReportsAndDebriefsPage
         {
             switch (item.ItemType)
             {
-                case SideMenuItemType.NavigationButton:
+                case SideMenuItemType.MenuItem:
 
                     var sidebarViewItem = new SideMenuItemView { NavMenuItem = item };
 
@@ -160,7 +162,7 @@ public partial class ReportsAndDebriefsPage
                         // The tap animation plays only when WebViewHelpers does not block this
                         // item offline.
                         if (!WebViewHelpers.IsOffLineNavigationDisabled(item.Title, item.Route, _mainLayoutViewModel.IsInternetAvailable, _websiteExternalLinksPagesFactory))
-                            await contentView.AnimateAsync();
+                            await SystemUtilities.AnimateAsync(contentView);
 
                         await Task.Run(() =>
                         {
@@ -178,13 +180,13 @@ public partial class ReportsAndDebriefsPage
                     menuItemsList.Children.Add(sidebarViewItem);
 
                     break;
-                case SideMenuItemType.Title:
+                case SideMenuItemType.MenuSectionTitle:
 
                     var menuItemTitleView = new MenuSectionTitleView { SectionTitle = item.Title };
                     menuItemsList.Children.Add(menuItemTitleView);
 
                     break;
-                case SideMenuItemType.Separator:
+                case SideMenuItemType.MenuSectionSeparator:
 
                     var menuItemSeparatorView = new MenuSectionSeparatorView();
                     menuItemsList.Children.Add(menuItemSeparatorView);

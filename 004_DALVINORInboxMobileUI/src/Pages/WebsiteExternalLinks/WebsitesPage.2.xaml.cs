@@ -4,10 +4,10 @@ using System.Text;
 using CommunityToolkit.Maui.Views;
 using DALVINOR.Inbox.Mobile.Core.Constants;
 using DALVINOR.Inbox.Mobile.UI.Constants;
+using DALVINORWebsiteExternalLinks = DALVINOR.Inbox.Mobile.UI.Constants.DALVINORWebsiteExternalLinks;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.Core;
 using DALVINOR.Inbox.Mobile.Core.Models;
-using DALVINOR.Inbox.Mobile.Core.Repositories.Interfaces;
 using System.Timers;
 using DALVINOR.Inbox.Mobile.Core.Utilities;
 using DALVINOR.Inbox.Mobile.UI.Pages.RES;
@@ -20,9 +20,8 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Devices;
 using System.Linq;
-using DALVINOR.Inbox.Mobile.UI.Interfaces;
+using static Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.Application;
 using static DALVINOR.Inbox.Mobile.UI.Constants.ApplicationRoutes;
-using ApplicationType = DALVINOR.Inbox.Mobile.Core.Constants.ApplicationType;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks;
 
@@ -395,8 +394,8 @@ public partial class WebsitesPage : FlyoutPage
 
         if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
         {
-            string latestEnvironment = _preferencesService.Get<string>("latestEnvironment", "");
-            string route = (!string.Equals(latestEnvironment, EnvironmentType.Prod.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            string latestEnvironment = _preferencesService.GetFromDefault<string>("latestEnvironment", "");
+            string route = (!string.Equals(latestEnvironment, EnvironmentType.Production.ToString(), StringComparison.InvariantCultureIgnoreCase))
                      ? "https://userprefs." + latestEnvironment.ToLowerInvariant() + ".union-portal.example/"
                      : "https://userprefs.union-portal.example/";
             // _launchedGoogleAuth and this check make sure google oauth is not launched a second time

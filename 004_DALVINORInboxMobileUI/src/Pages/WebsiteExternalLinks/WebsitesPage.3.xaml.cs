@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.Helpers;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
 using DALVINOR.Inbox.Mobile.UI.Controls.CustomizedMauiControls;

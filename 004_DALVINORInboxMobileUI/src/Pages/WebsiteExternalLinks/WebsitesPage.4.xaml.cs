@@ -4,7 +4,6 @@ using DALVINOR.Inbox.Mobile.UI.Controls;
 using Microsoft.Maui.Platform;
 using DALVINOR.Inbox.Mobile.Papyrus;
 using DALVINOR.Inbox.Mobile.UI.Helpers;
-using DALVINOR.Inbox.Mobile.UI.Notifications;
 using DALVINOR.Inbox.Mobile.UI.Models;
 using DALVINOR.Inbox.Mobile.UI.Controls.CustomizedMauiControls;
 using DALVINOR.Inbox.Mobile.UI.Converters;

@@ -22,6 +22,7 @@ using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
+using VisualElement = Microsoft.Maui.Controls.VisualElement;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks;
 
@@ -351,14 +352,14 @@ public partial class WebsitesPage : FlyoutPage
                     });
                     menuItemsList.Children.Add(sideMenuItemView);
                     break;
-                case SideMenuItemType.SectionTitle:
+                case SideMenuItemType.MenuSectionTitle:
                     var menuSectionView = new MenuSectionTitleView
                     {
                         SectionTitle = item.Title
                     };
                     menuItemsList.Children.Add(menuSectionView);
                     break;
-                case SideMenuItemType.Separator:
+                case SideMenuItemType.MenuSectionSeparator:
                     var menuSectionSeparatorView = new MenuSectionSeparatorView();
                     menuItemsList.Children.Add(menuSectionSeparatorView);
                     break;
@@ -378,6 +379,37 @@ public partial class WebsitesPage : FlyoutPage
     {
         await SetAccessTokenAsync();
         OnInitialized();
+    }
+
+    /// <summary>
+    /// Keeps the current user's access token and its expiry (round-trip UTC text) for the web
+    /// apps that take a token. Without a token both stay empty.
+    /// </summary>
+    private async Task SetAccessTokenAsync()
+    {
+        try
+        {
+            var tokenInfo = await _authService.GetTokenInfo();
+            _accessToken = tokenInfo?.AccessToken ?? string.Empty;
+            _expiresAt = tokenInfo is null ? string.Empty : tokenInfo.ExpiresAtUtc.ToString("o");
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error getting the access token for the web app.", nameof(SetAccessTokenAsync));
+        }
+    }
+
+    /// <summary>
+    /// Loads a hub page again from the server instead of the web view's cache: the route gets a
+    /// query value of its own.
+    /// </summary>
+    private void AvoidPageCacheOnHubUrl(string route)
+    {
+        var separator = route.Contains('?') ? "&" : "?";
+        WvWebApp.Source = new UrlWebViewSource
+        {
+            Url = $"{route}{separator}nocache={DateTime.UtcNow.Ticks}"
+        };
     }
 
     private void OnInitialized()

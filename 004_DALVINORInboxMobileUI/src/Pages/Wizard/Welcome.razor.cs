@@ -4,6 +4,7 @@ using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
+using Color = MudBlazor.Color;
 using System.Threading.Tasks;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Wizard;

@@ -9,6 +9,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
+using Size = MudBlazor.Size;
+using Color = MudBlazor.Color;
 using System;
 using System.Threading.Tasks;
 

@@ -1,4 +1,5 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
+using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Incidents;
 using DALVINOR.Inbox.Mobile.Infrastructure.ServiceMonitor;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;

@@ -1,5 +1,6 @@
 using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Messages;
+using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Incidents;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
@@ -66,7 +67,7 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
     public void GetCurrentAppStatus()
     {
         // No Internet connection overrides everything!
-        if (Status is StatusIndicatorType.Critical)
+        if (Status is StatusIndicatorType.Offline)
         {
             // IsOnline false also stops the polling loop from fetching until a connectivity
             // message sets Status back to Online.
@@ -124,7 +125,7 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
                         Priority = 0,
                         IsAcknowledged = false,
                         WhenOpened = DateTimeOffset.MinValue,
-                        Severity = Severity.Normal,
+                        Severity = Severity.Info,
                         Name = "Operations Normal",
                         Message = "Our services are currently operating at optimal efficiency."
                     };
@@ -157,8 +158,8 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
 <path fill-rule=""evenodd"" clip-rule=""evenodd"" d=""M13.6407 3.94664C16.7496 4.5312 19.3612 6.82595 20.3557 9.85018C20.6743 10.8261 20.7612 11.3961 20.7612 12.599C20.7612 13.4735 20.7419 13.7295 20.6501 14.203C19.9695 17.7828 17.1792 20.5799 13.6166 21.2563C12.7815 21.4157 11.2222 21.4157 10.3967 21.2563C7.22994 20.6572 4.64245 18.3866 3.64317 15.3479C3.32456 14.372 3.2425 13.802 3.23767 12.599C3.23767 11.3961 3.31974 10.8357 3.64317 9.85018C4.63762 6.82112 7.29269 4.49255 10.3726 3.95148C11.1594 3.81621 11.1691 3.81621 12.1684 3.8307C12.8539 3.84036 13.2256 3.86935 13.6407 3.94664ZM13.718 8.29942C14.1186 6.87426 14.1379 6.83078 14.4228 6.68585C14.6641 6.56507 15.0793 6.60372 15.2965 6.76797C15.4751 6.90324 15.4848 6.92257 16.2137 8.83083C16.2958 9.04275 16.4243 9.37812 16.561 9.73501C16.6737 10.029 16.7919 10.3376 16.8944 10.6038C17.1213 11.1932 17.3096 11.7005 17.3096 11.7246C17.3096 11.7584 17.6282 11.7778 18.2654 11.7778C19.3274 11.7778 19.5253 11.8116 19.7522 12.0386C20.066 12.3527 20.066 12.8454 19.7522 13.1594C19.506 13.4058 19.3322 13.43 17.8695 13.4107L17.866 13.4106C16.5613 13.3962 16.5515 13.3961 16.3827 13.2754C16.2861 13.2126 16.1751 13.1015 16.1365 13.0338C16.0931 12.9662 15.8517 12.3672 15.5958 11.7053C14.9441 10.0096 14.9296 9.98062 14.891 10.0483C14.8621 10.1014 13.2932 15.6619 12.8683 17.2175C12.7139 17.7876 12.6752 17.8601 12.4821 18.0291C12.1828 18.2755 11.758 18.2514 11.4684 17.9712C11.3091 17.8166 11.0919 17.3625 9.99603 14.8696C9.2864 13.2609 8.6878 11.9275 8.66849 11.9082C8.64918 11.8889 8.44161 12.1643 8.20506 12.5218C7.93606 12.9256 7.8107 13.1426 7.62306 13.2605C7.37968 13.4135 7.03153 13.3998 6.12928 13.4107C4.66657 13.43 4.49279 13.4058 4.24659 13.1594C3.94729 12.8599 3.92315 12.43 4.18383 12.0966C4.39624 11.8261 4.49279 11.8019 5.69481 11.7778L6.80029 11.7536L7.52923 10.6715C8.32092 9.50235 8.40781 9.41056 8.80366 9.41056C9.04021 9.41056 9.21882 9.49268 9.38295 9.6666C9.44571 9.73424 10.0057 10.9372 10.6284 12.3382C11.256 13.744 11.7822 14.9131 11.8063 14.9373C11.8256 14.9566 11.8594 14.9373 11.8739 14.889C11.8834 14.8542 12.0082 14.4072 12.1865 13.7686C12.2811 13.4297 12.3908 13.0369 12.5063 12.6232C12.8394 11.4251 13.2111 10.1014 13.3318 9.67626C13.4525 9.25113 13.6262 8.63276 13.718 8.29942Z"" fill=""#F88A82""/>
 </svg>";
                             break;
-                        case Severity.Minor:
-                            // Among Minor incidents, priority 0 gets the delay icon and every
+                        case Severity.Warning:
+                            // Among Warning incidents, priority 0 gets the delay icon and every
                             // other priority gets the alert icon.
                             if (IncidentForDisplay.Priority is 0)
                             {
@@ -182,7 +183,7 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
 ";
                             }
                             break;
-                        case Severity.Normal:
+                        case Severity.Info:
                             MainViewModel.MauiStatusIndicatorIconSource =
                                 "/images/mainnavmenu/status_announsment_info";
                             MainViewModel.RazorStatusIndicatorIconSource = @"<svg width=""24"" height=""24"" viewBox=""0 0 24 24"" fill=""none"" xmlns=""http://www.w3.org/2000/svg"">
@@ -195,10 +196,8 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
 </svg>
 ";
                             break;
-                        // An UNKNOWN or unlisted severity leaves the previous icon sources in
-                        // place, but the incident time is still made visible and StatusChanged is
-                        // still raised.
-                        case Severity.UNKNOWN:
+                        // An unlisted severity leaves the previous icon sources in place, but the
+                        // incident time is still made visible and StatusChanged is still raised.
                         default:
                             break;
                     }
@@ -220,9 +219,9 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
         // message.
         WeakReferenceMessenger.Default.Register<InternetConnectivityChangedMessage>(this, async (r, m) =>
         {
-            // A lost connection maps to Critical, which GetCurrentAppStatus treats as the offline
+            // A lost connection maps to Offline, which GetCurrentAppStatus treats as the offline
             // display. A restored connection maps to Online.
-            Status = m.IsInternetAvailable ? StatusIndicatorType.Online : StatusIndicatorType.Critical;
+            Status = m.IsInternetAvailable ? StatusIndicatorType.Online : StatusIndicatorType.Offline;
 
             GetCurrentAppStatus();
         });

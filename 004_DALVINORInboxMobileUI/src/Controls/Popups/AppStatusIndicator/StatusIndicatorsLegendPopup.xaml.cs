@@ -1,5 +1,4 @@
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
-using DALVINOR.Inbox.Mobile.UI.Resources.Globalization;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using Mopups.Pages;
 

@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
+using Size = MudBlazor.Size;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 

@@ -1,7 +1,4 @@
-using DALVINOR.Inbox.Mobile.UI.ApplicationResources;
-using DALVINOR.Inbox.Mobile.UI.ApplicationResources.Styles;
 using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Models;
-using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.ViewModel.Core;
 using Microsoft.Maui.Controls;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Controls;

@@ -4,7 +4,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Platforms.Android.ExtensionMethods;
 
 public static class BlazorWebViewExtensions
 {
-	public static void EnablePinchZoom(this WebView webView)
+	public static void EnablePinchZoom(this global::Android.Webkit.WebView webView)
 	{
 		// Built-in zoom enables pinch gestures. Hiding the controls removes the on-screen zoom
 		// buttons.
@@ -13,7 +13,7 @@ public static class BlazorWebViewExtensions
 		webView.Settings.SetSupportZoom(true);
 	}
 
-	public static void DisablePinchZoom(this WebView webView)
+	public static void DisablePinchZoom(this global::Android.Webkit.WebView webView)
 	{
 		webView.Settings.SetSupportZoom(false);
 	}

@@ -51,10 +51,9 @@ public class WebViewNavigationService : IWebViewNavigationService
 
 		if (copyList != null && nativeHistoryItems.Any())
 		{
-			var quantityUniqueLinksInBackHistory = nativeHistoryItems
+			var quantityUniqueLinksInBackHistory = WebViewHelpers.CountUniqueLinkWithoutAuthorization(nativeHistoryItems
 				.Select(x => x.Url)
-				.ToList()
-				.CountUniqueLinkWithoutAuthorization();
+				.ToList());
 
 			// Back is refused when the current page is the earliest non-authorization entry. The
 			// && keeps First from running when the count is zero.
@@ -243,10 +242,9 @@ public class WebViewNavigationService : IWebViewNavigationService
 		{
 			backHistoryItems.Reverse();
 
-			var quantityUniqueLinksInBackHistory = backHistoryItems
+			var quantityUniqueLinksInBackHistory = WebViewHelpers.CountUniqueLinkWithoutAuthorization(backHistoryItems
 				.Select(x => x.Url)
-				.ToList()
-				.CountUniqueLinkWithoutAuthorization();
+				.ToList());
 
 			var isEnabledBackArrow = quantityUniqueLinksInBackHistory > 0 && copyList.CurrentItem.Url != backHistoryItems
 				.Where(x => !HttpUrlUtilities.IsAuthorizationUrl(x.Url))
@@ -275,10 +273,9 @@ public class WebViewNavigationService : IWebViewNavigationService
 
 		if (forwardHistoryItems.Any())
 		{
-			var quantityUniqueLinksInForwardHistory = forwardHistoryItems
+			var quantityUniqueLinksInForwardHistory = WebViewHelpers.CountUniqueLinkWithoutAuthorization(forwardHistoryItems
 				.Select(x => x.Url)
-				.ToList()
-				.CountUniqueLinkWithoutAuthorization();
+				.ToList());
 
 			bool isEnabledForwardArrow = quantityUniqueLinksInForwardHistory > 0;
 
@@ -301,10 +298,9 @@ public class WebViewNavigationService : IWebViewNavigationService
 		{
 			if (wvWebApp.CanGoBack && backHistoryItems.Any())
 			{
-				if (backHistoryItems
+				if (WebViewHelpers.CountUniqueLinkWithoutAuthorization(backHistoryItems
 					.Select(x => x.Url)
-					.ToList()
-					.CountUniqueLinkWithoutAuthorization() > 0)
+					.ToList()) > 0)
 				{
 					if (backHistoryItems.LastOrDefault()?.Title != null && !backHistoryItems.LastOrDefault().Title.Contains("Sabre Login"))
 					{

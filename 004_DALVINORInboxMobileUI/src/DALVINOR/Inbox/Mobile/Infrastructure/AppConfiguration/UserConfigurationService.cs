@@ -103,8 +103,8 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.AppConfiguration
                 IsAutoThemeEnabled = true,
                 Theme = ApplicationTheme.Light,
                 IsDark = false,
-                FontSize = ApplicationFontSizes.MEDIUM,
-                PushNotificationSettings = PushNotificationType.EnableAll,
+                FontSize = ApplicationFontSizes.Medium,
+                PushNotificationSettings = PushNotificationType.All,
                 LoggedInFromDalvinorMobile = true,
                 LoggedInFromSentinel = false,
                 LoggedInFromCommuteInfo = false

@@ -1,4 +1,3 @@
-using DALVINOR.Inbox.Mobile.Core.Helpers;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Mvvm.Messaging;
