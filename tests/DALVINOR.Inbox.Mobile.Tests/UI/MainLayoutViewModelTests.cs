@@ -1,0 +1,137 @@
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Android;
+using DALVINOR.Inbox.Mobile.Core.Interfaces;
+using DALVINOR.Inbox.Mobile.Core.Models;
+using DALVINOR.Inbox.Mobile.Infrastructure;
+using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
+using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
+using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
+using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
+using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync;
+using DALVINOR.Inbox.Mobile.Infrastructure.Synchronization;
+using DALVINOR.Inbox.Mobile.Infrastructure.UserApplications;
+using DALVINOR.Inbox.Mobile.Infrastructure.UserProfile;
+using DALVINOR.Inbox.Mobile.Tests.Server;
+using DALVINOR.Inbox.Mobile.Tests.Sync;
+using DALVINOR.Inbox.Mobile.UI.Helpers;
+using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
+using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices;
+using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
+using DALVINOR.Inbox.Mobile.UI.ViewModels;
+using Microsoft.Maui.ApplicationModel;
+
+namespace DALVINOR.Inbox.Mobile.Tests.UI;
+
+/// <summary>
+/// The side menu and the dashboard from the user's applications (the API), their groups and the
+/// user's own order (offline tables), against the server stand-in.
+/// </summary>
+[Collection(InboxServerFixture.Collection)]
+public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
+{
+    private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+    private readonly IMainPageNavigationWrapper _navigation = Fake<IMainPageNavigationWrapper>.Create();
+
+    public void Dispose() => Directory.Delete(_folder, recursive: true);
+
+    private async Task<(MainLayoutViewModel ViewModel, HttpClient Server)> StartAsync(string userId)
+    {
+        AndroidHost.Install(Path.Combine(_folder, "device"));
+        string token = InboxServerFixture.TokenFor(userId, $"acc{userId}");
+        var authorization = Fake<IAuthorizationService>.Create(new()
+        {
+            ["GetTokenInfo"] = _ => Task.FromResult(new AccessTokenInfo { AccessToken = token, UserId = userId, ExpiresAtUtc = DateTimeOffset.UtcNow.AddHours(1) })
+        });
+        var online = Fake<IInternetStateProvider>.Create(new() { ["get_IsOnline"] = _ => true });
+        var logger = Fake<ILogger>.Create();
+        var preferences = new PreferencesService();
+        ApiConfiguration.BASE_URL = server.Url;
+        var sync = new DataSyncClient(authorization, online, Fake<IDeviceInstallationService>.Create(), logger,
+            Fake<IUserAccountService>.Create(), Fake<ISynchronizationService>.Create(),
+            Fake<IUserProfileService>.Create(), preferences);
+        await sync.InitializeOfflineClient(Path.Combine(_folder, $"{userId}.db"), []);
+        var api = new InboxApiSpecClientService(server.Url, new HttpClient()) { AuthorizationService = authorization };
+
+        object[] real =
+        [
+            sync, preferences, logger, online, _navigation, new MAUIDeviceWrapper(),
+            new UserApplicationsService(api, preferences, logger, online),
+            Fake<IUserConfigurationService>.Create(new() { ["GetConfigurationFromLocalStore"] = _ => new UserConfiguration() }),
+            Fake<IFileLoggerConfigurationService>.Create(new() { ["GetLoggerConfigurationFromLocalStoreAsync"] = _ => ValueTask.FromResult(new OnDeviceLogsConfig()) })
+        ];
+        var constructor = typeof(MainLayoutViewModel).GetConstructors().Single();
+        var viewModel = (MainLayoutViewModel)constructor.Invoke(constructor.GetParameters()
+            .Select(parameter => real.FirstOrDefault(parameter.ParameterType.IsInstanceOfType)
+                ?? typeof(Fake<>).MakeGenericType(parameter.ParameterType).GetMethod("Create")!.Invoke(null, [null]))
+            .ToArray());
+
+        var http = new HttpClient { BaseAddress = new Uri(server.Url) };
+        http.DefaultRequestHeaders.Authorization = new("Bearer", token);
+        return (viewModel, http);
+    }
+
+    private static async Task AddAsync(HttpClient http, string table, object item) =>
+        (await http.PostAsJsonAsync($"/api/v1.0/{table}", item)).EnsureSuccessStatusCode();
+
+    private static IEnumerable<string> GroupTitles(MainLayoutViewModel viewModel, int group) =>
+        viewModel.AllSortedNavMenuItems.Where(item => item.ItemCurrentGroup == group).Select(item => item.Title);
+
+    [Fact]
+    public async Task TheUsersOrderGroupsAndHiddenAppsShapeTheDashboardAndSideMenu()
+    {
+        var (viewModel, http) = await StartAsync("100001");
+        await AddAsync(http, "applicationgroups", new { id = "5", name = "Training" });
+        await AddAsync(http, "currentUser/applicationsorder", new { id = "o-3", applicationId = 3, customApplicationOrder = 1, customApplicationGroupId = 1, isHidden = false });
+        await AddAsync(http, "currentUser/applicationsorder", new { id = "o-2", applicationId = 2, customApplicationOrder = 3, customApplicationGroupId = 1, isHidden = true });
+        await AddAsync(http, "currentUser/applicationsorder", new { id = "o-5", applicationId = 5, customApplicationOrder = 1, customApplicationGroupId = 5, isHidden = false });
+
+        await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
+
+        // The user's order within a group, moves between groups, and hidden apps kept in place.
+        Assert.Equal(["Sentinel Admin", "Inbox", "Sentinel"], GroupTitles(viewModel, 1));
+        Assert.Equal(["Papyrus"], GroupTitles(viewModel, 2));
+        Assert.Equal(["Logbook"], GroupTitles(viewModel, 5));
+        Assert.True(viewModel.AllSortedNavMenuItems.Single(item => item.Title == "Sentinel").IsHidden);
+
+        // The dashboard and the APPS section show the visible apps of group 1 only.
+        Assert.Equal(["Sentinel Admin", "Inbox"], viewModel.DashboardItems.Select(item => item.Title));
+        Assert.Equal(["Sentinel Admin", "Inbox"], viewModel.AppsGroupItemsInBlazorSidebar.Select(item => item.Title));
+        // Group 2 is the website group; a group without a section of its own gets one after it.
+        Assert.Equal(["DALVINOR Website"], viewModel.WebsiteAndExternalLinksItems.Select(item => item.Title));
+        Assert.Equal(["Logbook"], viewModel.NonSpecificAppGroupInBlazorSidebar.Select(item => item.Title));
+        var sideMenu = viewModel.SidebarInWebViewItems.Select(item => item.Title).ToList();
+        Assert.Equal(["APPS", "Sentinel Admin", "Inbox", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(11));
+        Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(11));
+
+        // The app managing page lists hidden apps too, under their group's header.
+        var managed = viewModel.ManageableAppItems.Select(item => item.Title).ToList();
+        Assert.Equal(["Flight Operations", "Sentinel Admin", "Inbox", "Sentinel", null, "Union", "Papyrus", null, "Training", "Logbook", null], managed);
+        Assert.Equal("eye_off", viewModel.ManageableAppItems.Single(item => item.Title == "Sentinel").ItemVisibilityIconSource);
+    }
+
+    [Fact]
+    public async Task HidingAnAppOnTheManagingPageSavesItToTheServerAndTakesItOffTheDashboard()
+    {
+        var (viewModel, http) = await StartAsync("100002");
+        await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
+        Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
+
+        await MainThread.InvokeOnMainThreadAsync(() =>
+        {
+            viewModel.HideOrShowManageableApp.Execute(viewModel.ManageableAppItems.Single(item => item.Title == "Sentinel"));
+            viewModel.SaveManageableApps.Execute(null);
+        });
+        var closed = Fake<IMainPageNavigationWrapper>.Of(_navigation);
+        for (int wait = 0; wait < 200 && !closed.Calls.Any(call => call.Name == "ClosePageAsync"); wait++)
+        {
+            await Task.Delay(50);
+        }
+
+        var saved = await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder");
+        var row = Assert.Single(saved!["items"]!.AsArray());
+        Assert.Equal(2, (int)row!["applicationId"]!);
+        Assert.True((bool)row["isHidden"]!);
+        Assert.Equal(["Inbox", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
+    }
+}
