@@ -3,6 +3,7 @@ using System.Text.Json.Nodes;
 using Android;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Models;
+using DALVINOR.Inbox.Mobile.Core.Models.FeaturePopup;
 using DALVINOR.Inbox.Mobile.Infrastructure;
 using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
@@ -25,7 +26,8 @@ namespace DALVINOR.Inbox.Mobile.Tests.UI;
 
 /// <summary>
 /// The side menu and the dashboard from the user's applications (the API), their groups and the
-/// user's own order (offline tables), against the server stand-in.
+/// user's own order (offline tables), and the tour of new features (its offline tables), against
+/// the server stand-in.
 /// </summary>
 [Collection(InboxServerFixture.Collection)]
 public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
@@ -35,7 +37,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
 
     public void Dispose() => Directory.Delete(_folder, recursive: true);
 
-    private async Task<(MainLayoutViewModel ViewModel, HttpClient Server)> StartAsync(string userId)
+    private async Task<(MainLayoutViewModel ViewModel, HttpClient Server, DataSyncClient Sync)> StartAsync(string userId)
     {
         AndroidHost.Install(Path.Combine(_folder, "device"));
         string token = InboxServerFixture.TokenFor(userId, $"acc{userId}");
@@ -68,7 +70,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
 
         var http = new HttpClient { BaseAddress = new Uri(server.Url) };
         http.DefaultRequestHeaders.Authorization = new("Bearer", token);
-        return (viewModel, http);
+        return (viewModel, http, sync);
     }
 
     private static async Task AddAsync(HttpClient http, string table, object item) =>
@@ -80,7 +82,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
     [Fact]
     public async Task TheUsersOrderGroupsAndHiddenAppsShapeTheDashboardAndSideMenu()
     {
-        var (viewModel, http) = await StartAsync("100001");
+        var (viewModel, http, _) = await StartAsync("100001");
         await AddAsync(http, "applicationgroups", new { id = "5", name = "Training" });
         await AddAsync(http, "currentUser/applicationsorder", new { id = "o-3", applicationId = 3, customApplicationOrder = 1, customApplicationGroupId = 1, isHidden = false });
         await AddAsync(http, "currentUser/applicationsorder", new { id = "o-2", applicationId = 2, customApplicationOrder = 3, customApplicationGroupId = 1, isHidden = true });
@@ -113,7 +115,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
     [Fact]
     public async Task HidingAnAppOnTheManagingPageSavesItToTheServerAndTakesItOffTheDashboard()
     {
-        var (viewModel, http) = await StartAsync("100002");
+        var (viewModel, http, _) = await StartAsync("100002");
         await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
         Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
 
@@ -133,5 +135,33 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
         Assert.Equal(2, (int)row!["applicationId"]!);
         Assert.True((bool)row["isHidden"]!);
         Assert.Equal(["Inbox", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
+    }
+
+    [Fact]
+    public async Task TheFeatureTourShowsTheUnreadTooltipsOnTheirPagesAndAcknowledgesThem()
+    {
+        var (_, http, sync) = await StartAsync("100001");
+        var shown = new List<FeaturePopup>();
+        var popups = Fake<IFeaturePopupsService>.Create(new() { ["ShowFeaturePopup"] = args => { shown.Add((FeaturePopup)args[0]); return Task.CompletedTask; } });
+        var tour = new FeaturePopupsViewModel(sync, popups, Fake<IPreferencesService>.Create(), Fake<ILogger>.Create(), Fake<IServiceProvider>.Create());
+
+        await tour.InitializeViewModelAsync();
+        Assert.True(tour.UserHasUnreadFeaturePopups);
+        Assert.False(tour.IsNewFeaturesPopupShowing);
+        await tour.ShowNextTooltipForCurrentPageAsync("/dashboard");
+        Assert.Empty(shown);
+
+        // Leaving the about page offers the tour; "Show me" shows the seed's one dashboard tooltip.
+        tour.IsUserNavigatingFromAboutPage = true;
+        Assert.True(tour.IsNewFeaturesPopupShowing);
+        await tour.ShowFirstTooltipAsync();
+        var popup = Assert.Single(shown);
+        Assert.Equal(("/dashboard", FeaturePopupButtonType.Finish), (popup.PageRoute, popup.ButtonType));
+        Assert.False(tour.UserHasUnreadFeaturePopups || tour.IsFeaturePopupsEnabled || tour.IsNewFeaturesPopupShowing);
+
+        var acknowledged = await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/acknowledgedpopups");
+        Assert.Equal(popup.Id, (string)Assert.Single(acknowledged!["items"]!.AsArray())!["featurePopupId"]!);
+        await tour.InitializeViewModelAsync();
+        Assert.False(tour.UserHasUnreadFeaturePopups);
     }
 }
