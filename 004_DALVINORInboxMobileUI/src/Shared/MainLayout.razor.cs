@@ -859,6 +859,10 @@ namespace DALVINOR.Inbox.Mobile.UI.Shared
             builder.OpenComponent<MudSnackbarProvider>(18);
             builder.CloseComponent();
 
+            // MudBlazor 7 renders popovers (menus, selects, tooltips) through this provider.
+            builder.OpenComponent<MudPopoverProvider>(47);
+            builder.CloseComponent();
+
             // The update dialog has no close button. It can only be dismissed by its cancel
             // button, and only when that button is visible.
             if (UpdateDialogViewModel.IsUpdateAppDialogShown)

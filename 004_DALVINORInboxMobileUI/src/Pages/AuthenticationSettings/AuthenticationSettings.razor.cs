@@ -1,3 +1,4 @@
+using DALVINOR.Inbox.Mobile.Core.Constants;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Services;
 using DALVINOR.Inbox.Mobile.UI.Controls;
@@ -47,11 +48,11 @@ public partial class AuthenticationSettings : IDisposable
 
     protected async override Task OnInitializedAsync()
     {
-        // Without stored options the form starts with no authentication and the AppMinimizes
+        // Without stored options the form starts with no authentication and the default
         // delay. Setting the type here only seeds the switch flags; it neither vibrates nor raises
         // the change event.
         FormModel.AuthenticationType = ApplicationAuthorizationViewModel.Options?.Type ?? AuthenticationType.None;
-        FormModel.AuthenticationCheckDelay = ApplicationAuthorizationViewModel.Options?.Delay ?? AuthenticationCheckDelay.AppMinimizes;
+        FormModel.AuthenticationCheckDelay = ApplicationAuthorizationViewModel.Options?.Delay ?? AuthorizationConstants.DEFAULT_AUTHORIZATION_CHECK_DELAY;
 
         MainLayoutViewModel.UnSavedSettingsChanges.SettingsNotChanged = true;
 

@@ -527,7 +527,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
             builder.AddComponentParameter(17, "Class", "content-container");
             builder.AddAttribute(18, "ChildContent", (RenderFragment)(contentBuilder =>
             {
-                contentBuilder.OpenComponent<MudSwipeArea>(19);
+                contentBuilder.OpenComponent<SwipeArea>(19);
                 contentBuilder.AddComponentParameter(20, "OnSwipe", new Action<MudBlazor.SwipeDirection>(async direction => await OnSwipe(direction)));
                 contentBuilder.AddAttribute(21, "ChildContent", (RenderFragment)RenderSwipeAreaContent);
                 contentBuilder.CloseComponent();

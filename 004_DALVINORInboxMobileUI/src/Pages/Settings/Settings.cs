@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Color = MudBlazor.Color;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Settings
 {
@@ -279,8 +280,8 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Settings
 			builder.AddAttribute(12, "UnCheckedColor", Color.Tertiary);
 			// The switch shows the view model's value. Each toggle writes straight back to it, and
 			// the messenger subscription re-renders the page when the toggle is updated elsewhere.
-			builder.AddAttribute(13, "Checked", ViewModel.IsNotificationsEnabled);
-			builder.AddAttribute(14, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value =>
+			builder.AddAttribute(13, "Value", ViewModel.IsNotificationsEnabled);
+			builder.AddAttribute(14, "ValueChanged", EventCallback.Factory.Create<bool>(this, value =>
 			{
 				ViewModel.IsNotificationsEnabled = value;
 			}));

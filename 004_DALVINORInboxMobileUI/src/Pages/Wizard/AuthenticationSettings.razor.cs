@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Color = MudBlazor.Color;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Wizard
 {

@@ -14,6 +14,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Size = MudBlazor.Size;
+using Color = MudBlazor.Color;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 
@@ -45,8 +46,8 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
         {
             new()
             {
-                Text = EnumUtilities.GetDescription(DateFilter.All),
-                Value = DateFilter.All
+                Text = EnumUtilities.GetDescription(DateFilter.AnyTime),
+                Value = DateFilter.AnyTime
             },
             new()
             {
@@ -55,18 +56,18 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             },
             new()
             {
-                Text = EnumUtilities.GetDescription(DateFilter.Yesterday),
-                Value = DateFilter.Yesterday
+                Text = EnumUtilities.GetDescription(DateFilter.ThisWeek),
+                Value = DateFilter.ThisWeek
             },
             new()
             {
-                Text = EnumUtilities.GetDescription(DateFilter.Last7Days),
-                Value = DateFilter.Last7Days
+                Text = EnumUtilities.GetDescription(DateFilter.ThisMonth),
+                Value = DateFilter.ThisMonth
             },
             new()
             {
-                Text = EnumUtilities.GetDescription(DateFilter.Last30Days),
-                Value = DateFilter.Last30Days
+                Text = EnumUtilities.GetDescription(DateFilter.Last6Months),
+                Value = DateFilter.Last6Months
             }
         };
 
@@ -169,11 +170,11 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
 
         private void GetDateSubFilter()
         {
-            // The default of 0 selects position 0, which is All, so a fresh install starts
+            // The default of 0 selects position 0, which is AnyTime, so a fresh install starts
             // unfiltered.
             int selectedDateFilterValue = PreferencesService.GetFromDefault<int>("selectedDateSubFilter", 0);
             // The stored number is used both as a list position and as a DateFilter value. The
-            // order of _dateFilterItems must therefore match the enum's numeric values, with All
+            // order of _dateFilterItems must therefore match the enum's numeric values, with AnyTime
             // at position 0. A stored number outside 0..4 throws when indexed.
             _isDefaultDateState = (int)_dateFilterItems[0].Value == (int)_dateFilterItems[selectedDateFilterValue].Value;
             _dateFilterItems[selectedDateFilterValue].Icon = CHECKED_MARK_ICON;
@@ -204,9 +205,9 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             }
         }
 
-        private async Task SelectedFilterClicked(ICollection<object> selectedFilters)
+        private async Task SelectedFilterClicked(IReadOnlyCollection<object> selectedFilters)
         {
-            _selectedFilterValues = selectedFilters;
+            _selectedFilterValues = selectedFilters.ToList();
             string selectedFiltersJson = JsonConvert.SerializeObject(_selectedFilterValues);
             PreferencesService.SetToDefault("selectedFilters", selectedFiltersJson);
 
@@ -299,11 +300,11 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             PreferencesService.SetToDefault<string>("selectedCategorySubFilter", selectedCategoriesId.Any() ? selectedCategoriesIdJson : "");
         }
 
-        private async Task DateFilterApplied(MudListItem selectedItem)
+        private async Task DateFilterApplied(object selectedValue)
         {
             _dateFilterItems.ForEach(s => s.Icon = string.Empty);
-            _dateFilterItems.Find(s => s.Value == selectedItem.Value).Icon = CHECKED_MARK_ICON;
-            _selectedDateFilterValue = selectedItem.Value;
+            _dateFilterItems.Find(s => s.Value == selectedValue).Icon = CHECKED_MARK_ICON;
+            _selectedDateFilterValue = selectedValue;
             _isDefaultDateState = _selectedDateFilterValue == (object)_dateFilterItems[0].Value;
             // Stored as an int so GetDateSubFilter can read it back as a list position.
             PreferencesService.SetToDefault("selectedDateSubFilter", (int)_selectedDateFilterValue);
@@ -347,10 +348,10 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
         private void SetInitialStateOfDateFilter()
         {
             _dateFilterItems.ForEach(s => s.Icon = string.Empty);
-            // Position 0 is All, the unfiltered date choice.
+            // Position 0 is AnyTime, the unfiltered date choice.
             _dateFilterItems[0].Icon = CHECKED_MARK_ICON;
             _selectedDateFilterValue = _dateFilterItems[0].Value;
-            // 0 is the position of All, the same value GetDateSubFilter falls back to.
+            // 0 is the position of AnyTime, the same value GetDateSubFilter falls back to.
             PreferencesService.SetToDefault("selectedDateSubFilter", 0);
             _isDefaultDateState = true;
         }
@@ -390,12 +391,12 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             builder.OpenElement(4, "section");
             builder.AddAttribute(5, "class", FILTER_LAYER_CSS_CLASS);
 
-            builder.OpenComponent<MudChipSet>(6);
-            builder.AddComponentParameter(7, "MultiSelection", true);
+            builder.OpenComponent<MudChipSet<object>>(6);
+            builder.AddComponentParameter(7, "SelectionMode", MudBlazor.SelectionMode.MultiSelection);
             builder.AddComponentParameter(8, "Filter", true);
             builder.AddComponentParameter(9, "SelectedValues", _selectedFilterValues);
             builder.AddComponentParameter(10, "SelectedValuesChanged",
-                EventCallback.Factory.Create<ICollection<object>>(this, SelectedFilterClicked));
+                EventCallback.Factory.Create<IReadOnlyCollection<object>>(this, SelectedFilterClicked));
             builder.AddComponentParameter(11, "ChildContent", (RenderFragment)(chipSetBuilder =>
             {
                 chipSetBuilder.OpenComponent<MudStack>(0);
@@ -476,7 +477,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             builder.AddComponentParameter(33, "OnCloseFilterClicked",
                 EventCallback.Factory.Create<bool>(this, OnDateFilterClicked));
             builder.AddComponentParameter(34, "OnFilterApplyClicked",
-                EventCallback.Factory.Create<MudListItem>(this, DateFilterApplied));
+                EventCallback.Factory.Create<object>(this, DateFilterApplied));
             builder.AddComponentParameter(35, "FilterName", EnumUtilities.GetDescription(NotificationsFilterType.Date));
             builder.AddComponentParameter(36, "IsDateFilter", true);
             builder.CloseComponent();
@@ -487,7 +488,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             // Each chip gets its own region, so the sequence numbers inside can restart at 0 for
             // every call without clashing.
             builder.OpenRegion(region);
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<object>>(0);
             builder.AddComponentParameter(1, "Variant", Variant.Outlined);
             builder.AddComponentParameter(2, "Color", Color.Default);
             builder.AddComponentParameter(3, "SelectedColor", Color.Primary);
@@ -504,7 +505,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             bool isDefaultState, EventCallback<MouseEventArgs> onClick, string id)
         {
             builder.OpenRegion(region);
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<object>>(0);
             builder.AddComponentParameter(1, "Variant", Variant.Outlined);
             // A drop-down chip is coloured only while its panel holds a non-default choice.
             builder.AddComponentParameter(2, "Color", isDefaultState ? Color.Default : Color.Primary);

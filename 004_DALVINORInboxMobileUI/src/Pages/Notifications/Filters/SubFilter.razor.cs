@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Color = MudBlazor.Color;
 
 namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
 {
@@ -34,7 +35,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
         public EventCallback<bool> OnCloseFilterClicked { get; set; }
 
         [Parameter]
-        public EventCallback<MudListItem> OnFilterApplyClicked { get; set; }
+        public EventCallback<object> OnFilterApplyClicked { get; set; }
 
         [Parameter]
         public EventCallback<InnerFilter> OnCalendarFilterApplyClicked { get; set; }
@@ -73,20 +74,20 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
         private async Task OnCategoryFilterApply(InnerFilter selectedItem)
         {
             // Category choices go out through OnCalendarFilterApplyClicked and carry the
-            // InnerFilter itself, not a MudListItem.
+            // InnerFilter itself, not a list value.
             await OnCalendarFilterApplyClicked.InvokeAsync(selectedItem);
         }
 
-        private async Task OnDateFilterApply(MudListItem selectedItem)
+        private async Task OnDateFilterApply(object selectedValue)
         {
-            // Reports only a non-null item whose value differs from the last reported one. The
+            // Reports only a non-null value that differs from the last reported one. The
             // comparison is on object, so it compares references, not values.
             // SelectedDateFilterValue is updated by the SelectedValueChanged handler in
             // BuildPopover.
-            if (selectedItem != null && _previousDateFilterValue != SelectedDateFilterValue)
+            if (selectedValue != null && _previousDateFilterValue != SelectedDateFilterValue)
             {
                 _previousDateFilterValue = SelectedDateFilterValue;
-                await OnFilterApplyClicked.InvokeAsync(selectedItem);
+                await OnFilterApplyClicked.InvokeAsync(selectedValue);
             }
         }
         #endregion Event Methods
@@ -146,22 +147,24 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
 
             if (IsDateFilter)
             {
-                builder.OpenComponent<MudList>(30);
+                builder.OpenComponent<MudList<object>>(30);
                 builder.AddComponentParameter(31, "Color", Color.Default);
                 builder.AddComponentParameter(32, "Clickable", true);
-                builder.AddComponentParameter(33, "SelectedItemChanged", EventCallback.Factory.Create<MudListItem>(this, OnDateFilterApply));
                 builder.AddComponentParameter(34, "SelectedValue", SelectedDateFilterValue);
-                // The parameter is written locally so the next OnDateFilterApply compares against
-                // the newly selected value. A parent re-render that passes the parameter replaces
-                // it again.
-                builder.AddComponentParameter(35, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, value => SelectedDateFilterValue = value));
+                // The parameter is written locally so OnDateFilterApply compares against the newly
+                // selected value. A parent re-render that passes the parameter replaces it again.
+                builder.AddComponentParameter(35, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, value =>
+                {
+                    SelectedDateFilterValue = value;
+                    return OnDateFilterApply(value);
+                }));
                 builder.AddAttribute(36, "ChildContent", (RenderFragment)(listBuilder =>
                 {
                     // FilterItems must be non-null whenever the popover renders, because a foreach
                     // over null throws NullReferenceException.
                     foreach (InnerFilter filter in FilterItems)
                     {
-                        listBuilder.OpenComponent<MudListItem>(37);
+                        listBuilder.OpenComponent<MudListItem<object>>(37);
                         listBuilder.AddComponentParameter(38, "Class", "list-item");
                         listBuilder.AddComponentParameter(39, "Text", filter.Text);
                         listBuilder.AddComponentParameter(40, "Value", (object)filter.Value);
@@ -176,14 +179,14 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             }
             else
             {
-                builder.OpenComponent<MudList>(45);
+                builder.OpenComponent<MudList<object>>(45);
                 builder.AddComponentParameter(46, "Color", Color.Default);
                 builder.AddComponentParameter(47, "Clickable", true);
                 builder.AddAttribute(48, "ChildContent", (RenderFragment)(listBuilder =>
                 {
                     foreach (InnerFilter item in FilterItems)
                     {
-                        listBuilder.OpenComponent<MudListItem>(49);
+                        listBuilder.OpenComponent<MudListItem<object>>(49);
                         listBuilder.AddComponentParameter(50, "Class", "list-item");
                         listBuilder.AddComponentParameter(51, "Text", item.Text);
                         listBuilder.AddComponentParameter(52, "Value", (object)item.Value);
