@@ -31,14 +31,7 @@ public class AppContainerTests
         var failures = await MainThread.InvokeOnMainThreadAsync(() =>
         {
             var application = new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
-            try
-            {
-                application.OnCreate();
-            }
-            catch (Microsoft.Maui.Controls.Xaml.XamlParseException)
-            {
-                // The container is built before the App, whose XAML (ApplicationStyles) issue 11 brings.
-            }
+            application.OnCreate();
             using var scope = application.Services.CreateScope();
             var failed = new List<string>();
             foreach (var type in registered)

@@ -127,16 +127,13 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.AppConfiguration
             var currentResourceDictionaries = _themeResourceProvider.GetCurrentRecourceDictionalry();
             if (currentResourceDictionaries != null) 
             {
-                if (userConfiguration.IsDark)
+                // The theme dictionary merged before (App.xaml's light one at start) makes way for
+                // the chosen one, so the views read one theme.
+                foreach (var theme in currentResourceDictionaries.Where(d => d is UI.Resources.Themes.LightTheme or UI.Resources.Themes.DarkTheme).ToList())
                 {
-                    currentResourceDictionaries.Remove(new UI.Resources.Themes.LightTheme());
-                    currentResourceDictionaries.Add(new UI.Resources.Themes.DarkTheme());
+                    currentResourceDictionaries.Remove(theme);
                 }
-                else 
-                {
-                    currentResourceDictionaries.Remove(new UI.Resources.Themes.DarkTheme());
-                    currentResourceDictionaries.Add(new UI.Resources.Themes.LightTheme());
-                }
+                currentResourceDictionaries.Add(userConfiguration.IsDark ? new UI.Resources.Themes.DarkTheme() : new UI.Resources.Themes.LightTheme());
             }
 
             var appPreferences = JsonConvert.SerializeObject(userConfiguration);
