@@ -5,6 +5,7 @@ using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Infrastructure.Logger;
+using DALVINOR.Inbox.Mobile.Infrastructure.ServiceMonitor;
 using DALVINOR.Inbox.Mobile.Tests.Server;
 using DALVINOR.Inbox.Mobile.UI;
 using DALVINOR.Inbox.Mobile.UI.Controls;
@@ -78,6 +79,8 @@ public class XamlViewsTests
         layout.ManageableAppItems.Add(new ManageableAppItemData { ItemType = SideMenuItemType.MenuSectionSeparator, ItemDefaultGroup = 1 });
 
         var contactList = Get<IContactListPageService>().GetContactListPage(new FlyoutPage());
+        layout.IncidentsViewModel = Get<FeedbackViewModel>(); // as MainLayout sets it
+        layout.IncidentsViewModel.Incidents.Add(new IncidentViewModel("No Internet", "Offline", Severity.Critical, 1, DateTimeOffset.Now));
         var feedback = new FeedbackPage(layout, layout.IncidentsViewModel, navigation, logger, services);
         var sounds = new SelectNotificationSoundPage(Get<NotificationsSoundManagingViewModel>(), layout, navigation,
             new NotificationCategory { NotificationSubCategories = [] }, null, NotificationEntityType.NotificationCategory, Get<IStatusBarService>());
@@ -131,6 +134,7 @@ public class XamlViewsTests
             }
         }
 
+        Assert.IsType<IncidentView>(Assert.Single(feedback.FindByName<StackLayout>("IncidentsCollection").Children));
         // ApplicationStyles' templates: the app managing rows (header, app, divider; the page on top
         // keeps its binding context), a sound, the side menu entries.
         var rows = pages[^1].FindByName<StackLayout>("slApps").Children;
