@@ -112,7 +112,9 @@ public class LocalMetadataRepository : ILocalMetadataRepository
     public async Task DeletePageMetadata(string[] ids)
     {
         var conn = await _documentPageDatabase.GetTableQuery();
-        await conn.DeleteAsync(x => ids.Contains(x.DocumentId));
+        // Enumerable.Contains, which sqlite-net turns into an IN list (an array's own Contains
+        // binds to a span that it cannot translate).
+        await conn.DeleteAsync(x => Enumerable.Contains(ids, x.DocumentId));
     }
 
     /// <summary>

@@ -111,7 +111,10 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Repositories
         /// </summary>
         private async Task<HttpResponseMessage> SendQuedMessage(HttpRequestMessage httpRequestMessage, HttpCompletionOption httpCompletionOption, CancellationToken cancellationToken)
         {
-            var response = new TaskCompletionSource<HttpResponseMessage>();
+            // The caller resumes on the thread pool, not inline on the queue's single worker: run
+            // there, the caller's work (and the queue loop it returns to) would keep that worker
+            // from serving any later send.
+            var response = new TaskCompletionSource<HttpResponseMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             _queueService.EnqueueSingularTask(
                 async () =>

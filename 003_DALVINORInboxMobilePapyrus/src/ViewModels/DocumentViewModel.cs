@@ -118,6 +118,8 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
 
             _cancelAction.Cancel();
             _cancelAction = null;
+            // The display refresh that the cancelled run ends with must not start it again.
+            _isFirstAttempt = true;
 
             // Restores the state from the record dates. A cancelled run has not advanced
             // LastSyncronized, so it normally returns to RequiresUpdate.

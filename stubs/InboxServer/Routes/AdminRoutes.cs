@@ -45,7 +45,7 @@ public static class AdminRoutes
             JsonObject document = PapyrusRoutes.Document(description, content);
             state.Write(data =>
             {
-                data.RecordsOf("documents").Add(new TableRow { Item = document });
+                data.RecordsOf("documents").Add(new TableRow { Item = (JsonObject)document.DeepClone() });
                 return true;
             });
             document.Remove("documentStream");

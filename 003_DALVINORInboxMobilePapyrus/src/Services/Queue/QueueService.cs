@@ -54,8 +54,8 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Services.Queue
             if (_workerTasks != null && _workerTasks.Any())
             {
                 // Waiting with the already cancelled token means this await does not wait for the
-                // workers to finish.
-                await Task.WhenAll(_workerTasks).WaitAsync(_cancellationTokenSource!.Token);
+                // workers to finish; its cancellation is not thrown, so Stop goes on to clean up.
+                await Task.WhenAll(_workerTasks).WaitAsync(_cancellationTokenSource!.Token).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
             }
 
             _requestQueue?.Dispose();
