@@ -94,7 +94,8 @@ public class SignInAndApiClientsTests(InboxServerFixture server)
             Fake<IPreferencesService>.Create(), new PapyrusHttpClientProvider(new HttpClient()), Fake<ILogger>.Create());
 
         var documents = await repository.FetchMetadata();
-        Assert.Equal(["Fatigue Risk Guide", "Pay Rates 2024", "Safety Bulletin 24-01"], documents.Select(d => d.Title).Order());
+        // The seeded documents (tests may add more through the admin route).
+        Assert.Superset(new HashSet<string> { "Fatigue Risk Guide", "Pay Rates 2024", "Safety Bulletin 24-01" }, documents.Select(d => d.Title).ToHashSet());
         Assert.All(documents, d => Assert.True(d.Size > 0 && d.Path.EndsWith($"/{d.Name}")));
 
         var added = new FavoritesModel();
