@@ -305,6 +305,12 @@ public sealed class AndroidDevice
     });
 
     /// <summary>
+    /// Whether the app has finished what it began on the UI thread: no async lifecycle method
+    /// (OnCreate, OnResume...) still running and no work queued there.
+    /// </summary>
+    public bool IsIdle => UiThread.Instance.IsIdle;
+
+    /// <summary>
     /// Sends the app to the background (Home): its activity is paused and stopped.
     /// </summary>
     public Task MoveToBackgroundAsync() => MainThread.InvokeOnMainThreadAsync(Background);

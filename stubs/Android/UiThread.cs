@@ -1,7 +1,8 @@
 // Stand-in for the Android host's main looper: the app's one UI thread, which runs queued work
 // in order and is the SynchronizationContext of what it runs (so awaits there come back to it),
-// and the MAUI dispatcher over it. An exception escaping queued work would end the app on a phone;
-// here it is printed and kept on the device.
+// and the MAUI dispatcher over it. It counts the async void methods running on it (the lifecycle
+// methods the app overrides), so a host can wait until the app's own work is done. An exception
+// escaping queued work would end the app on a phone; here it is printed and kept on the device.
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using Microsoft.Maui.Dispatching;
@@ -12,6 +13,8 @@ internal sealed class UiThread : SynchronizationContext
 {
     private readonly BlockingCollection<(SendOrPostCallback Callback, object State)> _queue = new();
     private readonly Thread _thread;
+    private int _operations;
+    private int _pending;
 
     private UiThread()
     {
@@ -23,7 +26,20 @@ internal sealed class UiThread : SynchronizationContext
 
     public bool IsCurrent => Thread.CurrentThread == _thread;
 
-    public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state));
+    /// <summary>
+    /// Nothing queued or running, and no async void method begun here still running.
+    /// </summary>
+    public bool IsIdle => Volatile.Read(ref _operations) == 0 && Volatile.Read(ref _pending) == 0;
+
+    public override void OperationStarted() => Interlocked.Increment(ref _operations);
+
+    public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
+
+    public override void Post(SendOrPostCallback d, object state)
+    {
+        Interlocked.Increment(ref _pending);
+        _queue.Add((d, state));
+    }
 
     public override void Send(SendOrPostCallback d, object state)
     {
@@ -69,6 +85,10 @@ internal sealed class UiThread : SynchronizationContext
             {
                 Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{exception}");
                 AndroidHost.Device.UnhandledExceptionOnUiThread(exception);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref _pending);
             }
         }
     }
