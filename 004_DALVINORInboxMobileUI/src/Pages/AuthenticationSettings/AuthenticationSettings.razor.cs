@@ -96,11 +96,18 @@ public partial class AuthenticationSettings : IDisposable
     }
 
     /// <summary>
-    /// Starts false, so Save stays disabled until the PIN inputs group reports valid.
+    /// Starts false, so Save stays disabled until the PIN inputs group reports valid. A new PIN,
+    /// entered and confirmed, is a change to save even where type and delay stay as loaded.
     /// </summary>
     private void HandleChangingValidStatus(bool e)
     {
         IsPinCodeInputsValid = e;
+
+        if (e && FormModel.IsPinCodeEnabled)
+        {
+            MainLayoutViewModel.UnSavedSettingsChanges.SettingsNotChanged = false;
+            MainLayoutViewModel.UnSavedSettingsChanges.IsBlazorPage = true;
+        }
     }
 
     public void Dispose()
