@@ -37,20 +37,24 @@ namespace DALVINOR.Inbox.Mobile.Tests.Jobs;
 public class AuthJobsTests(InboxServerFixture server)
 {
     /// <summary>
-    /// A fresh phone: the app started, then signed in from its sign-in page's view model. A phone
-    /// runs the app in its own process: the apps of earlier tests stop hearing the process-wide
-    /// messenger (sign-out reaches every MainLayout through it).
+    /// A fresh phone with the app started. A phone runs the app in its own process: the apps of
+    /// earlier tests stop hearing the process-wide messenger (sign-out reaches every MainLayout
+    /// through it).
     /// </summary>
-    private static async Task<(AndroidDevice Device, BlazorWebView View, string Route)> SignInAsync(string employeeNumber, string password)
+    private static async Task<(AndroidDevice Device, BlazorWebView View)> LaunchAsync()
     {
         WeakReferenceMessenger.Default.Reset();
         AndroidDevice device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
-        BlazorWebView view = await AppStart.LaunchAsync(device);
+        return (device, await AppStart.LaunchAsync(device));
+    }
+
+    /// <summary>Signs in from the sign-in page's view model and goes on to the route it gives, as the page does.</summary>
+    private static async Task<string> SignInAsync(BlazorWebView view, string employeeNumber, string password)
+    {
         var authorization = view.Services.GetRequiredService<AuthorizationViewModel>();
         string route = await MainThread.InvokeOnMainThreadAsync(() => authorization.Authorize(employeeNumber, password));
-        // As the sign-in page goes on to the route it gives.
         await view.RenderAsync(route);
-        return (device, view, route);
+        return route;
     }
 
     /// <summary>The user's live rows of a table ("Tables") or a kind of record ("Records") in the server's state.</summary>
@@ -120,14 +124,15 @@ public class AuthJobsTests(InboxServerFixture server)
             }
         }
 
-        var (device, view, route) = await SignInAsync("100001", "wrong");
-        Assert.Equal("/login", route);
+        var (device, view) = await LaunchAsync();
+        var layout = view.Services.GetRequiredService<MainLayoutViewModel>();
+        Assert.Equal("/login", await MainThread.InvokeOnMainThreadAsync(() => view.Services.GetRequiredService<AuthorizationViewModel>().Authorize("100001", "wrong")));
+        // The failed sign-in also signs out whatever was left (SignOutMessage), back to this page.
+        await UntilAsync(() => layout.CurrentPageName == "Login");
         Assert.Null(await view.Services.GetRequiredService<IUserAccountService>().GetUserAccountAsync());
 
-        route = await MainThread.InvokeOnMainThreadAsync(() => view.Services.GetRequiredService<AuthorizationViewModel>().Authorize("100001", "Inbox#2024"));
-
-        Assert.Equal("/wizard/1", route);
-        Assert.Contains("Welcome to the NEW DALVINOR Pilot Application!", await view.RenderAsync(route));
+        Assert.Equal("/wizard/1", await SignInAsync(view, "100001", "Inbox#2024"));
+        Assert.Contains("Welcome to the NEW DALVINOR Pilot Application!", await view.RenderAsync());
         var account = await view.Services.GetRequiredService<IUserAccountService>().GetUserAccountAsync();
         Assert.Equal(("100001", "Inbox#2024", "apaempid: 100001"), (account.EmployeeNumber, account.DalvinorPassword, account.AccessTokenInfo.UserId));
         Assert.True(view.Services.GetRequiredService<IPreferencesService>().IsLoggedIn);
@@ -148,16 +153,17 @@ public class AuthJobsTests(InboxServerFixture server)
             (await http.PutAsJsonAsync($"/api/v1.0/currentUser/configurations/{configuration["id"]}", configuration)).EnsureSuccessStatusCode();
         }
 
-        var (_, _, route) = await SignInAsync("100002", "Inbox#2025");
+        var (_, view) = await LaunchAsync();
 
-        Assert.Equal("/wizard/1", route);
+        Assert.Equal("/wizard/1", await SignInAsync(view, "100002", "Inbox#2025"));
         Assert.True(ServerRows("Tables", "configurations", "100002").Single()["loggedInFromDalvinorMobile"]!.GetValue<bool>());
     }
 
     [Fact]
     public async Task Wizard_PreferencesAreSavedToTheServer_FinishOpensTheDashboard()
     {
-        var (_, view, _) = await SignInAsync("100001", "Inbox#2024");
+        var (_, view) = await LaunchAsync();
+        await SignInAsync(view, "100001", "Inbox#2024");
         JsonNode Configuration() => ServerRows("Tables", "configurations", "100001").Single();
         var seeded = Configuration().AsObject();
         var theme = view.Services.GetRequiredService<ManageApplicationThemeViewModel>();
@@ -194,7 +200,8 @@ public class AuthJobsTests(InboxServerFixture server)
     [Fact]
     public async Task AuthenticationSettings_SaveTypeDelayAndPin_ThenANewPinAlone()
     {
-        var (_, view, _) = await SignInAsync("100002", "Inbox#2025");
+        var (_, view) = await LaunchAsync();
+        await SignInAsync(view, "100002", "Inbox#2025");
         var appLock = view.Services.GetRequiredService<ApplicationAuthorizationViewModel>();
         using var context = PagesOf(view);
 
@@ -224,7 +231,8 @@ public class AuthJobsTests(InboxServerFixture server)
     [Fact]
     public async Task AppLock_PinAskedOnResumeAfterTheDelay_WrongPinsCountDown_TheLastSignsOut()
     {
-        var (device, view, _) = await SignInAsync("100002", "Inbox#2025");
+        var (device, view) = await LaunchAsync();
+        await SignInAsync(view, "100002", "Inbox#2025");
         var appLock = view.Services.GetRequiredService<ApplicationAuthorizationViewModel>();
         await appLock.SetAuthorizationOptionsAsync(AuthenticationType.PinCode, AuthenticationCheckDelay.FiveMinutes, "1234");
 
@@ -247,12 +255,16 @@ public class AuthJobsTests(InboxServerFixture server)
         await UntilAsync(() => navigation.Uri.EndsWith("/login"));
         Assert.Null(appLock.Options);
         Assert.Null(await view.Services.GetRequiredService<IUserAccountService>().GetUserAccountAsync());
+
+        // Signed in again, the user is sent to the authentication settings for a new lock.
+        Assert.Equal("/auth-settings", await SignInAsync(view, "100002", "Inbox#2025"));
     }
 
     [Fact]
     public async Task AppLock_BiometricIsAskedAgainUntilItSucceeds()
     {
-        var (device, view, _) = await SignInAsync("100002", "Inbox#2025");
+        var (device, view) = await LaunchAsync();
+        await SignInAsync(view, "100002", "Inbox#2025");
         var appLock = view.Services.GetRequiredService<ApplicationAuthorizationViewModel>();
         var fingerprint = CrossFingerprint.Device;
         var shown = new List<bool>();
@@ -285,7 +297,8 @@ public class AuthJobsTests(InboxServerFixture server)
     [Fact]
     public async Task SignOut_ClearsAccountTokensPreferencesOfflineDbAndPushInstallation_ThenSignInWorksAgain()
     {
-        var (device, view, _) = await SignInAsync("100002", "Inbox#2025");
+        var (device, view) = await LaunchAsync();
+        await SignInAsync(view, "100002", "Inbox#2025");
         var preferences = view.Services.GetRequiredService<IPreferencesService>();
         var appLock = view.Services.GetRequiredService<ApplicationAuthorizationViewModel>();
         await appLock.SetAuthorizationOptionsAsync(AuthenticationType.PinCode, AuthenticationCheckDelay.FiveMinutes, "1234");
@@ -306,8 +319,7 @@ public class AuthJobsTests(InboxServerFixture server)
         Assert.False(File.Exists(database));
         Assert.DoesNotContain(ServerRows("Records", "installations", "100002"), i => i["installationId"]!.ToString() == device.AndroidId);
 
-        string route = await MainThread.InvokeOnMainThreadAsync(() => view.Services.GetRequiredService<AuthorizationViewModel>().Authorize("100002", "Inbox#2025"));
-        Assert.Equal("/dashboard", route);
+        Assert.Equal("/dashboard", await SignInAsync(view, "100002", "Inbox#2025"));
         Assert.True(File.Exists(database));
     }
 }
