@@ -27,12 +27,22 @@ public class MopupService : IPopupNavigation
     }
 
     /// <summary>
-    /// Opens the popup over everything else; it belongs to the application, whose resources it
-    /// uses.
+    /// Opens the popup over everything else, as a logical child of the window's page (the
+    /// application where there is no window yet): it inherits that page's binding context (the
+    /// app's popups bind to MainPage's view model through RelativeSource AncestorType) and uses
+    /// the application's resources.
     /// </summary>
     public Task PushAsync(PopupPage page, bool animate = true)
     {
-        page.Parent = Application.Current;
+        Element host = Application.Current?.Windows.FirstOrDefault()?.Page;
+        if (host != null)
+        {
+            host.AddLogicalChild(page);
+        }
+        else
+        {
+            page.Parent = Application.Current;
+        }
         lock (_stack)
         {
             _stack.Add(page);
@@ -58,7 +68,7 @@ public class MopupService : IPopupNavigation
             _stack.RemoveAt(_stack.Count - 1);
         }
 
-        page.Parent = null;
+        Detach(page);
         return Task.CompletedTask;
     }
 
@@ -73,6 +83,15 @@ public class MopupService : IPopupNavigation
             }
         }
 
+        Detach(page);
+    }
+
+    private static void Detach(PopupPage page)
+    {
+        if (page.Parent is Page host)
+        {
+            host.RemoveLogicalChild(page);
+        }
         page.Parent = null;
     }
 }

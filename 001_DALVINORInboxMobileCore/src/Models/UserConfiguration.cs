@@ -20,11 +20,13 @@ namespace DALVINOR.Inbox.Mobile.Core.Models
         public void UpdateThemeProperties(UserConfiguration userConfiguration)
         {
             // Equals here is reference equality, so only passing this same instance skips the
-            // copy. Only the theme, dark mode and font size are copied.
+            // copy. Only the theme, dark mode, whether the theme follows the device, and font size
+            // are copied.
             if (!Equals(userConfiguration))
             {
                 Theme = userConfiguration.Theme;
                 IsDark = userConfiguration.IsDark;
+                IsAutoThemeEnabled = userConfiguration.IsAutoThemeEnabled;
                 FontSize = userConfiguration.FontSize;
             }
         }

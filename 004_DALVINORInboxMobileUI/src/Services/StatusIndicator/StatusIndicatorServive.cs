@@ -277,8 +277,10 @@ public class StatusIndicatorServive : IStatusIndicatorServive, IDisposable
         {
             ThemeViewModel.Initialize(_themeResourceProvider);
             // Set from the provider before the runner starts, so the first iteration can poll at
-            // once instead of waiting a full interval for a connectivity message.
+            // once and show what it finds instead of waiting for a connectivity message (none is
+            // sent while the device stays online).
             IsOnline = _internetState.IsOnline;
+            Status = IsOnline ? StatusIndicatorType.Online : StatusIndicatorType.Offline;
             InitFetchStatusRunner(_incidentsService);
         }
         catch (Exception ex)
