@@ -81,6 +81,21 @@ public class SettingsJobsTests(InboxServerFixture server)
         return context;
     }
 
+    /// <summary>
+    /// The theme page, once its theme control has applied the stored theme in the background as it
+    /// does on opening (a user sees the page before choosing).
+    /// </summary>
+    private static async Task<IRenderedComponent<ManageApplicationTheme>> RenderThemePageAsync(BunitContext context)
+    {
+        var applied = new TaskCompletionSource();
+        var listener = new object();
+        WeakReferenceMessenger.Default.Register<UserConfigurationUpdatedMessage>(listener, (_, _) => applied.TrySetResult());
+        var page = context.Render<ManageApplicationTheme>();
+        await applied.Task.WaitAsync(TimeSpan.FromSeconds(15));
+        WeakReferenceMessenger.Default.UnregisterAll(listener);
+        return page;
+    }
+
     /// <summary>The modal page on top, read on the UI thread.</summary>
     private static Page Top() =>
         MainThread.InvokeOnMainThreadAsync(() => Application.Current!.MainPage!.Navigation.ModalStack.LastOrDefault()).GetAwaiter().GetResult();
@@ -115,6 +130,9 @@ public class SettingsJobsTests(InboxServerFixture server)
         (await http.PostAsJsonAsync("/api/v1.0/currentUser/subscriptions", new { id = "s-100002-contract", userId = UserId, notificationSubCategoryId = "sub-contract", isActive = true, isHighPriority = false, sound = "click" })).EnsureSuccessStatusCode();
         (await http.PutAsJsonAsync("/api/v1.0/installations", new { installationId = "other-phone", platform = "fcmv1", pushChannel = "token" })).EnsureSuccessStatusCode();
         var (view, _) = await SignedInStartAsync();
+        var layout = Get<MainLayoutViewModel>(view);
+        // Opened from the wizard's notification step, as it does.
+        layout.IsNavigatedFromWizard = true;
         var (viewModel, page) = await OpenManageNotificationsAsync(view);
         var union = viewModel.Categories.Single(category => category.Name == "Union News");
         Assert.True(union.IsChecked);
@@ -122,7 +140,7 @@ public class SettingsJobsTests(InboxServerFixture server)
         // The info button explains the workflow, in the app's theme.
         await OnMain(() => page.FindByName<ImageButton>("imgBtnInfo").SendClicked());
         var info = Popup<WorkflowInfoPopupPage>();
-        Assert.Same(Get<MainLayoutViewModel>(view), info.BindingContext);
+        Assert.Same(layout, info.BindingContext);
         await OnMain(() => info.FindByName<ImageButton>("imgBtnGoBack").SendClicked());
         Assert.Null(Popup<WorkflowInfoPopupPage>());
 
@@ -142,6 +160,7 @@ public class SettingsJobsTests(InboxServerFixture server)
         await WaitAsync(() => File.ReadAllText(server.StateFile).Contains("\"other-phone\",\"action\":\"refreshSubscriptions\""), "the other phone is asked to synchronize");
         var saved = await RowAsync(http, "subscriptions", "s-100002-contract");
         Assert.Equal((true, true, "click"), ((bool)saved["isActive"]!, (bool)saved["isHighPriority"]!, (string)saved["sound"]!));
+        Assert.False(layout.IsNavigatedFromWizard);
     }
 
     [Fact]
@@ -209,7 +228,7 @@ public class SettingsJobsTests(InboxServerFixture server)
         Assert.Contains(Application.Current!.Resources.MergedDictionaries, dictionary => dictionary is DALVINOR.Inbox.Mobile.UI.Resources.Themes.DarkTheme);
 
         var context = Blazor(view);
-        var theme = context.Render<ManageApplicationTheme>();
+        var theme = await RenderThemePageAsync(context);
         Assert.Contains("interface in:  Auto", theme.Markup);
         await theme.FindAll("input.mud-radio-input")[1].ClickAsync(new());
         await WaitAsync(() => !layout.UserApplicationConfiguration.IsDark && !layout.UnSavedSettingsChanges.SettingsNotChanged, "the light theme is shown");
@@ -236,6 +255,32 @@ public class SettingsJobsTests(InboxServerFixture server)
         await size.Find("#save-button").ClickAsync(new());
         await WaitAsync(() => (int)RowAsync(http, "configurations", "c-100002").Result["fontSize"]! == 2, "the size is saved");
         Assert.Equal(1, (int)(await RowAsync(http, "configurations", "c-100002"))["theme"]!);
+    }
+
+    [Fact]
+    public async Task DiscardingAnUnsavedThemeOnLeavingRestoresTheThemeBefore()
+    {
+        var (view, _) = await SignedInStartAsync();
+        var http = ServerAsUser();
+        string before = (await RowAsync(http, "configurations", "c-100002")).ToJsonString();
+        var layout = Get<MainLayoutViewModel>(view);
+        // Settings names the page and navigates to it.
+        layout.CurrentPageName = "Theme";
+        // As the navigation interceptor sets the bar for the route: back, no settings and inbox buttons.
+        layout.ExpandNavMenu(useBackButton: true, noSettingAndInboxButtons: true);
+        await using var context = Blazor(view);
+        var theme = await RenderThemePageAsync(context);
+        await theme.FindAll("input.mud-radio-input")[2].ClickAsync(new());
+        await WaitAsync(() => layout.UserApplicationConfiguration.IsDark, "the dark theme is shown");
+
+        // Back (the bar's button, or the device's): the unsaved change asks first.
+        await OnMain(() => WeakReferenceMessenger.Default.Send(new BlazorPageBackButtonPressedMessage()));
+        await WaitAsync(() => Popup<SettingsUnsavedChangesPopupPage>() != null, "leaving asks first");
+        await OnMain(() => Popup<SettingsUnsavedChangesPopupPage>().GetVisualTreeDescendants().OfType<Button>().Single(button => button.Text == "Discard & Leave").SendClicked());
+
+        await WaitAsync(() => !layout.UserApplicationConfiguration.IsDark, "the theme before is back");
+        Assert.Null(Popup<SettingsUnsavedChangesPopupPage>());
+        Assert.Equal(before, (await RowAsync(http, "configurations", "c-100002")).ToJsonString());
     }
 
     [Fact]

@@ -102,6 +102,8 @@ public partial class ManageNotificationsPage : ContentPage
         {
             _viewModel.SaveSelectedCategories.Execute(null);
         });
+
+        _viewModel.OnCategoriesSaved += HandleCategoriesSaved;
     }
 
     protected override void OnDisappearing()
