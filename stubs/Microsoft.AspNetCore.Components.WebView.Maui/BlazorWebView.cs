@@ -75,7 +75,7 @@ public class BlazorWebView : View
     {
         Services = services.CreateAsyncScope().ServiceProvider;
         _navigationManager = (BlazorWebViewNavigationManager)Services.GetRequiredService<NavigationManager>();
-        _renderer = new WebViewRenderer(Services, Services.GetService<ILoggerFactory>() ?? NullLoggerFactory.Instance);
+        _renderer = new WebViewRenderer(Services, Services.GetService<ILoggerFactory>() ?? NullLoggerFactory.Instance, Dispatcher);
         _navigationManager.Attach(_renderer);
 
         var webView = new global::Android.Webkit.WebView(global::Android.App.Application.Context);

@@ -20,11 +20,18 @@ internal sealed class WebViewRenderer : StaticHtmlRenderer
     private readonly List<Exception> _exceptions = new();
     private readonly ILogger _logger;
 
-    public WebViewRenderer(IServiceProvider serviceProvider, ILoggerFactory loggerFactory)
+    public WebViewRenderer(IServiceProvider serviceProvider, ILoggerFactory loggerFactory, Microsoft.Maui.Dispatching.IDispatcher dispatcher)
         : base(serviceProvider, loggerFactory)
     {
         _logger = loggerFactory.CreateLogger<BlazorWebView>();
+        Dispatcher = new ViewDispatcher(dispatcher);
     }
+
+    /// <summary>
+    /// The view's UI thread, as in a web view: components render there, so the app's code may
+    /// render (StateHasChanged) from work it runs on the main thread.
+    /// </summary>
+    public override Dispatcher Dispatcher { get; }
 
     protected override RendererInfo RendererInfo { get; } = new("WebView", isInteractive: true);
 
@@ -96,6 +103,46 @@ internal sealed class WebViewRenderer : StaticHtmlRenderer
         if (first != null)
         {
             ExceptionDispatchInfo.Capture(first).Throw();
+        }
+    }
+}
+
+/// <summary>
+/// Blazor's dispatcher over the view's MAUI dispatcher: work runs at once on the UI thread, and is
+/// queued there from any other thread.
+/// </summary>
+internal sealed class ViewDispatcher(Microsoft.Maui.Dispatching.IDispatcher dispatcher) : Dispatcher
+{
+    public override bool CheckAccess() => !dispatcher.IsDispatchRequired;
+
+    public override Task InvokeAsync(Action workItem) => InvokeAsync(() =>
+    {
+        workItem();
+        return true;
+    });
+
+    public override Task InvokeAsync(Func<Task> workItem) => InvokeAsync(async () =>
+    {
+        await workItem();
+        return true;
+    });
+
+    public override Task<TResult> InvokeAsync<TResult>(Func<TResult> workItem) => InvokeAsync(() => Task.FromResult(workItem()));
+
+    public override Task<TResult> InvokeAsync<TResult>(Func<Task<TResult>> workItem)
+    {
+        if (!CheckAccess())
+        {
+            return Microsoft.Maui.Dispatching.DispatcherExtensions.DispatchAsync(dispatcher, workItem);
+        }
+
+        try
+        {
+            return workItem();
+        }
+        catch (Exception exception)
+        {
+            return Task.FromException<TResult>(exception);
         }
     }
 }

@@ -17,7 +17,9 @@ public static class TascRoutes
 
     /// <summary>
     /// A token for the resource asked for when the password is the user's password of that
-    /// system; invalid_grant otherwise.
+    /// system; otherwise invalid_grant, with no description (the app's TokenInfo carries the
+    /// description in place of the error when there is one, and tells a changed password by
+    /// "invalid_grant").
     /// </summary>
     private static async Task<IResult> Token(HttpContext http, ServerState state, Func<UserRecord, string> password)
     {
@@ -25,7 +27,7 @@ public static class TascRoutes
         UserRecord user = state.Read(data => data.FindUser(AdfsRoutes.EmployeeNumber(form["username"])));
         if (form["grant_type"] != "password" || user == null || password(user) != form["password"])
         {
-            return AdfsRoutes.Error("invalid_grant", "Invalid user id or password.");
+            return Results.Json(new { error = "invalid_grant" }, statusCode: StatusCodes.Status400BadRequest);
         }
         JsonObject claims = AdfsRoutes.UserClaims(http, user, form["username"]);
         claims["aud"] = form["resource"].ToString();

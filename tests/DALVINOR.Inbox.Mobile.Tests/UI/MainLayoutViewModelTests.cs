@@ -91,24 +91,24 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
         await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
 
         // The user's order within a group, moves between groups, and hidden apps kept in place.
-        Assert.Equal(["Sentinel Admin", "Inbox", "Sentinel"], GroupTitles(viewModel, 1));
+        Assert.Equal(["Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs"], GroupTitles(viewModel, 1));
         Assert.Equal(["Papyrus"], GroupTitles(viewModel, 2));
         Assert.Equal(["Logbook"], GroupTitles(viewModel, 5));
         Assert.True(viewModel.AllSortedNavMenuItems.Single(item => item.Title == "Sentinel").IsHidden);
 
         // The dashboard and the APPS section show the visible apps of group 1 only.
-        Assert.Equal(["Sentinel Admin", "Inbox"], viewModel.DashboardItems.Select(item => item.Title));
-        Assert.Equal(["Sentinel Admin", "Inbox"], viewModel.AppsGroupItemsInBlazorSidebar.Select(item => item.Title));
+        Assert.Equal(["Sentinel Admin", "Inbox", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
+        Assert.Equal(["Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs"], viewModel.AppsGroupItemsInBlazorSidebar.Select(item => item.Title));
         // Group 2 is the website group; a group without a section of its own gets one after it.
         Assert.Equal(["DALVINOR Website"], viewModel.WebsiteAndExternalLinksItems.Select(item => item.Title));
         Assert.Equal(["Logbook"], viewModel.NonSpecificAppGroupInBlazorSidebar.Select(item => item.Title));
         var sideMenu = viewModel.SidebarInWebViewItems.Select(item => item.Title).ToList();
-        Assert.Equal(["APPS", "Sentinel Admin", "Inbox", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(11));
-        Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(11));
+        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(13));
+        Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(13));
 
         // The app managing page lists hidden apps too, under their group's header.
         var managed = viewModel.ManageableAppItems.Select(item => item.Title).ToList();
-        Assert.Equal(["Flight Operations", "Sentinel Admin", "Inbox", "Sentinel", null, "Union", "Papyrus", null, "Training", "Logbook", null], managed);
+        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs", null, "WEBSITE", "Papyrus", null, "Training", "Logbook", null], managed);
         Assert.Equal("eye_off", viewModel.ManageableAppItems.Single(item => item.Title == "Sentinel").ItemVisibilityIconSource);
     }
 
@@ -117,7 +117,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
     {
         var (viewModel, http, _) = await StartAsync("100002");
         await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
-        Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
+        Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
 
         await MainThread.InvokeOnMainThreadAsync(() =>
         {
@@ -134,7 +134,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
         var row = Assert.Single(saved!["items"]!.AsArray());
         Assert.Equal(2, (int)row!["applicationId"]!);
         Assert.True((bool)row["isHidden"]!);
-        Assert.Equal(["Inbox", "Sentinel Admin"], viewModel.DashboardItems.Select(item => item.Title));
+        Assert.Equal(["Inbox", "Sentinel Admin", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
     }
 
     [Fact]

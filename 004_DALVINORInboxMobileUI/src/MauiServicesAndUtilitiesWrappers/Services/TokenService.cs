@@ -18,11 +18,13 @@ public class TokenService : ITokenService
     private readonly ILogger _logger;
     private readonly IUserAccountService _userAccountService;
     private readonly IPreferencesService _preferencesService;
-    public string USER_DOMAIN_NAME = MsalConfiguration.USER_DOMAIN_NAME;
-    private string _tokenAddress = $"{MsalConfiguration.AUTHORITY}/oauth2/token";
-    private string _clientId = MsalConfiguration.CLIENT_ID;
+    // Read on each request: the environment's settings are assigned at start-up and again at
+    // sign-in, after this singleton may have been created.
+    public string USER_DOMAIN_NAME => MsalConfiguration.USER_DOMAIN_NAME;
+    private string _tokenAddress => $"{MsalConfiguration.AUTHORITY}/oauth2/token";
+    private string _clientId => MsalConfiguration.CLIENT_ID;
     private string _tascResourceId = $"https://tasc.example";
-    private string _tascBaseUrl = MsalConfiguration.SABRE_TASK_BASE_URL;
+    private string _tascBaseUrl => MsalConfiguration.SABRE_TASK_BASE_URL;
     private string _tascDecsTokenPath = $"/tokenDecs";
     private string _tascResTokenPath = $"/tokenRes";
     private string _tascDecsResourceId = $"https://tasc.example/decs";

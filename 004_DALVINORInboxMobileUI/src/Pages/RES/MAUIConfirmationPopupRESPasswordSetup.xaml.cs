@@ -22,6 +22,9 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.RES
             _popupWrapper = popupWrapper;
             _viewModel = viewModel;
             _backNavigationRoute = backNavigationRoute;
+
+            // The popup's colours and sizes bind to the layout view model as their ancestor's context.
+            BindingContext = viewModel;
         }
 
         private async void SetupRESPasswordPopupPage_BackgroundClicked(object sender, EventArgs e)
