@@ -73,9 +73,21 @@ public partial class NotificationListCard : ComponentBase
         await OnNotificationClicked.InvokeAsync(Notification);
     }
 
-    private Task OnReadUnreadClickedAsync() => ReadUnreadNotification.InvokeAsync(Notification);
+    /// <summary>
+    /// The list's handlers save the state the notification carries, so it is toggled first (as
+    /// the details page does).
+    /// </summary>
+    private Task OnReadUnreadClickedAsync()
+    {
+        Notification.IsRead = !Notification.IsRead;
+        return ReadUnreadNotification.InvokeAsync(Notification);
+    }
 
-    private Task OnFlagClickedAsync() => NotificationFlaggedUnFlagged.InvokeAsync(Notification);
+    private Task OnFlagClickedAsync()
+    {
+        Notification.IsFlagged = !Notification.IsFlagged;
+        return NotificationFlaggedUnFlagged.InvokeAsync(Notification);
+    }
 
     private Task OnDeleteClickedAsync() => OnDeleteClicked.InvokeAsync(new[] { Notification });
 }

@@ -321,14 +321,15 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
             NotificationListViewModel.ResetFilters();
 
             // OnClearFiltersClicked is raised only when no important, unread or flagged chip was
-            // selected. Otherwise the chip selection and its preference are cleared instead.
+            // selected. Otherwise the emptied chip selection is reported as a chip change (which
+            // MudBlazor 7's chip set no longer does for a selection set by its parent).
             if (_selectedFilterValues.Count == 0)
             {
                 await OnClearFiltersClicked.InvokeAsync();
                 return;
             }
 
-            SetInitialStateOfImportantUnreadFlaggedFilters();
+            await SelectedFilterClicked([]);
         }
 
         private void SetInitialStateOfImportantUnreadFlaggedFilters()
