@@ -27,7 +27,10 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
             { "refreshSubscriptions", PushNotificationAction.RefreshSubscriptions }
         };
 
-        private readonly Queue<IWeakReferenceMessage> _queuedMessagesToSend = new();
+        /// <summary>
+        /// Each queued send keeps its message's own type, which the messenger delivers by.
+        /// </summary>
+        private readonly Queue<Action> _queuedMessagesToSend = new();
 
         private readonly IDataSyncClient _dataSyncClient;
 
@@ -41,9 +44,9 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
             WeakReferenceMessenger.Default.Register<DataSyncClientInitializedMessage>(this, (r, m) =>
             {
 
-                foreach (var message in _queuedMessagesToSend)
+                foreach (var send in _queuedMessagesToSend)
                 {
-                    WeakReferenceMessenger.Default.Send(message);
+                    send();
                 }
 
                 _queuedMessagesToSend.Clear();
@@ -123,7 +126,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
             }
             else
             {
-                _queuedMessagesToSend.Enqueue(message);
+                _queuedMessagesToSend.Enqueue(() => WeakReferenceMessenger.Default.Send(message));
             }
         }
     }

@@ -99,7 +99,8 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                 var infrastructureDeviceInstallation = new DeviceInstallation() { InstallationId = deviceInstallation.InstallationId, Platform = deviceInstallation.Platform, PushChannel = deviceInstallation.PushChannel, DeviceModel = deviceInstallation.DeviceModel };
                 if (forceUserInstallationCleanUp)
                 {
-                    _retryPolicy.ExecuteAsync(async () =>
+                    // Awaited, so the delete cannot reach the server after the create below.
+                    await _retryPolicy.ExecuteAsync(async () =>
                     {
                         await _inboxApiSpecClientService.DeleteInstallationAsync(infrastructureDeviceInstallation.InstallationId, "1.0");
                     });
