@@ -32,6 +32,9 @@ public static class AndroidHost
     public static AndroidDevice Install(string dataFolder, string packageFolder = null)
     {
         _device = new AndroidDevice(dataFolder, packageFolder ?? AppContext.BaseDirectory);
+        // On Android, .NET's personal folder (SpecialFolder.MyDocuments) is the app's files
+        // directory; on Linux .NET reads it from XDG_DOCUMENTS_DIR.
+        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _device.Folder("files").AbsolutePath);
         _ = new Android.App.Application();
         EssentialsHooks.Install(_device);
         return _device;

@@ -12,7 +12,7 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Logger
 {
     /// <summary>
     /// Sends each log to Application Insights, filtered by stored settings, and to the log4net file
-    /// logger, which is not filtered here.
+    /// logger, which is not filtered here; the plain messages also go to the API's logs route.
     /// </summary>
     public class Logger : ILogger
     {
@@ -72,16 +72,19 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.Logger
         public void LogError(string message, [CallerMemberName] string methodName = "")
         {
             LogToAppInsights(LogSeverityLevel.Error, methodName, message);
+            _ = LogToElasticSearch(LogLevel.Error, methodName, message);
             _fileLogger.Error(FormatMessage(message, methodName));
         }
         public void LogWarning(string message, [CallerMemberName] string methodName = "")
         {
             LogToAppInsights(LogSeverityLevel.Warning, methodName, message);
+            _ = LogToElasticSearch(LogLevel.Warning, methodName, message);
             _fileLogger.Warn(FormatMessage(message, methodName));
         }
         public void LogInformation(string message, [CallerMemberName] string methodName = "")
         {
             LogToAppInsights(LogSeverityLevel.Information, methodName, message);
+            _ = LogToElasticSearch(LogLevel.Information, methodName, message);
             _fileLogger.Info(FormatMessage(message, methodName));
         }
         #endregion PIIMessages

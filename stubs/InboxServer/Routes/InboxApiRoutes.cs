@@ -16,23 +16,28 @@ public static class InboxApiRoutes
 {
     public static void MapInboxApiRoutes(this IEndpointRouteBuilder app)
     {
-        // The reachability probe sends no token.
+        // The reachability probe sends no token; nor does the on-device logs configuration, which
+        // the app pulls before it signs in (to log the sign-in itself).
         app.MapGet("/healthz", () => Results.Text("Healthy"));
+        app.MapGet("/api/v{version}/ondevicelogsconfig", (ServerState state) => Results.Json(state.Read(data => data.Api["onDeviceLogsConfig"]?.DeepClone())));
 
         RouteGroupBuilder api = app.MapGroup("/api/v{version}").RequireUser();
 
         api.MapGet("/appinsightssettings", (ServerState state) => Results.Json(state.Read(data => data.Api["appInsightsSettings"]?.DeepClone())));
-        api.MapGet("/ondevicelogsconfig", (ServerState state) => Results.Json(state.Read(data => data.Api["onDeviceLogsConfig"]?.DeepClone())));
 
         api.MapGet("/applications", (HttpContext http, ServerState state) => Results.Json(Applications(http, state).Select(application => application["name"]?.ToString())));
         api.MapGet("/applications/list", (HttpContext http, ServerState state) => Results.Json(Applications(http, state)));
 
         api.MapPut("/installations", (HttpContext http, ServerState state, [FromBody] JsonObject body) => SaveInstallation(http, state, body, online: false));
         api.MapPost("/installations/devicebecameonline", (HttpContext http, ServerState state, [FromBody] JsonObject body) => SaveInstallation(http, state, body, online: true));
+        // Deleting is idempotent: the app deletes its installation before it creates it at every
+        // sign-in, a first one included.
         api.MapDelete("/installations/{id}", (HttpContext http, ServerState state, string id) =>
-            state.Write(data => data.RecordsOf("installations").RemoveAll(row => row.Owner == CurrentUser.Of(http) && row.Item["installationId"]?.ToString() == id) > 0
-                ? Results.NoContent()
-                : Results.NotFound()));
+            state.Write(data =>
+            {
+                data.RecordsOf("installations").RemoveAll(row => row.Owner == CurrentUser.Of(http) && row.Item["installationId"]?.ToString() == id);
+                return Results.NoContent();
+            }));
 
         api.MapPost("/logs", (HttpContext http, ServerState state, [FromBody] JsonObject body) => Keep(http, state, "logs", body));
         api.MapPost("/pushnotificationlog", (HttpContext http, ServerState state, [FromBody] JsonObject body) => Keep(http, state, "pushNotificationLogs", body));
