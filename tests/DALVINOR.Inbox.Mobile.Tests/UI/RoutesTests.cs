@@ -78,6 +78,12 @@ public class RoutesTests
             // The side menu names the page it opens (MainLayout.MenuItemClickedAsync); the links page lists that item's group.
             layout.CurrentPageName = ApplicationRoutes.GetNameByRoute(path);
             html = await view.RenderAsync(path);
+            // A page may show its data after its first render (the inbox pulls first): render again.
+            for (int tries = 0; tries < 50 && !content.All(html.Contains); tries++)
+            {
+                await Task.Delay(200);
+                html = await view.RenderAsync();
+            }
             Assert.Contains("side-menu", html);
             foreach (string text in content)
             {
