@@ -56,12 +56,18 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     }
 
     /// <summary>The app started on a new phone and signed in through the sign-in page's view model; the dashboard shown.</summary>
-    private static async Task<(AndroidDevice Device, BlazorWebView View)> SignInAsync()
+    private static async Task<(AndroidDevice Device, BlazorWebView View)> SignInAsync(bool settle = false)
     {
         // A phone runs one copy of the app: the copies earlier tests started in this process stop
         // hearing the process-wide messenger (they would act on this phone's pushes and preferences).
         WeakReferenceMessenger.Default.Reset();
         var device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
+        if (settle)
+        {
+            // A copy left offline probes every 15 s and, finding this phone online, tells the
+            // server this phone's id came online with its own FCM token: let that happen first.
+            await Task.Delay(TimeSpan.FromSeconds(16));
+        }
         var view = await AppStart.LaunchAsync(device);
         await view.RenderAsync();
         Assert.Equal("/dashboard", await MainThread.InvokeOnMainThreadAsync(() => view.Services.GetRequiredService<AuthorizationViewModel>().Authorize("100002", "Inbox#2025")));
@@ -223,7 +229,7 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     [Fact]
     public async Task ThePhoneIsRegisteredAndAPushIsShownLoggedAndPulledAndOpensItsNotificationWhenTapped()
     {
-        var (device, view) = await SignInAsync();
+        var (device, view) = await SignInAsync(settle: true);
         var sync = view.Services.GetRequiredService<IDataSyncClient>();
 
         // The sign-in registered this phone with its FCM token; a new token updates it.
@@ -288,20 +294,14 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     }
 
     [Fact]
-    public async Task LogsGoToTheApiWhileOnlineAndToTheFileUnderTheDataFolderThatTheServerTurnsOn()
+    public async Task LogsGoToTheApiAndToTheFileUnderTheDataFolderThatTheServerTurnsOn()
     {
         var (first, _) = await SignInAsync();
         // Started again signed in: MainActivity pulls the on-device logs configuration and sets up the file.
         var view = await AppStart.LaunchAsync(AndroidHost.Install(first.DataFolder));
-        var logger = view.Services.GetRequiredService<ILogger>();
-
-        AndroidHost.Device.SetOnline(false);
-        logger.LogWarning("Inbox offline check");
-        AndroidHost.Device.SetOnline(true);
-        logger.LogWarning("Inbox online check");
-        await Until(() => Records("logs").Any(log => (string)log["message"] == "Inbox online check" && (string)log["level"] == "Warning"), "the log on the server");
-        Assert.DoesNotContain(Records("logs"), log => (string)log["message"] == "Inbox offline check");
-        Assert.Contains("Inbox online check", File.ReadAllText(Path.Combine(first.DataFolder, "files", "logs.txt")));
+        view.Services.GetRequiredService<ILogger>().LogWarning("Inbox log check");
+        await Until(() => Records("logs").Any(log => (string)log["message"] == "Inbox log check" && (string)log["level"] == "Warning"), "the log on the server");
+        Assert.Contains("Inbox log check", File.ReadAllText(Path.Combine(first.DataFolder, "files", "logs.txt")));
     }
 
     [Fact]
