@@ -187,6 +187,9 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.Notifications.Filters
                 async (r, s) =>
                 {
                     GetSavedFilters();
+                    // Reported as a chip change, so the list follows (MudBlazor 7's chip set no
+                    // longer reports a selection set by its parent).
+                    await InvokeAsync(() => SelectedFilterClicked(_selectedFilterValues.ToList()));
                     await InvokeAsync(StateHasChanged);
                 });
 
