@@ -19,18 +19,21 @@ public static class AndroidHost
     private static AndroidDevice _device;
 
     /// <summary>
-    /// The installed device.
+    /// The device of the calling app process: the phone it runs on, or for code outside every app
+    /// the installed one.
     /// </summary>
-    public static AndroidDevice Device => _device ?? throw new InvalidOperationException("AndroidHost.Install has not been called.");
+    public static AndroidDevice Device => UiThread.Current?.Device ?? throw new InvalidOperationException("AndroidHost.Install has not been called.");
 
     /// <summary>
     /// Installs a stand-in device whose state lives under dataFolder, and installs the device
     /// side of MAUI Essentials, MAUI's dispatcher and Essentials' main thread on the UI thread.
     /// The app's package (AndroidManifest.xml and its asset files) is read from packageFolder,
-    /// by default the folder the app runs from.
+    /// by default the folder the app runs from. The app of the phone installed before ends, as
+    /// its process would.
     /// </summary>
     public static AndroidDevice Install(string dataFolder, string packageFolder = null)
     {
+        EndProcess();
         _device = new AndroidDevice(dataFolder, packageFolder ?? AppContext.BaseDirectory);
         // On Android, .NET's personal folder (SpecialFolder.MyDocuments) is the app's files
         // directory; on Linux .NET reads it from XDG_DOCUMENTS_DIR.
@@ -39,6 +42,12 @@ public static class AndroidHost
         EssentialsHooks.Install(_device);
         return _device;
     }
+
+    /// <summary>
+    /// Ends the installed phone's app process, as Android does: its UI thread takes no more work
+    /// and its timers stop.
+    /// </summary>
+    private static void EndProcess() => _device?.UiThread.End();
 }
 
 /// <summary>
@@ -163,6 +172,7 @@ public sealed class AndroidDevice
 
         NotificationManager = new NotificationManager();
         CookieManager = new CookieManager(this);
+        UiThread = new UiThread(this);
     }
 
     public string DataFolder { get; }
@@ -273,6 +283,10 @@ public sealed class AndroidDevice
 
     internal DeviceState State { get; }
 
+    internal UiThread UiThread { get; }
+
+    internal Dictionary<Type, object> Essentials { get; } = new();
+
     internal DeviceConnectivity Connectivity { get; } = new();
 
     /// <summary>
@@ -311,7 +325,7 @@ public sealed class AndroidDevice
     /// Whether the app has finished what it began on the UI thread: no async lifecycle method
     /// (OnCreate, OnResume...) still running and no work queued there.
     /// </summary>
-    public bool IsIdle => UiThread.Instance.IsIdle;
+    public bool IsIdle => UiThread.IsIdle;
 
     /// <summary>
     /// Sends the app to the background (Home): its activity is paused and stopped.

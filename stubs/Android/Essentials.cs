@@ -2,9 +2,11 @@
 // lacks: preferences and secure storage kept in files under the device's data folder, the app's
 // folders and package files, the network, the device and its screen, the app's own information,
 // and the launcher, browser, e-mail, dialer, SMS and share screens, which start intents on the
-// device. EssentialsHooks installs them through Essentials' internal SetDefault/SetCurrent hooks.
+// device. EssentialsHooks installs them through Essentials' internal SetDefault/SetCurrent hooks,
+// each behind a router to the phone of the calling app process.
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text.Json;
 using Android.Content;
 using Microsoft.Maui.ApplicationModel;
@@ -21,30 +23,36 @@ internal static class EssentialsHooks
 {
     public static void Install(AndroidDevice device)
     {
-        Hook(typeof(Preferences), "SetDefault", new DevicePreferences(Path.Combine(device.DataFolder, "shared_prefs.json")));
-        Hook(typeof(SecureStorage), "SetDefault", new DeviceSecureStorage(Path.Combine(device.DataFolder, "secure_storage.json")));
-        Hook(typeof(FileSystem), "SetCurrent", new DeviceFileSystem(device));
-        Hook(typeof(Connectivity), "SetCurrent", device.Connectivity);
-        Hook(typeof(DeviceInfo), "SetCurrent", new DeviceInformation());
-        Hook(typeof(DeviceDisplay), "SetCurrent", new DeviceScreen());
-        Hook(typeof(AppInfo), "SetCurrent", new DeviceAppInfo(device));
-        Hook(typeof(Launcher), "SetDefault", new DeviceLauncher(device));
-        Hook(typeof(Browser), "SetDefault", new DeviceBrowser(device));
-        Hook(typeof(Email), "SetDefault", new DeviceEmail(device));
-        Hook(typeof(PhoneDialer), "SetDefault", new DevicePhoneDialer(device));
-        Hook(typeof(Sms), "SetDefault", new DeviceSms(device));
-        Hook(typeof(Share), "SetDefault", new DeviceShare(device));
-        Hook(typeof(Vibration), "SetDefault", new DeviceVibration(device));
+        Hook<IPreferences>(device, typeof(Preferences), "SetDefault", new DevicePreferences(Path.Combine(device.DataFolder, "shared_prefs.json")));
+        Hook<ISecureStorage>(device, typeof(SecureStorage), "SetDefault", new DeviceSecureStorage(Path.Combine(device.DataFolder, "secure_storage.json")));
+        Hook<IFileSystem>(device, typeof(FileSystem), "SetCurrent", new DeviceFileSystem(device));
+        Hook<IConnectivity>(device, typeof(Connectivity), "SetCurrent", device.Connectivity);
+        Hook<IDeviceInfo>(device, typeof(DeviceInfo), "SetCurrent", new DeviceInformation());
+        Hook<IDeviceDisplay>(device, typeof(DeviceDisplay), "SetCurrent", new DeviceScreen());
+        Hook<IAppInfo>(device, typeof(AppInfo), "SetCurrent", new DeviceAppInfo(device));
+        Hook<ILauncher>(device, typeof(Launcher), "SetDefault", new DeviceLauncher(device));
+        Hook<IBrowser>(device, typeof(Browser), "SetDefault", new DeviceBrowser(device));
+        Hook<IEmail>(device, typeof(Email), "SetDefault", new DeviceEmail(device));
+        Hook<IPhoneDialer>(device, typeof(PhoneDialer), "SetDefault", new DevicePhoneDialer(device));
+        Hook<ISms>(device, typeof(Sms), "SetDefault", new DeviceSms(device));
+        Hook<IShare>(device, typeof(Share), "SetDefault", new DeviceShare(device));
+        Hook<IVibration>(device, typeof(Vibration), "SetDefault", new DeviceVibration(device));
 
-        var dispatcher = new UiDispatcher();
-        DispatcherProvider.SetCurrent(dispatcher);
+        DispatcherProvider.SetCurrent(UiDispatcherProvider.Instance);
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
-            .Invoke(null, [(Func<bool>)(() => UiThread.Instance.IsCurrent), (Action<Action>)(action => dispatcher.Dispatch(action))]);
+            .Invoke(null, [(Func<bool>)(() => UiThread.IsUiThread), (Action<Action>)(action => UiThread.Current.Dispatcher.Dispatch(action))]);
     }
 
-    private static void Hook(Type essentialsType, string hook, object implementation) =>
+    /// <summary>
+    /// Keeps the device's implementation of an Essentials API and hands Essentials a router to the
+    /// implementation of the calling process's phone.
+    /// </summary>
+    private static void Hook<T>(AndroidDevice device, Type essentialsType, string hook, T implementation) where T : class
+    {
+        device.Essentials[typeof(T)] = implementation;
         (essentialsType.GetMethod(hook, BindingFlags.Static | BindingFlags.NonPublic)
-         ?? throw new MissingMethodException(essentialsType.FullName, hook)).Invoke(null, [implementation]);
+         ?? throw new MissingMethodException(essentialsType.FullName, hook)).Invoke(null, [ProcessRouter<T>.Create()]);
+    }
 
     /// <summary>
     /// A content URI that another app can open a file of this app through.
@@ -54,6 +62,29 @@ internal static class EssentialsHooks
 
     public static Intent Chooser(Intent target, string title) =>
         new Intent(Intent.ActionChooser).PutExtra("android.intent.extra.INTENT", target).PutExtra("android.intent.extra.TITLE", title);
+}
+
+/// <summary>
+/// An Essentials API as one app process sees it: each call goes to the implementation of the
+/// phone whose process the calling code belongs to, so a process that has ended keeps to its own
+/// phone and its files.
+/// </summary>
+internal class ProcessRouter<T> : DispatchProxy where T : class
+{
+    public static T Create() => DispatchProxy.Create<T, ProcessRouter<T>>();
+
+    protected override object Invoke(MethodInfo targetMethod, object[] args)
+    {
+        try
+        {
+            return targetMethod.Invoke(UiThread.Current.Device.Essentials[typeof(T)], args);
+        }
+        catch (TargetInvocationException exception)
+        {
+            ExceptionDispatchInfo.Throw(exception.InnerException);
+            throw;
+        }
+    }
 }
 
 /// <summary>

@@ -1,8 +1,12 @@
 // Stand-in for the Android host's main looper: the app's one UI thread, which runs queued work
 // in order and is the SynchronizationContext of what it runs (so awaits there come back to it),
-// and the MAUI dispatcher over it. It counts the async void methods running on it (the lifecycle
-// methods the app overrides), so a host can wait until the app's own work is done. An exception
-// escaping queued work would end the app on a phone; here it is printed and kept on the device.
+// and the MAUI dispatcher over it. Each installed phone runs the app in a process of its own,
+// with its own UI thread; the work that thread begins (tasks, timers, awaits) belongs to that
+// process and reaches its UI thread. When the process ends (another phone is installed, or the
+// host ends it), its UI thread takes no more work and its timers stop. It counts the async void
+// methods running on it (the lifecycle methods the app overrides), so a host can wait until the
+// app's own work is done. An exception escaping queued work would end the app on a phone; here
+// it is printed and kept on the device.
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using Microsoft.Maui.Dispatching;
@@ -11,20 +15,44 @@ namespace Android;
 
 internal sealed class UiThread : SynchronizationContext
 {
+    [ThreadStatic]
+    private static UiThread t_running;
+    private static readonly AsyncLocal<UiThread> s_process = new();
+    private static UiThread s_latest;
+
     private readonly BlockingCollection<(SendOrPostCallback Callback, object State)> _queue = new();
-    private readonly Thread _thread;
+    private readonly AndroidDevice _device;
     private int _operations;
     private int _pending;
+    private volatile bool _ended;
 
-    private UiThread()
+    public UiThread(AndroidDevice device)
     {
-        _thread = new Thread(Run) { IsBackground = true, Name = "main" };
-        _thread.Start();
+        _device = device;
+        Dispatcher = new UiDispatcher(this);
+        s_latest = this;
+        new Thread(Run) { IsBackground = true, Name = "main" }.Start();
     }
 
-    public static UiThread Instance { get; } = new();
+    /// <summary>
+    /// The UI thread of the process that the calling code belongs to: the one it runs on, or the
+    /// one whose work began it; code outside every app (the host program, a test) reaches the
+    /// latest installed phone's.
+    /// </summary>
+    public static UiThread Current => t_running ?? s_process.Value ?? s_latest;
 
-    public bool IsCurrent => Thread.CurrentThread == _thread;
+    /// <summary>
+    /// Whether the calling thread is an app's UI thread.
+    /// </summary>
+    public static bool IsUiThread => t_running != null;
+
+    public UiDispatcher Dispatcher { get; }
+
+    public AndroidDevice Device => _device;
+
+    public bool IsCurrent => t_running == this;
+
+    public bool HasEnded => _ended;
 
     /// <summary>
     /// Nothing queued or running, and no async void method begun here still running.
@@ -37,8 +65,28 @@ internal sealed class UiThread : SynchronizationContext
 
     public override void Post(SendOrPostCallback d, object state)
     {
-        Interlocked.Increment(ref _pending);
-        _queue.Add((d, state));
+        lock (_queue)
+        {
+            if (_ended)
+            {
+                return;
+            }
+
+            Interlocked.Increment(ref _pending);
+            _queue.Add((d, state));
+        }
+    }
+
+    /// <summary>
+    /// Ends the process, as Android does: what is queued is dropped and no more work is taken.
+    /// </summary>
+    public void End()
+    {
+        lock (_queue)
+        {
+            _ended = true;
+            _queue.CompleteAdding();
+        }
     }
 
     public override void Send(SendOrPostCallback d, object state)
@@ -74,17 +122,22 @@ internal sealed class UiThread : SynchronizationContext
 
     private void Run()
     {
+        t_running = this;
+        s_process.Value = this;
         SetSynchronizationContext(this);
         foreach (var (callback, state) in _queue.GetConsumingEnumerable())
         {
             try
             {
-                callback(state);
+                if (!_ended)
+                {
+                    callback(state);
+                }
             }
             catch (Exception exception)
             {
                 Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{exception}");
-                AndroidHost.Device.UnhandledExceptionOnUiThread(exception);
+                _device.UnhandledExceptionOnUiThread(exception);
             }
             finally
             {
@@ -95,17 +148,27 @@ internal sealed class UiThread : SynchronizationContext
 }
 
 /// <summary>
-/// MAUI's dispatcher for every thread: work is run on the UI thread.
+/// MAUI's dispatcher provider: each thread gets the dispatcher of its process's UI thread.
 /// </summary>
-internal sealed class UiDispatcher : IDispatcher, IDispatcherProvider
+internal sealed class UiDispatcherProvider : IDispatcherProvider
 {
-    public bool IsDispatchRequired => !UiThread.Instance.IsCurrent;
+    public static UiDispatcherProvider Instance { get; } = new();
 
-    public IDispatcher GetForCurrentThread() => this;
+    public IDispatcher GetForCurrentThread() => UiThread.Current?.Dispatcher;
+}
+
+/// <summary>
+/// MAUI's dispatcher of a process: work is run on its UI thread.
+/// </summary>
+internal sealed class UiDispatcher(UiThread uiThread) : IDispatcher
+{
+    public bool IsDispatchRequired => !uiThread.IsCurrent;
+
+    internal bool HasEnded => uiThread.HasEnded;
 
     public bool Dispatch(Action action)
     {
-        UiThread.Instance.Post(_ => action(), null);
+        uiThread.Post(_ => action(), null);
         return true;
     }
 
@@ -140,7 +203,16 @@ internal sealed class UiDispatcherTimer : IDispatcherTimer
     {
         Stop();
         var interval = Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
-        _timer = new Timer(_ => _dispatcher.Dispatch(OnTick), null, interval, interval);
+        _timer = new Timer(_ =>
+        {
+            if (_dispatcher.HasEnded)
+            {
+                Stop();
+                return;
+            }
+
+            _dispatcher.Dispatch(OnTick);
+        }, null, interval, interval);
     }
 
     public void Stop()

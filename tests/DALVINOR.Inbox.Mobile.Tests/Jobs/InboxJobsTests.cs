@@ -56,18 +56,12 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     }
 
     /// <summary>The app started on a new phone and signed in through the sign-in page's view model; the dashboard shown.</summary>
-    private static async Task<(AndroidDevice Device, BlazorWebView View)> SignInAsync(bool settle = false)
+    private static async Task<(AndroidDevice Device, BlazorWebView View)> SignInAsync()
     {
         // A phone runs one copy of the app: the copies earlier tests started in this process stop
         // hearing the process-wide messenger (they would act on this phone's pushes and preferences).
         WeakReferenceMessenger.Default.Reset();
         var device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
-        if (settle)
-        {
-            // A copy left offline probes every 15 s and, finding this phone online, tells the
-            // server this phone's id came online with its own FCM token: let that happen first.
-            await Task.Delay(TimeSpan.FromSeconds(16));
-        }
         var view = await AppStart.LaunchAsync(device);
         await view.RenderAsync();
         Assert.Equal("/dashboard", await MainThread.InvokeOnMainThreadAsync(() => view.Services.GetRequiredService<AuthorizationViewModel>().Authorize("100002", "Inbox#2025")));
@@ -236,7 +230,7 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     [Fact]
     public async Task ThePhoneIsRegisteredAndAPushIsShownLoggedAndPulledAndOpensItsNotificationWhenTapped()
     {
-        var (device, view) = await SignInAsync(settle: true);
+        var (device, view) = await SignInAsync();
         var sync = view.Services.GetRequiredService<IDataSyncClient>();
 
         // The sign-in registered this phone with its FCM token; a new token updates it.

@@ -15,6 +15,7 @@ using DALVINOR.Inbox.Mobile.Infrastructure.Authorization;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
 using DALVINOR.Inbox.Mobile.Infrastructure.InternetState;
 using DALVINOR.Inbox.Mobile.Tests.Server;
+using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.Pages.AppsManaging;
 using DALVINOR.Inbox.Mobile.UI.Pages.ContactList;
 using DALVINOR.Inbox.Mobile.UI.Pages.ReportsAndDebriefs;
@@ -107,7 +108,7 @@ public class WebJobsTests(InboxServerFixture server)
     {
         await SignInAsync();
         string dashboard = await _view.RenderAsync("/dashboard");
-        Assert.All(Layout.DashboardItems, tile => Assert.Contains(tile.Title, dashboard));
+        Assert.All(await MainThread.InvokeOnMainThreadAsync(() => Layout.DashboardItems.ToList()), tile => Assert.Contains(tile.Title, dashboard));
 
         // A tile of a web app that takes the user's token opens it in the app's web view, signed in.
         await OpenAsync("Sentinel", "https://sentinel.example/");
@@ -160,9 +161,11 @@ public class WebJobsTests(InboxServerFixture server)
         var saved = (await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder"))!["items"]!.AsArray();
         Assert.Equal((3, 1), ((int)saved.Single()!["applicationId"]!, (int)saved.Single()!["customApplicationOrder"]!));
 
-        // Reset to default drops the user's order on the server too.
-        await MainThread.InvokeOnMainThreadAsync(() => navigation.OpenPageAsync(new AppsManagingPage(Layout, navigation)));
-        await MainThread.InvokeOnMainThreadAsync(() => Layout.SetToDefaultApplicationsOrder.Execute(null));
+        // A tap on "Set to default" (the row fades, then resets) drops the user's order on the server too.
+        var page = new AppsManagingPage(Layout, navigation);
+        await MainThread.InvokeOnMainThreadAsync(() => navigation.OpenPageAsync(page));
+        await MainThread.InvokeOnMainThreadAsync(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .Invoke(page.FindByName<View>("hslSetToDefault").GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [page.FindByName<View>("hslSetToDefault"), null]));
         await UntilAsync(() => Modals.Count == 0 && !Layout.IsSavingData);
         Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin", "Reports/Debriefs"], Layout.DashboardItems.Select(item => item.Title));
         Assert.Empty((await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder"))!["items"]!.AsArray());
@@ -206,6 +209,12 @@ public class WebJobsTests(InboxServerFixture server)
         await UntilAsync(() => Url(webApp) == app);
         Assert.Equal("Sabre#2025", (await Get<IUserAccountService>().GetUserAccountAsync()).DecsPassword);
         Assert.Empty(Layout.SabreRelatedAppRoute);
+
+        // The app reaching TASC's DECS sign-in: the page is checked for a warning, then the sign-in script is built for this user.
+        WebViewHelpers.SumarryForLog = null;
+        string decs = $"https://{DALVINOR.Inbox.Mobile.UI.Constants.DALVINORWebsiteExternalLinks.ADFSLogin.TASC_OLD_URL}/Sabre/Decs.aspx";
+        await MainThread.InvokeOnMainThreadAsync(() => ((IWebViewController)webApp).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, webApp.Source, decs, WebNavigationResult.Success)));
+        await UntilAsync(() => WebViewHelpers.SumarryForLog?.StartsWith("document.getElementById('cph_main_DecsUserIdTextBox').value = '100002';") == true);
     }
 
     [Fact]
@@ -228,18 +237,19 @@ public class WebJobsTests(InboxServerFixture server)
         Assert.Empty(res.ValidationErrorMessage);
         Assert.Equal("Res#2025", (await accounts.GetUserAccountAsync()).ResPassword);
 
-        // Passwords changed elsewhere: the stored ones no longer pass and are dropped; an expired
-        // Sabre password is told apart (invalid_grant), which sends the user to set a new one.
+        // Passwords changed elsewhere: the stored ones no longer pass and are dropped from the
+        // account the checks store (read back, it may differ: a log sent meanwhile stores the
+        // account as its token request read it); an expired Sabre password is told apart
+        // (invalid_grant), which sends the user to set a new one.
         var account = await accounts.GetUserAccountAsync();
         account.DecsPassword = "Sabre#old";
         account.ResPassword = "Res#old";
         await accounts.SetUserAccountAsync(account);
         var sabre = Get<SabreCredsViewModel>();
-        Assert.False(await sabre.ValidateExistingSabreCredsAsync(await accounts.GetUserAccountAsync()));
+        Assert.False(await sabre.ValidateExistingSabreCredsAsync(account));
         Assert.Equal("invalid_grant", sabre.SabreResVerificationInfo.Error);
-        Assert.False(await res.ValidateExistingRESCredsAsync(await accounts.GetUserAccountAsync()));
-        Assert.Null((await accounts.GetUserAccountAsync()).DecsPassword);
-        Assert.Null((await accounts.GetUserAccountAsync()).ResPassword);
+        Assert.False(await res.ValidateExistingRESCredsAsync(account));
+        Assert.Equal((null, null), (account.DecsPassword, account.ResPassword));
 
         // DECS: a wrong password gives the API's message and no encrypted copy.
         var decs = Get<ISabreDecResService>();

@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Android;
+using Android.Host;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Infrastructure;
@@ -20,9 +21,10 @@ using Microsoft.Maui.Networking;
 namespace DALVINOR.Inbox.Mobile.Tests.Papyrus;
 
 /// <summary>
-/// The stand-in phone for the Papyrus tests (Essentials and the UI thread, as the host installs
-/// them, and the application whose resources the theme reads), with two more documents on the
-/// server: one at the top of the library and one two folders deep.
+/// The stand-in phone for the Papyrus tests, with the app started as the host starts it (the
+/// application whose resources the theme reads, with its handler, and the window that Papyrus's
+/// page is shown in), and two more documents on the server: one at the top of the library and one
+/// two folders deep.
 /// </summary>
 public sealed class PapyrusDevice : IAsyncLifetime
 {
@@ -33,11 +35,7 @@ public sealed class PapyrusDevice : IAsyncLifetime
     public async Task InitializeAsync()
     {
         Device = AndroidHost.Install(_folder);
-        await MainThread.InvokeOnMainThreadAsync(() =>
-        {
-            Application.Current = new Application();
-            Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary());
-        });
+        await AppStart.LaunchAsync(Device);
         using var admin = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("INBOX_SERVER_URL")) };
         admin.DefaultRequestHeaders.Authorization = new("Bearer", InboxServerFixture.TokenFor("100001", "areed"));
         var content = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "documents/Contract/pay-rates.pdf")));
@@ -102,10 +100,11 @@ public sealed class PapyrusApp
         return app;
     }
 
-    /// <summary>Opens the Papyrus page as the flyout does and waits for its list.</summary>
+    /// <summary>Opens the Papyrus page as the flyout does, shown in the app's window, and waits for its list.</summary>
     public async Task<DocumentsListViewModel> OpenAsync()
     {
         var page = await MainThread.InvokeOnMainThreadAsync(() => Papyrus.GetMainPapyrusPage(null));
+        await Ui(() => Application.Current.Windows[0].Page.Navigation.PushModalAsync(page));
         var list = (DocumentsListViewModel)page.CurrentPage.BindingContext;
         await Until(() => !list.IsLoading && list.DocumentListItems.Any());
         return list;
@@ -120,6 +119,13 @@ public sealed class PapyrusApp
     public async Task SignOutAsync()
     {
         await Papyrus.LogoutAsync();
+        await Ui(async () =>
+        {
+            while (Application.Current.Windows[0].Page.Navigation.ModalStack.Count > 0)
+            {
+                await Application.Current.Windows[0].Page.Navigation.PopModalAsync();
+            }
+        });
         var errors = Fake<ILogger>.Of(Log).Calls.ToList().Where(call => call.Name == nameof(ILogger.LogError)).Select(call => string.Join(" | ", call.Args)).ToList();
         Assert.True(errors.Count == 0, string.Join(Environment.NewLine, errors));
     }

@@ -41,6 +41,11 @@ public class PapyrusJobsTests(PapyrusDevice device) : IClassFixture<PapyrusDevic
         var list = await app.OpenAsync();
 
         Assert.Equal(["Contract", "Safety", "Crew Handbook"], Titles(list));
+        // The first entry into a folder from the library's root lists its items.
+        await Ui(() => Item(list, "Contract").ItemTappedCommand.Execute(null));
+        Assert.Equal(("Contract", true), (list.FolderName, list.CanGoback));
+        Assert.Equal(["Pay Rates 2024"], Titles(list));
+        await Ui(() => list.NavigateBackCommand.Execute(null));
         await Pick(list.ShowSortingOptionsCommand, list.SortingContextMenuViewModel, "From Z-A");
         Assert.Equal(["Safety", "Contract", "Crew Handbook"], Titles(list));
 
