@@ -430,8 +430,9 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
             if (DocumentRecord.LastSyncronized < DocumentRecord.LastModified)
             {
                 DocumentState = DocumentState.RequiresUpdate;
-                // Only the constructor's call skips starting a sync. Any later call that finds
-                // LastSyncronized still behind LastModified enqueues a new one.
+                // The constructor's call, and the first one after a stopped sync, skip starting a
+                // sync. Any other call that finds LastSyncronized still behind LastModified
+                // enqueues a new one.
                 if (!_isFirstAttempt)
                     StartSyncronization();
                 _isFirstAttempt = false;

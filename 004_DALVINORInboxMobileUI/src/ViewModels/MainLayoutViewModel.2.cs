@@ -189,30 +189,30 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 
 	private void SetApplications()
 	{
-		SetAllSortedNavMenuItems();
-		AppLogger.LogInformation("SetAllSortedNavMenuItems completed", nameof(SetApplications));
-
-
 		SetPersonalGroupItems();
 		AppLogger.LogInformation("SetPersonalGroupItems completed", nameof(SetApplications));
 
-		SetSidebarGroupNamesForWebsiteAndExternalLinks(); ///Setting Name and Icon for this two groups
-		AppLogger.LogInformation("SetSidebarGroupNamesForWebsiteAndExternalLinks completed", nameof(SetApplications));
-
 		// Must be set to MainThread, because using it later (ChangeParentGroupFromRemoteConfig) in main thread may throw error: System.ArgumentOutOfRangeException: 'Must be non-negative and less than the size of the collection. (Parameter 'index')'
+		// The menus that the side menu renders are rebuilt there too, each from the ones before it.
 		_device.RunOnMainThreadAsync(() =>
 		{
+			SetAllSortedNavMenuItems();
+			AppLogger.LogInformation("SetAllSortedNavMenuItems completed", nameof(SetApplications));
+
+			SetSidebarGroupNamesForWebsiteAndExternalLinks(); ///Setting Name and Icon for this two groups
+			AppLogger.LogInformation("SetSidebarGroupNamesForWebsiteAndExternalLinks completed", nameof(SetApplications));
+
 			SetManageableAppsMenu();
 			AppLogger.LogInformation("SetManageableAppsMenu completed", nameof(SetApplications));
 
 			UpdateDashboardAndAppsGroupItems();
 			AppLogger.LogInformation("UpdateDashboardAndAppsGroupItems completed", nameof(SetApplications));
-		});
 
-		// The main-thread work above is not awaited, so this can run before SetManageableAppsMenu
-		// and UpdateDashboardAndAppsGroupItems complete.
-		SetSidebarInWebViewAndNonSpecificAppGroupsInBlazorSidebar();
-		AppLogger.LogInformation("SetSidebarInWebViewAndNonSpecificAppGroupsInBlazorSidebar completed", nameof(SetApplications));
+			SetSidebarInWebViewAndNonSpecificAppGroupsInBlazorSidebar();
+			AppLogger.LogInformation("SetSidebarInWebViewAndNonSpecificAppGroupsInBlazorSidebar completed", nameof(SetApplications));
+			SelectMenuItemForSidebarInWebView(CurrentPageName);
+			WeakReferenceMessenger.Default.Send(new StateHasChangedMessage());
+		});
 	}
 
 	private void UpdatePersonalItemIconForCurrentTheme()

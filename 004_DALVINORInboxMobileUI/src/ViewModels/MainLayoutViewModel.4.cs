@@ -334,8 +334,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
         // Order matters: sync with the server, read the local data, rebuild the menus, then
         // highlight again because the rebuilt items lost their selection, and finally tell
         // listeners.
-        await PushApplicationsDetailsAsync();
-        await PullApplicationsDetailsAsync();
+        await PushPullApplicationsDetailsAsync();
 
         await RetrieveApplicationsDetailsAsync();
 

@@ -1226,11 +1226,12 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
     }
 
     /// <summary>
-    /// Pushes the user's order changes made on the app managing page.
+    /// Pushes the user's order changes made on the app managing page, then pulls the details.
     /// </summary>
-    public async Task PushApplicationsDetailsAsync()
+    public async Task PushPullApplicationsDetailsAsync()
     {
         await _dataSyncClient.PushUserApplicationsOrderAsync();
+        await PullApplicationsDetailsAsync();
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ using DALVINOR.Inbox.Mobile.Infrastructure.MsalClient;
 using DALVINOR.Inbox.Mobile.Tests.Server;
 using DALVINOR.Inbox.Mobile.UI.Controls.Popups;
 using DALVINOR.Inbox.Mobile.UI.Pages.AuthenticationSettings.Popups;
+using DALVINOR.Inbox.Mobile.UI.Pages.ManageNotifications;
 using DALVINOR.Inbox.Mobile.UI.Pages.Wizard;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using Microsoft.AspNetCore.Components;
@@ -22,6 +23,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
+using IeuanWalker.Maui.Switch;
+using Mopups.Services;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using AuthenticationSettingsPage = DALVINOR.Inbox.Mobile.UI.Pages.AuthenticationSettings.AuthenticationSettings;
@@ -184,6 +187,19 @@ public class AuthJobsTests(InboxServerFixture server)
             await UntilAsync(() => Configuration()["fontSize"]!.GetValue<int>() == 2);
             Assert.True(view.Services.GetRequiredService<MainLayoutViewModel>().UserApplicationConfiguration.IsDark);
 
+            // The notification step opens the subscriptions: a subcategory turned off is saved to the server.
+            wizard.Render(parameters => parameters.Add(w => w.ActiveWizardStep, 3));
+            await wizard.Find("#manage-notifications-button").ClickAsync(new());
+            await UntilAsync(() => Application.Current.Windows[0].Page.Navigation.ModalStack.LastOrDefault() is ManageNotificationsPage page
+                && WeakReferenceMessenger.Default.IsRegistered<SaveChangesBeforeLeavingMessage>(page));
+            var subscriptions = view.Services.GetRequiredService<ManageNotificationsViewModel>();
+            await MainThread.InvokeOnMainThreadAsync(() => subscriptions.SubCategory_CheckedChanged.Execute("sub-scheduling"));
+            var popup = MopupService.Instance.PopupStack.OfType<SetupCategoryPopupPage>().Single();
+            await MainThread.InvokeOnMainThreadAsync(() => popup.FindByName<CustomSwitch>("swNotifications").IsToggled = false);
+            await MainThread.InvokeOnMainThreadAsync(popup.TapBackground);
+            await MainThread.InvokeOnMainThreadAsync(() => subscriptions.SaveSelectedCategories.Execute(null));
+            await UntilAsync(() => ServerRows("Tables", "subscriptions", "100001").Single(row => (string)row["id"] == "s-100001-2")["isActive"]!.GetValue<bool>() == false);
+
             wizard.Render(parameters => parameters.Add(w => w.ActiveWizardStep, 4));
             await wizard.Find("#continue-button").ClickAsync(new());
             Assert.EndsWith("/dashboard", navigation.Uri);
@@ -191,9 +207,10 @@ public class AuthJobsTests(InboxServerFixture server)
         }
         finally
         {
-            // The seeded look back for the tests that follow.
+            // The seeded look and subscription back for the tests that follow.
             using var http = ServerAs("100001");
             (await http.PutAsJsonAsync($"/api/v1.0/currentUser/configurations/{seeded["id"]}", seeded)).EnsureSuccessStatusCode();
+            (await http.PutAsJsonAsync("/api/v1.0/currentUser/subscriptions/s-100001-2", new { id = "s-100001-2", userId = "100001", notificationSubCategoryId = "sub-scheduling", isActive = true, isHighPriority = false, sound = "notification" })).EnsureSuccessStatusCode();
         }
     }
 

@@ -284,14 +284,17 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
         await ResumeAsync();
         await Until(() => device.IsIdle, "the resume done");
         var notification = await sync.GetNotificationByIdAsync("o-0");
+        long unread = await sync.GetUnreadNotificationsCountAsync();
         notification.IsRead = true;
         await view.Services.GetRequiredService<NotificationListViewModel>().OnReadUnreadNotificationAsync(notification);
+        Assert.Equal(unread - 1, await sync.GetUnreadNotificationsCountAsync());
         Assert.False((bool)Row("o-0")["isRead"]);
         Assert.True(sync.GetPendingOperations() > 0);
 
         device.SetOnline(true);
         await Until(() => (bool)Row("o-0")["isRead"], "the offline read pushed once back online");
-        Assert.NotNull(Records("installations").Single(item => (string)item["installationId"] == device.AndroidId)["becameOnlineAt"]);
+        // The server is told the phone came online apart from the push, in no set order with it.
+        await Until(() => Records("installations").Single(item => (string)item["installationId"] == device.AndroidId)["becameOnlineAt"] != null, "the phone reported online");
     }
 
     [Fact]

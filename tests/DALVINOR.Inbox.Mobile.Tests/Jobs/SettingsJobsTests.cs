@@ -127,7 +127,7 @@ public class SettingsJobsTests(InboxServerFixture server)
     public async Task SettingUpASubcategoryInItsPopupSavesTheSubscriptionAndAsksTheUsersOtherDevicesToSynchronize()
     {
         var http = ServerAsUser();
-        (await http.PostAsJsonAsync("/api/v1.0/currentUser/subscriptions", new { id = "s-100002-contract", userId = UserId, notificationSubCategoryId = "sub-contract", isActive = true, isHighPriority = false, sound = "click" })).EnsureSuccessStatusCode();
+        (await http.PutAsJsonAsync("/api/v1.0/currentUser/subscriptions/s-100002-3", new { id = "s-100002-3", userId = UserId, notificationSubCategoryId = "sub-contract", isActive = true, isHighPriority = false, sound = "click" })).EnsureSuccessStatusCode();
         (await http.PutAsJsonAsync("/api/v1.0/installations", new { installationId = "other-phone", platform = "fcmv1", pushChannel = "token" })).EnsureSuccessStatusCode();
         var (view, _) = await SignedInStartAsync();
         var layout = Get<MainLayoutViewModel>(view);
@@ -155,11 +155,19 @@ public class SettingsJobsTests(InboxServerFixture server)
         Assert.True(union.IsImportant);
         Assert.False(viewModel.IsSaveButtonDisabled);
         await OnMain(popup.TapBackground);
+        // A second subcategory turned off: the save pushes both, and asks the other phone once.
+        await OnMain(() => viewModel.SubCategory_CheckedChanged.Execute("sub-scheduling"));
+        await OnMain(() => Popup<SetupCategoryPopupPage>().FindByName<CustomSwitch>("swNotifications").IsToggled = false);
+        await OnMain(Popup<SetupCategoryPopupPage>().TapBackground);
+        int Asked() => File.ReadAllText(server.StateFile).Split("\"other-phone\",\"action\":\"refreshSubscriptions\"").Length - 1;
+        int asked = Asked();
         await OnMain(() => viewModel.SaveSelectedCategories.Execute(null));
 
-        await WaitAsync(() => File.ReadAllText(server.StateFile).Contains("\"other-phone\",\"action\":\"refreshSubscriptions\""), "the other phone is asked to synchronize");
-        var saved = await RowAsync(http, "subscriptions", "s-100002-contract");
+        await WaitAsync(() => Asked() > asked, "the other phone is asked to synchronize");
+        Assert.Equal(asked + 1, Asked());
+        var saved = await RowAsync(http, "subscriptions", "s-100002-3");
         Assert.Equal((true, true, "click"), ((bool)saved["isActive"]!, (bool)saved["isHighPriority"]!, (string)saved["sound"]!));
+        Assert.False((bool)(await RowAsync(http, "subscriptions", "s-100002-1"))["isActive"]!);
         Assert.False(layout.IsNavigatedFromWizard);
     }
 
@@ -167,7 +175,7 @@ public class SettingsJobsTests(InboxServerFixture server)
     public async Task ASoundChosenForACategoryFromItsPopupIsPlayedAndSavedForItsSubcategoriesOnTheirChannels()
     {
         var http = ServerAsUser();
-        (await http.PostAsJsonAsync("/api/v1.0/currentUser/subscriptions", new { id = "s-100002-bulletins", userId = UserId, notificationSubCategoryId = "sub-bulletins", isActive = true, isHighPriority = false, sound = "off" })).EnsureSuccessStatusCode();
+        (await http.PutAsJsonAsync("/api/v1.0/currentUser/subscriptions/s-100002-2", new { id = "s-100002-2", userId = UserId, notificationSubCategoryId = "sub-bulletins", isActive = true, isHighPriority = false, sound = "off" })).EnsureSuccessStatusCode();
         var (view, device) = await SignedInStartAsync();
         // MainActivity made one notification channel per sound, playing the sound's raw resource.
         var channels = device.NotificationManager.NotificationChannels.ToDictionary(channel => channel.Id, channel => channel.Sound.ToString());
@@ -190,7 +198,7 @@ public class SettingsJobsTests(InboxServerFixture server)
         Assert.Equal(("On", "harp-motif", "Harp Motif"), (safety.SoundName, safety.NotificationSubCategories.Single().SoundName, safety.NotificationSubCategories.Single().DisplayName));
 
         await OnMain(() => viewModel.SaveSelectedCategories.Execute(null));
-        await WaitAsync(() => RowAsync(http, "subscriptions", "s-100002-bulletins").Result["sound"]!.ToString() == "harp-motif", "the sound is saved");
+        await WaitAsync(() => RowAsync(http, "subscriptions", "s-100002-2").Result["sound"]!.ToString() == "harp-motif", "the sound is saved");
         Assert.Empty(device.UiThreadExceptions);
     }
 
@@ -198,7 +206,7 @@ public class SettingsJobsTests(InboxServerFixture server)
     public async Task LeavingTheSubscriptionsWithUnsavedChangesAsksFirstAndSaveAndLeaveSavesThem()
     {
         var http = ServerAsUser();
-        (await http.PostAsJsonAsync("/api/v1.0/currentUser/subscriptions", new { id = "s-100002-scheduling", userId = UserId, notificationSubCategoryId = "sub-scheduling", isActive = false, isHighPriority = false, sound = "off" })).EnsureSuccessStatusCode();
+        (await http.PutAsJsonAsync("/api/v1.0/currentUser/subscriptions/s-100002-1", new { id = "s-100002-1", userId = UserId, notificationSubCategoryId = "sub-scheduling", isActive = false, isHighPriority = false, sound = "off" })).EnsureSuccessStatusCode();
         var (view, _) = await SignedInStartAsync();
         var (viewModel, page) = await OpenManageNotificationsAsync(view);
         await OnMain(() => viewModel.SubCategory_CheckedChanged.Execute("sub-scheduling"));
@@ -213,7 +221,7 @@ public class SettingsJobsTests(InboxServerFixture server)
 
         await WaitAsync(() => Top() != page, "the page closes");
         Assert.Null(Popup<SettingsUnsavedChangesPopupPage>());
-        await WaitAsync(() => (bool)RowAsync(http, "subscriptions", "s-100002-scheduling").Result["isActive"]!, "the change is saved");
+        await WaitAsync(() => (bool)RowAsync(http, "subscriptions", "s-100002-1").Result["isActive"]!, "the change is saved");
     }
 
     [Fact]
@@ -286,7 +294,22 @@ public class SettingsJobsTests(InboxServerFixture server)
     [Fact]
     public async Task AnUnsupportedVersionShowsTheUpdateDialogWhoseButtonOpensTheStore()
     {
+        // The seeded minimum version (2.9.0) is met: a signed-in start shows no dialog.
         var (view, device) = await SignedInStartAsync();
+        Assert.DoesNotContain("Update Now", await view.RenderAsync());
+        Assert.False(Get<UpdateDialogViewModel>(view).IsUpdateAppDialogShown);
+
+        // Raised past the app's version (2.10.0), the next start shows it.
+        InboxServerFixture.ChangeState(data => data.Api["supportedVersion"]!["minimum"] = "3.0.0");
+        try
+        {
+            device = AndroidHost.Install(device.DataFolder);
+            view = await LaunchAsync(device);
+        }
+        finally
+        {
+            InboxServerFixture.ChangeState(data => data.Api["supportedVersion"]!["minimum"] = "2.9.0");
+        }
         string html = await view.RenderAsync();
         Assert.Contains("Update Now", html);
         var dialog = Get<UpdateDialogViewModel>(view);

@@ -7,6 +7,7 @@ using Bunit;
 using CommunityToolkit.Maui.Storage;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
+using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
@@ -108,7 +109,13 @@ public class WebJobsTests(InboxServerFixture server)
     {
         await SignInAsync();
         string dashboard = await _view.RenderAsync("/dashboard");
-        Assert.All(await MainThread.InvokeOnMainThreadAsync(() => Layout.DashboardItems.ToList()), tile => Assert.Contains(tile.Title, dashboard));
+        var tiles = await MainThread.InvokeOnMainThreadAsync(() => Layout.DashboardItems.Select(tile => tile.Title).ToList());
+        Assert.All(tiles, title => Assert.Contains(title, dashboard));
+        // The side menu offers managing the apps (website and external-links apps are visible).
+        Assert.Contains("class=\"manage-apps-button \"", dashboard);
+        // The menu of the app's MAUI pages lists the apps under APPS.
+        Assert.Equal(tiles, await MainThread.InvokeOnMainThreadAsync(() =>
+            Layout.SidebarInWebViewItems.SkipWhile(item => item.Title != "APPS").Skip(1).TakeWhile(item => item.ItemType == SideMenuItemType.MenuItem).Select(item => item.Title).Where(title => title != "Dashboard").ToList()));
 
         // A tile of a web app that takes the user's token opens it in the app's web view, signed in.
         await OpenAsync("Sentinel", "https://sentinel.example/");
@@ -146,20 +153,22 @@ public class WebJobsTests(InboxServerFixture server)
         await UntilAsync(() => Layout.ManageableAppItems.Count > 0 && !Layout.IsSavingData);
         ManageableAppItemData Item(string title) => Layout.ManageableAppItems.Single(item => item.Title == title);
 
-        // Sentinel Admin held and dropped on Inbox, then saved.
+        // Sentinel Admin held and dropped on Inbox, Sentinel hidden, then saved.
         await MainThread.InvokeOnMainThreadAsync(() =>
         {
             Layout.ItemDragged.Execute(Item("Sentinel Admin"));
             Layout.ItemDraggedOver.Execute(Item("Inbox"));
             Layout.ItemDropped.Execute(Item("Inbox"));
+            Layout.HideOrShowManageableApp.Execute(Item("Sentinel"));
             Layout.SaveManageableApps.Execute(null);
         });
         await UntilAsync(() => Modals.Count == 0 && !Layout.IsSavingData);
-        Assert.Equal(["Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs"], Layout.DashboardItems.Select(item => item.Title));
+        Assert.Equal(["Sentinel Admin", "Inbox", "Reports/Debriefs"], await MainThread.InvokeOnMainThreadAsync(() => Layout.DashboardItems.Select(item => item.Title).ToList()));
         using var http = new HttpClient { BaseAddress = new Uri(server.Url) };
         http.DefaultRequestHeaders.Authorization = new("Bearer", (await Get<IAuthorizationService>().GetTokenInfo()).AccessToken);
-        var saved = (await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder"))!["items"]!.AsArray();
-        Assert.Equal((3, 1), ((int)saved.Single()!["applicationId"]!, (int)saved.Single()!["customApplicationOrder"]!));
+        var saved = (await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder"))!["items"]!.AsArray().ToDictionary(row => (int)row!["applicationId"]!);
+        Assert.Equal((1, false), ((int)saved[3]!["customApplicationOrder"]!, (bool)saved[3]!["isHidden"]!));
+        Assert.True((bool)saved[2]!["isHidden"]!);
 
         // A tap on "Set to default" (the row fades, then resets) drops the user's order on the server too.
         var page = new AppsManagingPage(Layout, navigation);
@@ -329,6 +338,10 @@ public class WebJobsTests(InboxServerFixture server)
         Assert.Equal("DFW", rep.DomicileAbbreviation);
         Assert.Equal("Domicile Rep Dana Li", Assert.Single(rep.ContactItems).TitleAndFullName);
         Assert.Equal("Accident Hotline", Assert.Single(rep.HotlineItems).Title);
+        // The accident hotline's title is in the error colour; its description shows.
+        var hotline = Popup.OpenPopups.Last().GetVisualTreeDescendants().OfType<Label>().ToList();
+        Assert.Equal(Application.Current.Resources["TextErrorColor"], hotline.Single(label => label.Text == "Accident Hotline").TextColor);
+        Assert.True(hotline.Single(label => label.Text == rep.HotlineItems[0].Description).IsVisible);
         int intents = _device.StartedIntents.Count;
         rep.DialPhoneNumberCommand.Execute(rep.ContactItems[0].OfficialPhone);
         Assert.Equal("tel:555-010-0401", IntentsSince(intents).Single().Data.ToString());

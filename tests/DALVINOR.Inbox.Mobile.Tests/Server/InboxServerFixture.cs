@@ -48,6 +48,13 @@ public sealed class InboxServerFixture : IAsyncLifetime
         File.Delete(StateFile);
     }
 
+    /// <summary>Changes the server's state, as editing its state file before a start does.</summary>
+    public static void ChangeState(Action<StateData> change) => _state.Write(data =>
+    {
+        change(data);
+        return data;
+    });
+
     /// <summary>A JWT that the started server signed, naming the user as the app's access tokens do.</summary>
     public static string TokenFor(string userId, string accountName) =>
         Tokens.Issue(_state, new JsonObject { ["apaempid"] = userId, ["winaccountname"] = accountName }, TimeSpan.FromHours(1));

@@ -17,8 +17,8 @@ using DALVINOR.Inbox.Mobile.Tests.Server;
 namespace DALVINOR.Inbox.Mobile.Tests.Sync;
 
 /// <summary>
-/// Offline sync through DataSyncClient against the server stand-in: pull, offline change, push,
-/// and the conflict resolution of refused pushes.
+/// Offline sync through DataSyncClient against the server stand-in: the conflict resolution of
+/// refused pushes.
 /// </summary>
 [Collection(InboxServerFixture.Collection)]
 public class DataSyncClientTests(InboxServerFixture server) : IDisposable
@@ -51,45 +51,6 @@ public class DataSyncClientTests(InboxServerFixture server) : IDisposable
 
     private static async Task AddAsync(HttpClient http, string table, object item) =>
         (await http.PostAsJsonAsync($"/api/v1.0/currentUser/{table}", item)).EnsureSuccessStatusCode();
-
-    [Fact]
-    public async Task PullNotifications_ChangeOffline_PushReachesServer()
-    {
-        var (other, otherHttp) = await StartAsync("S2");
-        await AddAsync(otherHttp, "notifications", new { id = "s2-1", subject = "not mine", whenReceived = DateTime.UtcNow });
-        var (client, http) = await StartAsync("S1");
-        await AddAsync(http, "notifications", new { id = "s1-old", subject = "old", whenReceived = DateTime.UtcNow.AddDays(-1) });
-        await AddAsync(http, "notifications", new { id = "s1-new", subject = "new", whenReceived = DateTime.UtcNow });
-
-        await client.PullNotificationsAsync();
-        var notifications = await client.GetAllNotificationsForCurrentUserByRangeAsync(0, 20, null);
-        Assert.Equal(["s1-new", "s1-old"], notifications.Select(n => n.Id));
-        Assert.Equal(2, await client.GetUnreadNotificationsCountAsync());
-
-        notifications[1].IsRead = true;
-        notifications[1].IsFlagged = true;
-        await client.UpdateNotificationsAsync([notifications[1]]);
-        Assert.Equal(1, await client.GetUnreadNotificationsCountAsync());
-        Assert.Equal(1, client.GetPendingOperations());
-
-        await client.PushNotificationsAsync();
-        Assert.Equal(0, client.GetPendingOperations());
-        var onServer = await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/notifications/s1-old");
-        Assert.True((bool)onServer["isRead"] && (bool)onServer["isFlagged"]);
-
-        // Pushed subscription changes ask the other devices to synchronise, once a push.
-        await AddAsync(http, "subscriptions", new { id = "s1-a", notificationSubCategoryId = "1", sound = "a" });
-        await AddAsync(http, "subscriptions", new { id = "s1-b", notificationSubCategoryId = "2", sound = "b" });
-        await client.PullSubscriptionsForCurrentUserAsync();
-        foreach (var subscription in await client.GetUserSubscriptionsAsync())
-        {
-            subscription.IsActive = true;
-            await client.UpdateSubscriptionForCurrentUserAsync(subscription);
-        }
-        await client.PushSubscriptionsForCurrentUserAsync();
-        Assert.Single(Fake<ISynchronizationService>.Of(_synchronization).Calls, c => (PushNotificationAction)c.Args[0] == PushNotificationAction.RefreshSubscriptions);
-        Assert.Equal(2, (await client.GetUserActiveSubscriptionsAsync()).Count);
-    }
 
     [Fact]
     public async Task RefusedPush_ServerCopyWinsOrLocalChangeIsDropped()

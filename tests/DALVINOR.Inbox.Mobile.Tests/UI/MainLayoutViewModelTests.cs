@@ -89,52 +89,30 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
         await AddAsync(http, "currentUser/applicationsorder", new { id = "o-5", applicationId = 5, customApplicationOrder = 1, customApplicationGroupId = 5, isHidden = false });
 
         await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
+        // The menus are built in work it queued on the UI thread.
+        await MainThread.InvokeOnMainThreadAsync(() => { });
 
         // The user's order within a group, moves between groups, and hidden apps kept in place.
         Assert.Equal(["Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs"], GroupTitles(viewModel, 1));
         Assert.Equal(["Papyrus"], GroupTitles(viewModel, 2));
+        Assert.Equal(["Pay Reference Chart"], GroupTitles(viewModel, 3));
         Assert.Equal(["Logbook"], GroupTitles(viewModel, 5));
         Assert.True(viewModel.AllSortedNavMenuItems.Single(item => item.Title == "Sentinel").IsHidden);
 
         // The dashboard and the APPS section show the visible apps of group 1 only.
         Assert.Equal(["Sentinel Admin", "Inbox", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
         Assert.Equal(["Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs"], viewModel.AppsGroupItemsInBlazorSidebar.Select(item => item.Title));
-        // Group 2 is the website group; a group without a section of its own gets one after it.
-        Assert.Equal(["DALVINOR Website"], viewModel.WebsiteAndExternalLinksItems.Select(item => item.Title));
+        // Groups 2 and 3 are the website and external links; a group without a section of its own gets one after them.
+        Assert.Equal(["DALVINOR Website", "External Links"], viewModel.WebsiteAndExternalLinksItems.Select(item => item.Title));
         Assert.Equal(["Logbook"], viewModel.NonSpecificAppGroupInBlazorSidebar.Select(item => item.Title));
         var sideMenu = viewModel.SidebarInWebViewItems.Select(item => item.Title).ToList();
-        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(13));
-        Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(13));
+        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", "External Links", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(14));
+        Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(14));
 
         // The app managing page lists hidden apps too, under their group's header.
         var managed = viewModel.ManageableAppItems.Select(item => item.Title).ToList();
-        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs", null, "WEBSITE", "Papyrus", null, "Training", "Logbook", null], managed);
+        Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Sentinel", "Reports/Debriefs", null, "WEBSITE", "Papyrus", null, "EXTERNAL LINKS", "Pay Reference Chart", null, "Training", "Logbook", null], managed);
         Assert.Equal("eye_off", viewModel.ManageableAppItems.Single(item => item.Title == "Sentinel").ItemVisibilityIconSource);
-    }
-
-    [Fact]
-    public async Task HidingAnAppOnTheManagingPageSavesItToTheServerAndTakesItOffTheDashboard()
-    {
-        var (viewModel, http, _) = await StartAsync("100002");
-        await MainThread.InvokeOnMainThreadAsync(viewModel.InitializeAsync);
-        Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
-
-        await MainThread.InvokeOnMainThreadAsync(() =>
-        {
-            viewModel.HideOrShowManageableApp.Execute(viewModel.ManageableAppItems.Single(item => item.Title == "Sentinel"));
-            viewModel.SaveManageableApps.Execute(null);
-        });
-        var closed = Fake<IMainPageNavigationWrapper>.Of(_navigation);
-        for (int wait = 0; wait < 200 && !closed.Calls.Any(call => call.Name == "ClosePageAsync"); wait++)
-        {
-            await Task.Delay(50);
-        }
-
-        var saved = await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder");
-        var row = Assert.Single(saved!["items"]!.AsArray());
-        Assert.Equal(2, (int)row!["applicationId"]!);
-        Assert.True((bool)row["isHidden"]!);
-        Assert.Equal(["Inbox", "Sentinel Admin", "Reports/Debriefs"], viewModel.DashboardItems.Select(item => item.Title));
     }
 
     [Fact]
