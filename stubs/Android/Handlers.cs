@@ -20,12 +20,11 @@ internal static class HostHandlers
         application.Handler = new HostElementHandler(new HostMauiContext(services));
 
     /// <summary>
-    /// Gives each WebView in the window, now and as pages are added, its handler, as a phone
-    /// does when the view is shown.
+    /// Gives each WebView in the window, now and as pages are added, a handler in the
+    /// application's context, as a phone does when the view is shown.
     /// </summary>
-    public static void AttachWebViews(IWindow window, IServiceProvider services)
+    public static void AttachWebViews(IWindow window, IMauiContext context)
     {
-        var context = new HostMauiContext(services);
         var element = (Element)window;
         foreach (var webView in ((IVisualTreeElement)element).GetVisualTreeDescendants().OfType<Microsoft.Maui.Controls.WebView>())
         {

@@ -1,7 +1,7 @@
 // Stand-in for the Android-only part of .NET MAUI (Microsoft.Maui.Core, Controls and Essentials
 // built for Android), which plain net10.0 MAUI lacks: the MAUI application and activity that run
-// the app's MauiApp and its window (with the handlers of Handlers.cs), Essentials' Platform members, the colour conversion and the
-// Frame renderer type.
+// the app's MauiApp and its window (with the handlers of Handlers.cs), Essentials' Platform
+// members, the colour conversion and the Frame renderer type.
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -52,7 +52,7 @@ namespace Microsoft.Maui
             base.OnCreate(savedInstanceState);
             var platformApplication = MauiApplication.Current;
             _window = platformApplication.Application.CreateWindow(new ActivationState(new MauiContext(platformApplication.Services)));
-            Android.HostHandlers.AttachWebViews(_window, platformApplication.Services);
+            Android.HostHandlers.AttachWebViews(_window, platformApplication.Application.Handler.MauiContext);
         }
 
         protected internal override void OnPostCreate(Bundle savedInstanceState)

@@ -2,11 +2,11 @@
 // in order and is the SynchronizationContext of what it runs (so awaits there come back to it),
 // and the MAUI dispatcher over it. Each installed phone runs the app in a process of its own,
 // with its own UI thread; the work that thread begins (tasks, timers, awaits) belongs to that
-// process and reaches its UI thread. When the process ends (another phone is installed, or the
-// host ends it), its UI thread takes no more work and its timers stop. It counts the async void
-// methods running on it (the lifecycle methods the app overrides), so a host can wait until the
-// app's own work is done. An exception escaping queued work would end the app on a phone; here
-// it is printed and kept on the device.
+// process and reaches its UI thread. When the process ends (another phone is installed), its UI
+// thread takes no more work and its timers stop. It counts the async void methods running on it
+// (the lifecycle methods the app overrides), so a host can wait until the app's own work is done.
+// An exception escaping queued work would end the app on a phone; here it is printed and kept on
+// the device.
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using Microsoft.Maui.Dispatching;
@@ -21,14 +21,13 @@ internal sealed class UiThread : SynchronizationContext
     private static UiThread s_latest;
 
     private readonly BlockingCollection<(SendOrPostCallback Callback, object State)> _queue = new();
-    private readonly AndroidDevice _device;
     private int _operations;
     private int _pending;
     private volatile bool _ended;
 
     public UiThread(AndroidDevice device)
     {
-        _device = device;
+        Device = device;
         Dispatcher = new UiDispatcher(this);
         s_latest = this;
         new Thread(Run) { IsBackground = true, Name = "main" }.Start();
@@ -48,7 +47,7 @@ internal sealed class UiThread : SynchronizationContext
 
     public UiDispatcher Dispatcher { get; }
 
-    public AndroidDevice Device => _device;
+    public AndroidDevice Device { get; }
 
     public bool IsCurrent => t_running == this;
 
@@ -137,7 +136,7 @@ internal sealed class UiThread : SynchronizationContext
             catch (Exception exception)
             {
                 Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{exception}");
-                _device.UnhandledExceptionOnUiThread(exception);
+                Device.UnhandledExceptionOnUiThread(exception);
             }
             finally
             {

@@ -173,8 +173,9 @@ public class WebJobsTests(InboxServerFixture server)
         // A tap on "Set to default" (the row fades, then resets) drops the user's order on the server too.
         var page = new AppsManagingPage(Layout, navigation);
         await MainThread.InvokeOnMainThreadAsync(() => navigation.OpenPageAsync(page));
+        var setToDefault = page.FindByName<View>("hslSetToDefault");
         await MainThread.InvokeOnMainThreadAsync(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
-            .Invoke(page.FindByName<View>("hslSetToDefault").GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [page.FindByName<View>("hslSetToDefault"), null]));
+            .Invoke(setToDefault.GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [setToDefault, null]));
         await UntilAsync(() => Modals.Count == 0 && !Layout.IsSavingData);
         Assert.Equal(["Inbox", "Sentinel", "Sentinel Admin", "Reports/Debriefs"], Layout.DashboardItems.Select(item => item.Title));
         Assert.Empty((await http.GetFromJsonAsync<JsonObject>("/api/v1.0/currentUser/applicationsorder"))!["items"]!.AsArray());
