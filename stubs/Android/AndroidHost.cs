@@ -40,6 +40,7 @@ public static class AndroidHost
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _device.Folder("files").AbsolutePath);
         _ = new Android.App.Application();
         EssentialsHooks.Install(_device);
+        _device.UiThread.Install();
         return _device;
     }
 
@@ -47,7 +48,14 @@ public static class AndroidHost
     /// Ends the installed phone's app process, as Android does: its UI thread takes no more work
     /// and its timers stop.
     /// </summary>
-    private static void EndProcess() => _device?.UiThread.End();
+    private static void EndProcess()
+    {
+        _device?.UiThread.End();
+        // The next process has a thread pool of its own: the threads that the ended processes'
+        // work still holds (workers blocked on a queue, as Papyrus's) don't count against it.
+        ThreadPool.GetMinThreads(out _, out int completionPortThreads);
+        ThreadPool.SetMinThreads(ThreadPool.ThreadCount + Environment.ProcessorCount, completionPortThreads);
+    }
 }
 
 /// <summary>

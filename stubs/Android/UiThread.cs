@@ -29,16 +29,16 @@ internal sealed class UiThread : SynchronizationContext
     {
         Device = device;
         Dispatcher = new UiDispatcher(this);
-        s_latest = this;
         new Thread(Run) { IsBackground = true, Name = "main" }.Start();
     }
 
     /// <summary>
     /// The UI thread of the process that the calling code belongs to: the one it runs on, or the
-    /// one whose work began it; code outside every app (the host program, a test) reaches the
-    /// latest installed phone's.
+    /// one whose work began it. Code outside every app (the host program, a test) belongs to the
+    /// phone installed when it first asks, so the app work it began keeps to that phone when
+    /// another is installed.
     /// </summary>
-    public static UiThread Current => t_running ?? s_process.Value ?? s_latest;
+    public static UiThread Current => t_running ?? s_process.Value ?? (s_process.Value = Volatile.Read(ref s_latest));
 
     /// <summary>
     /// Whether the calling thread is an app's UI thread.
@@ -57,6 +57,16 @@ internal sealed class UiThread : SynchronizationContext
     /// Nothing queued or running, and no async void method begun here still running.
     /// </summary>
     public bool IsIdle => Volatile.Read(ref _operations) == 0 && Volatile.Read(ref _pending) == 0;
+
+    /// <summary>
+    /// Makes this the installed phone's process, once the phone is whole: the calling code and
+    /// code outside every app that first asks from now on belong to it.
+    /// </summary>
+    public void Install()
+    {
+        s_process.Value = this;
+        Volatile.Write(ref s_latest, this);
+    }
 
     public override void OperationStarted() => Interlocked.Increment(ref _operations);
 
