@@ -61,8 +61,6 @@ public class WebJobsTests(InboxServerFixture server)
     /// <summary>A fresh phone: the app started as its icon is tapped, then signed in as on /login.</summary>
     private async Task SignInAsync(string user = "100002", string password = "Inbox#2025")
     {
-        // The messenger is process-wide: the apps of earlier tests would answer this one's messages.
-        WeakReferenceMessenger.Default.Reset();
         // As in a new process, the sign-in settings are unset until the app assigns them.
         MsalConfiguration.USER_DOMAIN_NAME = MsalConfiguration.AUTHORITY = MsalConfiguration.CLIENT_ID = MsalConfiguration.SABRE_TASK_BASE_URL = null;
         _device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
@@ -134,8 +132,8 @@ public class WebJobsTests(InboxServerFixture server)
 
         // The privacy policy opens as an external link; feedback is an e-mail to the team about the user.
         await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "Privacy policy"));
-        var privacy = await TopModalAsync<ExternalLinksPage>();
-        Assert.Equal("https://www.association.example/Public-Pages/Privacy-Statement", Url(Field<WebView>(privacy, "wvWebApp")));
+        var privacy = Field<WebView>(await TopModalAsync<ExternalLinksPage>(), "wvWebApp");
+        await UntilAsync(() => Url(privacy) == "https://www.association.example/Public-Pages/Privacy-Statement");
         int intents = _device.StartedIntents.Count;
         await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "Feedback"));
         await UntilAsync(() => IntentsSince(intents).Any());
@@ -305,7 +303,8 @@ public class WebJobsTests(InboxServerFixture server)
 
         // A site of another host opens over the app as an external link.
         await TapLinkAsync(webApp, "https://www.flightaware.com/live/");
-        Assert.Equal("https://www.flightaware.com/live/", Url(Field<WebView>(await TopModalAsync<ExternalLinksPage>(), "wvWebApp")));
+        var external = Field<WebView>(await TopModalAsync<ExternalLinksPage>(), "wvWebApp");
+        await UntilAsync(() => Url(external) == "https://www.flightaware.com/live/");
 
         // A web app hands over the Sabre password it encrypted through DECS: the app decrypts and keeps it.
         Assert.Null(await Get<ISabreDecResService>().DecsLoginAsync("Sabre#2025"));
