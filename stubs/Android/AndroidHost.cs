@@ -16,8 +16,6 @@ namespace Android;
 
 public static class AndroidHost
 {
-    private static AndroidDevice _device;
-
     /// <summary>
     /// The device of the calling app process: the phone it runs on, or for code outside every app
     /// the installed one.
@@ -33,28 +31,15 @@ public static class AndroidHost
     /// </summary>
     public static AndroidDevice Install(string dataFolder, string packageFolder = null)
     {
-        EndProcess();
-        _device = new AndroidDevice(dataFolder, packageFolder ?? AppContext.BaseDirectory);
+        UiThread.EndInstalled();
+        var device = new AndroidDevice(dataFolder, packageFolder ?? AppContext.BaseDirectory);
         // On Android, .NET's personal folder (SpecialFolder.MyDocuments) is the app's files
         // directory; on Linux .NET reads it from XDG_DOCUMENTS_DIR.
-        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _device.Folder("files").AbsolutePath);
+        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", device.Folder("files").AbsolutePath);
         _ = new Android.App.Application();
-        EssentialsHooks.Install(_device);
-        _device.UiThread.Install();
-        return _device;
-    }
-
-    /// <summary>
-    /// Ends the installed phone's app process, as Android does: its UI thread takes no more work
-    /// and its timers stop.
-    /// </summary>
-    private static void EndProcess()
-    {
-        _device?.UiThread.End();
-        // The next process has a thread pool of its own: the threads that the ended processes'
-        // work still holds (workers blocked on a queue, as Papyrus's) don't count against it.
-        ThreadPool.GetMinThreads(out _, out int completionPortThreads);
-        ThreadPool.SetMinThreads(ThreadPool.ThreadCount + Environment.ProcessorCount, completionPortThreads);
+        EssentialsHooks.Install(device);
+        device.UiThread.Install();
+        return device;
     }
 }
 

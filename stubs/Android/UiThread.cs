@@ -59,11 +59,20 @@ internal sealed class UiThread : SynchronizationContext
     public bool IsIdle => Volatile.Read(ref _operations) == 0 && Volatile.Read(ref _pending) == 0;
 
     /// <summary>
+    /// Ends the installed phone's process, before another phone is installed.
+    /// </summary>
+    public static void EndInstalled() => Volatile.Read(ref s_latest)?.End();
+
+    /// <summary>
     /// Makes this the installed phone's process, once the phone is whole: the calling code and
     /// code outside every app that first asks from now on belong to it.
     /// </summary>
     public void Install()
     {
+        // This process has a thread pool of its own: the threads that the ended processes' work
+        // still holds (workers blocked on a queue, as Papyrus's) don't count against it.
+        ThreadPool.GetMinThreads(out _, out int completionPortThreads);
+        ThreadPool.SetMinThreads(ThreadPool.ThreadCount + Environment.ProcessorCount, completionPortThreads);
         s_process.Value = this;
         Volatile.Write(ref s_latest, this);
     }

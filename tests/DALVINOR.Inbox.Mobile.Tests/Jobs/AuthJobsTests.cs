@@ -40,13 +40,10 @@ namespace DALVINOR.Inbox.Mobile.Tests.Jobs;
 public class AuthJobsTests(InboxServerFixture server)
 {
     /// <summary>
-    /// A fresh phone with the app started. A phone runs the app in its own process: the apps of
-    /// earlier tests stop hearing the process-wide messenger (sign-out reaches every MainLayout
-    /// through it).
+    /// A fresh phone with the app started.
     /// </summary>
     private static async Task<(AndroidDevice Device, BlazorWebView View)> LaunchAsync()
     {
-        WeakReferenceMessenger.Default.Reset();
         AndroidDevice device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
         return (device, await AppStart.LaunchAsync(device));
     }

@@ -58,9 +58,6 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     /// <summary>The app started on a new phone and signed in through the sign-in page's view model; the dashboard shown.</summary>
     private static async Task<(AndroidDevice Device, BlazorWebView View)> SignInAsync()
     {
-        // A phone runs one copy of the app: the copies earlier tests started in this process stop
-        // hearing the process-wide messenger (they would act on this phone's pushes and preferences).
-        WeakReferenceMessenger.Default.Reset();
         var device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
         var view = await AppStart.LaunchAsync(device);
         await view.RenderAsync();

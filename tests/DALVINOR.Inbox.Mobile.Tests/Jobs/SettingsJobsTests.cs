@@ -43,20 +43,10 @@ public class SettingsJobsTests(InboxServerFixture server)
     private static async Task<(BlazorWebView View, AndroidDevice Device)> SignedInStartAsync()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
-        var view = await LaunchAsync(AndroidHost.Install(folder));
+        var view = await AppStart.LaunchAsync(AndroidHost.Install(folder));
         Assert.Equal("/dashboard", await MainThread.InvokeOnMainThreadAsync(() => Get<AuthorizationViewModel>(view).Authorize(UserId, "Inbox#2025")));
         var device = AndroidHost.Install(folder);
-        return (await LaunchAsync(device), device);
-    }
-
-    /// <summary>
-    /// A start in a new process: the apps started before in this one (the messenger is
-    /// process-wide) no longer hear the messages.
-    /// </summary>
-    private static Task<BlazorWebView> LaunchAsync(AndroidDevice device)
-    {
-        WeakReferenceMessenger.Default.Reset();
-        return AppStart.LaunchAsync(device);
+        return (await AppStart.LaunchAsync(device), device);
     }
 
     private static T Get<T>(BlazorWebView view) => view.Services.GetRequiredService<T>();
@@ -304,7 +294,7 @@ public class SettingsJobsTests(InboxServerFixture server)
         try
         {
             device = AndroidHost.Install(device.DataFolder);
-            view = await LaunchAsync(device);
+            view = await AppStart.LaunchAsync(device);
         }
         finally
         {
