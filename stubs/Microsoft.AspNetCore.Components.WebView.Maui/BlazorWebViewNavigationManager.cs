@@ -37,7 +37,7 @@ public class BlazorWebViewNavigationManager : NavigationManager
     protected override void NavigateToCore(string uri, NavigationOptions options)
     {
         var absoluteUri = ToAbsoluteUri(uri).AbsoluteUri;
-        Navigate(absoluteUri, options.HistoryEntryState, () =>
+        Navigate(uri, absoluteUri, options.HistoryEntryState, () =>
         {
             if (options.ReplaceHistoryEntry)
             {
@@ -58,7 +58,7 @@ public class BlazorWebViewNavigationManager : NavigationManager
     {
         if (_history.Count > 1)
         {
-            Navigate(_history[^2], null, () => _history.RemoveAt(_history.Count - 1));
+            Navigate(_history[^2], _history[^2], null, () => _history.RemoveAt(_history.Count - 1));
         }
     }
 
@@ -75,7 +75,11 @@ public class BlazorWebViewNavigationManager : NavigationManager
         ExceptionDispatchInfo.Capture(ex).Throw();
     }
 
-    private void Navigate(string absoluteUri, string state, Action updateHistory)
+    /// <summary>
+    /// The location-changing handlers get the target as the navigation was given it (a page's
+    /// NavigateTo keeps its relative form, history.back is absolute); the address kept is absolute.
+    /// </summary>
+    private void Navigate(string target, string absoluteUri, string state, Action updateHistory)
     {
         if (_renderer == null)
         {
@@ -87,7 +91,7 @@ public class BlazorWebViewNavigationManager : NavigationManager
 
         _renderer.Track(_renderer.Dispatcher.InvokeAsync(async () =>
         {
-            if (await NotifyLocationChangingAsync(absoluteUri, state, isNavigationIntercepted: false))
+            if (await NotifyLocationChangingAsync(target, state, isNavigationIntercepted: false))
             {
                 updateHistory();
                 Uri = absoluteUri;

@@ -346,11 +346,11 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
             SidebarInWebViewItems.Add(new NavMenuItemData() { Title = appGroup.Name, ItemType = SideMenuItemType.MenuSectionTitle });
             foreach (var app in filteredAppsOfGroup)
             {
-                // Route is set to the title. The same instance goes into both collections.
+                // The same instance goes into both collections.
                 var appNavItem = new NavMenuItemData()
                 {
                     Title = app.Title,
-                    Route = app.Title,
+                    Route = app.Route,
                     IsIconVisible = false,
                     Order = app.Order,
                     ItemType = SideMenuItemType.MenuItem,

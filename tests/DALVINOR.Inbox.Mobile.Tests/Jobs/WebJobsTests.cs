@@ -130,11 +130,22 @@ public class WebJobsTests(InboxServerFixture server)
         Assert.Contains("Jordan Kim", await _view.RenderAsync());
         Assert.EndsWith("/profile", Get<NavigationManager>().Uri);
 
+        // External Links lists the EXTERNAL LINKS group's apps; its app opens as its browser type says (external: the browser).
+        await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "External Links"));
+        await UntilAsync(() => Get<NavigationManager>().Uri.EndsWith("/dalvinor-website-external-links"));
+        string links = await _view.RenderAsync();
+        Assert.Contains("Pay Reference Chart", links);
+        Assert.DoesNotContain("Papyrus", links);
+        int intents = _device.StartedIntents.Count;
+        await OpenAsync("Pay Reference Chart", "https://www.association.example/pay-reference-chart");
+        await UntilAsync(() => IntentsSince(intents).Any());
+        Assert.Equal((Android.Content.Intent.ActionView, "https://www.association.example/pay-reference-chart"), (IntentsSince(intents).Single().Action, IntentsSince(intents).Single().Data.ToString()));
+
         // The privacy policy opens as an external link; feedback is an e-mail to the team about the user.
         await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "Privacy policy"));
         var privacy = Field<WebView>(await TopModalAsync<ExternalLinksPage>(), "wvWebApp");
         await UntilAsync(() => Url(privacy) == "https://www.association.example/Public-Pages/Privacy-Statement");
-        int intents = _device.StartedIntents.Count;
+        intents = _device.StartedIntents.Count;
         await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "Feedback"));
         await UntilAsync(() => IntentsSince(intents).Any());
         string mail = Uri.UnescapeDataString(IntentsSince(intents).Single().Data.ToString());

@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Android;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
+using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Core.Models.FeaturePopup;
 using DALVINOR.Inbox.Mobile.Infrastructure;
@@ -19,6 +20,7 @@ using DALVINOR.Inbox.Mobile.UI.Helpers;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
+using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.WeakReferenceMessengerWrapper;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using Microsoft.Maui.ApplicationModel;
 
@@ -34,6 +36,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
     private readonly IMainPageNavigationWrapper _navigation = Fake<IMainPageNavigationWrapper>.Create();
+    private readonly IWeakReferenceMessengerWrapper _messenger = Fake<IWeakReferenceMessengerWrapper>.Create();
 
     public void Dispose() => Directory.Delete(_folder, recursive: true);
 
@@ -57,7 +60,7 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
 
         object[] real =
         [
-            sync, preferences, logger, online, _navigation, new MAUIDeviceWrapper(),
+            sync, preferences, logger, online, _navigation, _messenger, new MAUIDeviceWrapper(),
             new UserApplicationsService(api, preferences, logger, online),
             Fake<IUserConfigurationService>.Create(new() { ["GetConfigurationFromLocalStore"] = _ => new UserConfiguration() }),
             Fake<IFileLoggerConfigurationService>.Create(new() { ["GetLoggerConfigurationFromLocalStoreAsync"] = _ => ValueTask.FromResult(new OnDeviceLogsConfig()) })
@@ -105,6 +108,10 @@ public class MainLayoutViewModelTests(InboxServerFixture server) : IDisposable
         // Groups 2 and 3 are the website and external links; a group without a section of its own gets one after them.
         Assert.Equal(["DALVINOR Website", "External Links"], viewModel.WebsiteAndExternalLinksItems.Select(item => item.Title));
         Assert.Equal(["Logbook"], viewModel.NonSpecificAppGroupInBlazorSidebar.Select(item => item.Title));
+        // Its app, tapped in the side menu (one item in both menus), asks the layout to open the app's address.
+        await viewModel.SideMenuItemClickedAsync(viewModel.NonSpecificAppGroupInBlazorSidebar.Single());
+        var opened = (NavigationRouteMessage)Fake<IWeakReferenceMessengerWrapper>.Of(_messenger).Calls.Single(call => call.Args[0] is NavigationRouteMessage).Args[0];
+        Assert.Equal(("Logbook", "https://logbook.example/"), (opened.NavMenuItem.Title, opened.NavMenuItem.Route));
         var sideMenu = viewModel.SidebarInWebViewItems.Select(item => item.Title).ToList();
         Assert.Equal(["APPS", "Dashboard", "Sentinel Admin", "Inbox", "Reports/Debriefs", null, "WEBSITE AND EXTERNAL LINKS", "DALVINOR Website", "External Links", null, "Training", "Logbook", null, "PERSONAL"], sideMenu.Take(14));
         Assert.Equal(["Profile", "About App", "Feedback", "FAQ", "Privacy policy", "Log Out"], sideMenu.Skip(14));

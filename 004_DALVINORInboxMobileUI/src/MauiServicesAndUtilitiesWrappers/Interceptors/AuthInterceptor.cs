@@ -25,8 +25,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interceptors
         public ValueTask Intercept(LocationChangingContext context)
         {
             var isLoginRequired = _preferencesService.GetFromDefault("forceLogin", false);
-            // The target is an absolute address, as the routes are compared below.
-            if (isLoginRequired && !_availableRoutesForUnauthorizedUser.Select(r => _navigationManager.ToAbsoluteUri(r).AbsoluteUri).Contains(context.TargetLocation))
+            if (isLoginRequired && !_availableRoutesForUnauthorizedUser.Contains(context.TargetLocation))
             {
                 context.PreventNavigation();
                 _mainLayoutViewModel.CollapseNavMenu();
