@@ -139,7 +139,8 @@ public class WebJobsTests(InboxServerFixture server)
         int intents = _device.StartedIntents.Count;
         await OpenAsync("Pay Reference Chart", "https://www.association.example/pay-reference-chart");
         await UntilAsync(() => IntentsSince(intents).Any());
-        Assert.Equal((Android.Content.Intent.ActionView, "https://www.association.example/pay-reference-chart"), (IntentsSince(intents).Single().Action, IntentsSince(intents).Single().Data.ToString()));
+        var browser = IntentsSince(intents).Single();
+        Assert.Equal((Android.Content.Intent.ActionView, "https://www.association.example/pay-reference-chart"), (browser.Action, browser.Data.ToString()));
 
         // The privacy policy opens as an external link; feedback is an e-mail to the team about the user.
         await Layout.SideMenuItemClickedAsync(Layout.SidebarInWebViewItems.Single(item => item.Title == "Privacy policy"));
