@@ -15,6 +15,8 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.UserApplications
     public class FileLoggerConfigurationService : IFileLoggerConfigurationService
     {
         private TaskCompletionSource _pullOperationTcs;
+        // Static, as log4net's repository is: every scoped instance replaces the same appender.
+        private static RollingFileAppender _rollingFileAppender;
         private readonly ILogger _logger;
 
         private readonly string _logFilePath =
@@ -132,14 +134,23 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.UserApplications
                 RollingStyle = RollingFileAppender.RollingMode.Size,
                 StaticLogFileName = true
             };
+            if (_rollingFileAppender is not null)
+            {
+                if (LogManager.GetRepository(Assembly.GetExecutingAssembly()) is Hierarchy previousHierarchy)
+                {
+                    previousHierarchy.Root.RemoveAppender(_rollingFileAppender);
+                }
+                _rollingFileAppender.Close();
+            }
+            _rollingFileAppender = rollingFileAppender;
             // log4net options take effect only after ActivateOptions, so it must follow the
             // property assignments.
             rollingFileAppender.ActivateOptions();
 
             log4net.Repository.ILoggerRepository loggerRepository = LogManager.GetRepository(Assembly.GetExecutingAssembly());
 
-            // BasicConfigurator adds this appender to the repository; repeated calls may attach
-            // more appenders.
+            // BasicConfigurator adds this appender to the repository; the previous file appender
+            // was removed and closed above.
             log4net.Config.BasicConfigurator.Configure(loggerRepository, rollingFileAppender);
 
             // Off suppresses all output from this repository; Debug lets every level through.
