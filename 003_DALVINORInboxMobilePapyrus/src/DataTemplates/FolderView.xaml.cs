@@ -8,6 +8,8 @@ public partial class FolderView : ContentView
 {
     private DocumentFolderViewModel ViewModel => BindingContext as DocumentFolderViewModel;
 
+    private DocumentFolderViewModel _subscribedViewModel;
+
     public FolderView()
     {
         InitializeComponent();
@@ -15,12 +17,13 @@ public partial class FolderView : ContentView
 
     protected override void OnBindingContextChanged()
     {
-        // Unsubscribe from the old view model before base resets BindingContext; at this point
-        // ViewModel still returns the previous context, so skipping this leaves the old one
+        // Unsubscribe from the old view model; BindingContext already holds the new context here,
+        // so the previously subscribed one is tracked separately, else the old one keeps
         // holding a handler.
-        if (ViewModel != null)
+        if (_subscribedViewModel != null)
         {
-            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            _subscribedViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            _subscribedViewModel = null;
         }
         
         base.OnBindingContextChanged();
@@ -29,6 +32,7 @@ public partial class FolderView : ContentView
         {
             RefreshBackgroundColor();
             ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+            _subscribedViewModel = ViewModel;
         }
 
         var iconBindingPropertyName = "FolderIcon";
