@@ -331,9 +331,9 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Services
 
                 folderNodes.Add(path, localFolder);
                 // Steps one folder up by cutting this folder's title out of the path and trimming
-                // the trailing separator. Replace removes every occurrence of the title, so a
-                // title that also appears higher in the path is cut there too.
-                path = Path.TrimEndingDirectorySeparator(path.Replace(localFolder.Title, ""));
+                // the trailing separator. Only the last occurrence of the title is cut.
+                var titleIndex = path.LastIndexOf(localFolder.Title, StringComparison.Ordinal);
+                path = Path.TrimEndingDirectorySeparator(titleIndex >= 0 ? path.Remove(titleIndex, localFolder.Title.Length) : path);
                 laseFolderNode = localFolder;
             }
 
@@ -478,12 +478,12 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Services
 
                 if (favoritesDeleteRequest.Any)
                 {
-                    isFavoritesUpdatedSuccesfully = await _remoteMetadataRepository.DeleteFavorites(favoritesDeleteRequest);
+                    var isDeletedSuccesfully = await _remoteMetadataRepository.DeleteFavorites(favoritesDeleteRequest);
+                    isFavoritesUpdatedSuccesfully = isDeletedSuccesfully && (!favoritesSendRequest.Any || isFavoritesUpdatedSuccesfully);
                 }
 
-                // Holds only the result of the last request made. When both send and delete run, a
-                // failed send followed by a successful delete still clears all unsent records, and
-                // those changes are lost.
+                // True only when every request made succeeded, so unsent records are kept if any
+                // request failed.
                 if (isFavoritesUpdatedSuccesfully)
                 {
                     await _localMetadataRepository.ClearUnsentFavorites();
