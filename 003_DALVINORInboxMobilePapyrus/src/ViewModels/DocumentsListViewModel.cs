@@ -358,6 +358,8 @@ public partial class DocumentsListViewModel : ViewModelBase,
                 // UI update
                 void UpdateUI()
                 {
+                    if (token.IsCancellationRequested) return;
+
                     foreach (var item in found)
                     {
                         item.SearchText = text;
@@ -409,6 +411,7 @@ public partial class DocumentsListViewModel : ViewModelBase,
     {
         try
         {
+            _searchCancellationToken?.Cancel();
             // Outside the short-text search mode this restores the current folder's normal
             // listing.
             if (IsRecentlyViewedDisplayed is false)
@@ -765,8 +768,8 @@ public partial class DocumentsListViewModel : ViewModelBase,
                 viewModel.NavigationBar = NavigationBar;
             }
             var rootDirectory = await _papyrusService.BuildHierarchy(_viewModels);
-            // The rebuilt root is pushed onto the existing stack, and the list then shows that
-            // root.
+            // The stack is reset to the rebuilt root, and the list then shows that root.
+            _folderNavigationStack.Clear();
             _folderNavigationStack.Push(rootDirectory);
             UpdateDocuments(CurrentFolder);
         }
