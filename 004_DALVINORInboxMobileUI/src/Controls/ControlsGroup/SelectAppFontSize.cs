@@ -197,28 +197,37 @@ public class SelectAppFontSize : ComponentBase, IDisposable
     {
         try
         {
-            // Sync runs on a background task so that network and storage calls do not hold up the
-            // slider.
-            await _semaphoreLocker.LockWithoutWaitingAsync(async () =>
+            ApplicationFontSizes? sentFontSize;
+            // A size set while a sync runs is skipped by the locker, so the sync repeats until the
+            // size it sent is the current one.
+            do
             {
-                // Run in background using Task.Run with async lambda
-                await Task.Run(async () =>
+                sentFontSize = null;
+                // Sync runs on a background task so that network and storage calls do not hold up the
+                // slider.
+                await _semaphoreLocker.LockWithoutWaitingAsync(async () =>
                 {
-                    // Pull the latest user configuration before updating it
-                    await DataSyncClient.PullUserConfigurationAsync();
-                    var currentUserConfigurationDto =
-                        await DataSyncClient.GetCurrentUserConfigurationAsync();
-                    // With no stored configuration nothing is pushed and local preferences stay as
-                    // set in OnChangeFontSize.
-                    if (currentUserConfigurationDto == null) return;
-                    // Reads the field when the task runs, so the latest slider value is sent, not
-                    // the one at the time of the call.
-                    currentUserConfigurationDto.FontSize = _activeFontSize;
-                    await DataSyncClient.UpdateConfigurationForCurrentUserAsync(currentUserConfigurationDto);
-                    await DataSyncClient.PushUserConfigurationAsync();
-                    ViewModel.SetUserAppPreferences(currentUserConfigurationDto);
+                    // Run in background using Task.Run with async lambda
+                    await Task.Run(async () =>
+                    {
+                        // Pull the latest user configuration before updating it
+                        await DataSyncClient.PullUserConfigurationAsync();
+                        var currentUserConfigurationDto =
+                            await DataSyncClient.GetCurrentUserConfigurationAsync();
+                        // With no stored configuration nothing is pushed and local preferences stay as
+                        // set in OnChangeFontSize.
+                        if (currentUserConfigurationDto == null) return;
+                        // Reads the field when the task runs, so the latest slider value is sent, not
+                        // the one at the time of the call.
+                        sentFontSize = _activeFontSize;
+                        currentUserConfigurationDto.FontSize = sentFontSize.Value;
+                        await DataSyncClient.UpdateConfigurationForCurrentUserAsync(currentUserConfigurationDto);
+                        await DataSyncClient.PushUserConfigurationAsync();
+                        if (sentFontSize == _activeFontSize)
+                            ViewModel.SetUserAppPreferences(currentUserConfigurationDto);
+                    });
                 });
-            });
+            } while (sentFontSize != null && sentFontSize != _activeFontSize);
         }
         catch (Exception e)
         {
