@@ -201,9 +201,9 @@ public class SelectAppTheme : ComponentBase, IDisposable
         // Auto takes priority over IsDark. Light or Dark is chosen only when the device theme is
         // not followed.
         if (ViewModel.UserApplicationConfiguration.IsAutoThemeEnabled)
-            RadioOption = ApplicationTheme.Auto;
+            _radioOption = ApplicationTheme.Auto;
         else
-            RadioOption = ViewModel.UserApplicationConfiguration.IsDark
+            _radioOption = ViewModel.UserApplicationConfiguration.IsDark
                 ? ApplicationTheme.Dark
                 : ApplicationTheme.Light;
 
@@ -211,6 +211,8 @@ public class SelectAppTheme : ComponentBase, IDisposable
         // The save button starts disabled. OnChangeTheme enables it only when the choice differs
         // from _initialApplicationTheme.
         MainLayoutViewModel.UnSavedSettingsChanges.SettingsNotChanged = true;
+        // The loaded theme is applied (and, when auto-saving, saved) once the initial theme is set.
+        RadioOption = _radioOption;
     }
 
     private async Task OnChangeTheme()
