@@ -94,6 +94,8 @@ public class IncidentsView : ComponentBase, IDisposable
             {
                 WeakReferenceMessenger.Default.Unregister<CloseModalWindowMessage>(this);
 
+                MainLayoutViewModel.IsInformationalCardModalOpened = false;
+
                 // Dispose is synchronous, so the unlock call is started but not awaited. It must
                 // pass the same selector and class as the lock call.
                 JsRuntime.InvokeVoidAsync("unlockScroll", "body", "block-scroll");
