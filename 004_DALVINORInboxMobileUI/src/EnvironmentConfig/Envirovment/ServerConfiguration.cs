@@ -68,9 +68,9 @@ namespace DALVINOR.Inbox.Mobile.UI.EnvironmentConfig.Envirovment
                 Infrastructure.Constants.MsalConfiguration.CLIENT_ID = environment.MsalConfiguration_CLIENT_ID;
                 Infrastructure.Constants.MsalConfiguration.AUTHORITY = $"https://{Infrastructure.Constants.MsalConfiguration.OIDC_AUTHORITY}";
                 Infrastructure.Constants.MsalConfiguration.SABRE_TASK_BASE_URL = environment.MsalConfiguration_SABRE_TASK_BASE_URL;
-                Constants.ApplicationRoutes.FORGOT_PASSWORD = Current.ApplicationRoutes_FORGOT_PASSWORD;
-                Constants.ApplicationRoutes.PRIVACY_POLICY = Current.ApplicationRoutes_PRIVACY_POLICY;
-                Constants.ApplicationRoutes.MY_TRIP_INFO = Current.ApplicationRoutes_MY_TRIP_INFO;
+                Constants.ApplicationRoutes.FORGOT_PASSWORD = environment.ApplicationRoutes_FORGOT_PASSWORD;
+                Constants.ApplicationRoutes.PRIVACY_POLICY = environment.ApplicationRoutes_PRIVACY_POLICY;
+                Constants.ApplicationRoutes.MY_TRIP_INFO = environment.ApplicationRoutes_MY_TRIP_INFO;
                 SetTelemetryConnectionString(environment);
             }
         }
