@@ -276,8 +276,8 @@ namespace DALVINOR.Inbox.Mobile.UI
         {
             if (context != null)
             {
-                context.CacheDir?.Delete();
-                context.ExternalCacheDir?.Delete();
+                DeleteRecursive(context.CacheDir);
+                DeleteRecursive(context.ExternalCacheDir);
             }
         }
         
@@ -285,9 +285,28 @@ namespace DALVINOR.Inbox.Mobile.UI
         {
             if (context != null)
             {
-                context.FilesDir?.Delete();
-                context.DataDir?.Delete();
+                DeleteRecursive(context.FilesDir);
+                DeleteRecursive(context.DataDir);
             }
+        }
+
+        private static void DeleteRecursive(Java.IO.File file)
+        {
+            if (file == null)
+            {
+                return;
+            }
+
+            var children = file.ListFiles();
+            if (children != null)
+            {
+                foreach (var child in children)
+                {
+                    DeleteRecursive(child);
+                }
+            }
+
+            file.Delete();
         }
 
         /// <summary>

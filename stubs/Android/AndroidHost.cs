@@ -353,6 +353,8 @@ public sealed class AndroidDevice
         return new Java.IO.File(path);
     }
 
+    internal bool IsSystemPath(string path) => path == DataFolder || path == _statePath;
+
     internal void Save()
     {
         lock (State)

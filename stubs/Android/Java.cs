@@ -38,7 +38,8 @@ namespace Java.IO
 {
     /// <summary>
     /// A path on the device. As in Java, Delete removes a file or an empty folder only, and says
-    /// whether it did.
+    /// whether it did; the data folder itself and the device's record in it are the system's, which
+    /// the app can't remove.
     /// </summary>
     public class File : Java.Lang.Object
     {
@@ -51,6 +52,11 @@ namespace Java.IO
 
         public bool Delete()
         {
+            if (Android.AndroidHost.Device.IsSystemPath(AbsolutePath))
+            {
+                return false;
+            }
+
             try
             {
                 if (System.IO.File.Exists(AbsolutePath))
@@ -71,6 +77,14 @@ namespace Java.IO
 
             return false;
         }
+
+        /// <summary>
+        /// The folder's entries, or null when this is not a folder.
+        /// </summary>
+        public File[] ListFiles() =>
+            System.IO.Directory.Exists(AbsolutePath)
+                ? System.IO.Directory.EnumerateFileSystemEntries(AbsolutePath).Select(entry => new File(entry)).ToArray()
+                : null;
 
         public override string ToString() => AbsolutePath;
     }
