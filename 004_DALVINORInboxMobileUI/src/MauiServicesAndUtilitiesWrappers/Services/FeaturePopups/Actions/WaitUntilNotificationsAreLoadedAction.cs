@@ -9,6 +9,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.Fea
     {
         private readonly CheckIfNotificationListIsEmptyAction _checkIfNotificationListIsEmptyAction;
         private readonly NotificationListViewModel _notificationListViewModel;
+        private TaskCompletionSource<bool> _pendingInitialization;
 
         public WaitUntilNotificationsAreLoadedAction(CheckIfNotificationListIsEmptyAction checkIfNotificationListIsEmptyAction, NotificationListViewModel notificationListViewModel)
         {
@@ -24,14 +25,19 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services.Fea
 
                 if (!WeakReferenceMessenger.Default.IsRegistered<InboxInitializedMessage>(this))
                 {
+                    _pendingInitialization = tcs;
                     WeakReferenceMessenger.Default.Register<InboxInitializedMessage>(this, (_, m) =>
                     {
                         if (m.CurrentRoute.Contains("/notification-list"))
                         {
                             WeakReferenceMessenger.Default.Unregister<InboxInitializedMessage>(this);
-                            tcs.SetResult(true);
+                            tcs.TrySetResult(true);
                         }
                     });
+                }
+                else if (_pendingInitialization != null)
+                {
+                    tcs = _pendingInitialization;
                 }
 
                 var isInitialized = await tcs.Task;
