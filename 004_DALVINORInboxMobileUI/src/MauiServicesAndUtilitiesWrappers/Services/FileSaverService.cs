@@ -69,7 +69,7 @@ public class FileSaverService : IFileSaverService
             var result = await OpenFolderPickerAndStoreFile(fileName, stream);
             stream.Close();
             // The stream is closed first so the file is no longer held open when it is deleted.
-            _fileWrapper.Delete(filePath);
+            if (result != null) _fileWrapper.Delete(filePath);
 
             return result;
         }
