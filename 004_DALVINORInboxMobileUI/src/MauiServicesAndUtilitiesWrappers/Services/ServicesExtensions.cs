@@ -60,7 +60,9 @@ public static class ServicesExtensions
     /// </summary>
     public static MauiAppBuilder ConfigureServices(this MauiAppBuilder builder)
     {
+#if DEBUG
         builder.Services.AddBlazorWebViewDeveloperTools();
+#endif
         builder.Services.AddMauiBlazorWebView();
         builder.Services.AddMudServices();
         builder.Services.AddSingleton<IComponentsCommunicationService, ComponentsCommunicationService>();
