@@ -37,7 +37,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Utilities
                                 _ => secondsDifference switch
                                 {
                                     > 0 => $"{secondsDifference}sec ago",
-                                    _ => "ages ago"
+                                    _ => "just now"
                                 }
                             }
                         }
