@@ -79,13 +79,6 @@ public partial class FeedbackPage : FlyoutPage
     {
         base.OnAppearing();
 
-        _viewModel.IsLoading = true;
-        await _viewModel.InitializeAsync();
-        _viewModel.IsLoading = false;
-
-        // We do this in a background thread to not freeze the UI
-        _ = Task.Run(PopulateSideMenuAsync);
-
         // Registration happens on every appearance and is paired with the unregister in
         // OnDisappearing. WeakReferenceMessenger throws if this recipient is already registered
         // for the same message type, so the next OnAppearing depends on that unregister.
@@ -93,6 +86,13 @@ public partial class FeedbackPage : FlyoutPage
         {
             HandleBackButtonPressed();
         });
+
+        _viewModel.IsLoading = true;
+        await _viewModel.InitializeAsync();
+        _viewModel.IsLoading = false;
+
+        // We do this in a background thread to not freeze the UI
+        _ = Task.Run(PopulateSideMenuAsync);
     }
 
     protected override void OnDisappearing()
@@ -137,14 +137,17 @@ public partial class FeedbackPage : FlyoutPage
     }
 
     /// <summary>
-    /// This runs off the UI thread. Only the final attach of the finished list is marshalled to the
-    /// main thread.
+    /// This runs off the UI thread. Only the clearing of old items and the final attach of the
+    /// finished list are marshalled to the main thread.
     /// </summary>
     private async Task PopulateSideMenuAsync()
     {
         // Better performance to clean up and populate later
-        if (_sidebarPage.slMenuItems.Children.Any())
-            _sidebarPage.slMenuItems.Children.Clear();
+        await MainThread.InvokeOnMainThreadAsync(() =>
+        {
+            if (_sidebarPage.slMenuItems.Children.Any())
+                _sidebarPage.slMenuItems.Children.Clear();
+        });
 
         // Items go into a detached container that is added to the sidebar in one step, so the
         // visible menu changes only once.
