@@ -22,6 +22,7 @@ public partial class ManageNotificationsPage : ContentPage
     private const int SIDE_MARGIN = 16;
 
     private StackLayout _categoriesFrame = new();
+    private int _appearanceVersion;
        
     public ManageNotificationsPage(
         ManageNotificationsViewModel viewModel,
@@ -77,7 +78,12 @@ public partial class ManageNotificationsPage : ContentPage
     {
         base.OnAppearing();
 
+        var appearanceVersion = _appearanceVersion;
         await BuildViewAsync();
+
+        // The page was left while the build was running; OnDisappearing has already unregistered.
+        if (appearanceVersion != _appearanceVersion)
+            return;
 
         // Handlers are registered only after the build completes, so messages sent during loading
         // do not reach this page. WeakReferenceMessenger throws if the same recipient registers
@@ -109,6 +115,8 @@ public partial class ManageNotificationsPage : ContentPage
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
+
+        _appearanceVersion++;
 
         WeakReferenceMessenger.Default.Unregister<MAUIPageBackButtonPressedMessage>(this);
         WeakReferenceMessenger.Default.Unregister<StateHasChangedMessage>(this);
