@@ -112,6 +112,11 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
                 OnBackIconClick();
             });
 
+            WeakReferenceMessenger.Default.Register<InternetConnectivityChangedMessage>(this, (_, m) =>
+            {
+                _ = InvokeAsync(() => OnInternetChangedAsync(m.IsInternetAvailable));
+            });
+
             // Pinch zoom is enabled for as long as this page lives and disabled again in Dispose.
             // These two calls must stay paired.
             await JsRuntime.InvokeVoidAsync("enablePinchZoomGlobally");
@@ -460,6 +465,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.NotificationDetails
                     _ = JsRuntime.InvokeVoidAsync("disablePinchZoomGlobally");
 
                     WeakReferenceMessenger.Default.Unregister<BlazorPageBackButtonPressedMessage>(this);
+                    WeakReferenceMessenger.Default.Unregister<InternetConnectivityChangedMessage>(this);
                     WeakReferenceMessenger.Default.Unregister<StateHasChangedMessage>(this);
                 }
 
