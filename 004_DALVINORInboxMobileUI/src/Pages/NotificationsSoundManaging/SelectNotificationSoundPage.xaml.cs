@@ -70,7 +70,7 @@ public partial class SelectNotificationSoundPage : ContentPage
         WeakReferenceMessenger.Default.Register<SaveChangesBeforeLeavingMessage>(this, (r, m) =>
         {
             // The flag is set before the save runs.
-            _mainLayoutViewModel.UnSavedSettingsChanges.SettingsNotChanged = false;
+            _mainLayoutViewModel.UnSavedSettingsChanges.SettingsNotChanged = true;
 
             _viewModel.SaveSound.Execute(null);
         });
