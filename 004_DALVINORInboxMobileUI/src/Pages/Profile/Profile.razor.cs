@@ -45,6 +45,11 @@ public partial class Profile : ComponentBase, IDisposable
         _lastName = PreferencesService.GetFromDefault<string>("userLastName", "userLastName");
         _loading = false;
 
+        if (_disposed)
+        {
+            return;
+        }
+
         // Registered only after the awaited load, so back presses during loading do not reach this
         // handler. The page itself is the recipient, which is why Dispose can unregister it.
         WeakReferenceMessenger.Default.Register<BlazorPageBackButtonPressedMessage>(this, async (r, m) =>
