@@ -353,11 +353,17 @@ namespace DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks
 			if (!string.IsNullOrEmpty(url) && CheckIfLoginPageURL(url))
 			{
 				// Auto-login is injected only when the login URL differs from the last one seen.
-				// Reloading the same login page does not re-run the script.
+				// Reloading the same login page does not re-run the script; the page is shown
+				// instead so the user can sign in manually.
 				if (url != _previousUrl)
 				{
 					string jsContent = WebViewHelpers.CreateDalvinorLoginJavaScriptAsync(url);
 					await wvWebApp.EvaluateJavaScriptAsync(jsContent);
+				}
+				else
+				{
+					wvWebApp.IsVisible = true;
+					slSplash.IsVisible = false;
 				}
 				_previousUrl = url;
 			}
