@@ -50,7 +50,7 @@ public partial class WebsitesPage : FlyoutPage
                     }
                 }
 
-                if (!webViewBackForwardList.GetItemAtIndex(webViewBackForwardList.CurrentIndex - 1).Url.IsAuthorizationUrl())
+                if (webViewBackForwardList.CurrentIndex < 1 || !webViewBackForwardList.GetItemAtIndex(webViewBackForwardList.CurrentIndex - 1).Url.IsAuthorizationUrl())
                 {
                     _viewModel.IsWebViewKeepNavigatingBack = false;
                 }
@@ -144,7 +144,7 @@ public partial class WebsitesPage : FlyoutPage
             if (lowerCurrentUrl.Contains($"{DALVINORWebsiteExternalLinks.ADFSLogin.TASC_OLD_URL}/Sabre/Decs.aspx".ToLowerInvariant()) ||
                lowerCurrentUrl.Contains("sabrelogin"))
             {
-                string sabreWarningDisplay = await WvWebApp.EvaluateJavaScriptAsync("cph_main_MessageLabel");
+                string sabreWarningDisplay = await WvWebApp.EvaluateJavaScriptAsync("(function() { var el = document.getElementById('cph_main_MessageLabel'); return el ? el.textContent : null; })()");
                 string html = await WvWebApp.EvaluateJavaScriptAsync("document.documentElement.outerHTML");
                 if (sabreWarningDisplay != null)
                 {
@@ -160,7 +160,8 @@ public partial class WebsitesPage : FlyoutPage
                         return;
                     }
                 }
-                else if (html != null && html.Contains("DECS SignIn Problem"))
+
+                if (html != null && html.Contains("DECS SignIn Problem"))
                 {
                     _preferencesService.Set("needSABREReset", true);
                 }
@@ -425,7 +426,7 @@ public partial class WebsitesPage : FlyoutPage
         if (e.Url.Contains(BASE64_LINK_ATTRIBUTE))
         {
             PreventNavigation(e);
-            string fileName = (await WvWebApp.EvaluateJavaScriptAsync("document.getElementsByClassName('file-name')[0].textContent")).Replace("\"", "");
+            string fileName = (await WvWebApp.EvaluateJavaScriptAsync("document.getElementsByClassName('file-name')[0].textContent") ?? string.Empty).Replace("\"", "");
             string hrefValue = e.Url.Replace(DOWNLOAD_HOST, "");
 
             hrefValue = hrefValue.Replace(BASE64_LINK_ATTRIBUTE, "");
