@@ -42,7 +42,7 @@ public class MainPageNavigationWrapper : IMainPageNavigationWrapper
     /// <param name="animated">Switch modal animation on/off</param>
     public async Task ClosePageAsync(bool animated = true)
     {
-        // Errors here are dropped without logging, unlike in OpenPageAsync.
+        // Errors here are logged, as in OpenPageAsync.
         try
         {
             if (NavigationStackHasModalPages() && Application.Current != null && Application.Current.MainPage != null)
@@ -63,8 +63,9 @@ public class MainPageNavigationWrapper : IMainPageNavigationWrapper
                 await Application.Current.MainPage.Navigation.PopModalAsync(animated);
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            _logger.LogError(ex, "Error while closing modal page", nameof(ClosePageAsync));
         }
     }
 
@@ -100,7 +101,13 @@ public class MainPageNavigationWrapper : IMainPageNavigationWrapper
         // Each pass removes one modal, or all of them when a FeedbackPage is on top.
         while (NavigationStackHasModalPages())
         {
+            var countBefore = Application.Current?.MainPage?.Navigation.ModalStack.Count ?? 0;
             await ClosePageAsync(animated: true);
+            var countAfter = Application.Current?.MainPage?.Navigation.ModalStack.Count ?? 0;
+            if (countAfter >= countBefore)
+            {
+                break;
+            }
         }
     }
 
