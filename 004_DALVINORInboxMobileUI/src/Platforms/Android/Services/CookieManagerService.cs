@@ -26,8 +26,8 @@ public class CookieManagerService(ILogger logger) : ICookieManagerService
     // Splits the header form "a=1; b=x:y" into pairs. Pairs with an empty name or value, or a
     // value containing ':' or ',', are skipped; here only a is kept.
     cookies.Split("; ")
-    .Select(cookie => cookie.Split("="))
-    .Where(keyValuePair => !string.IsNullOrWhiteSpace(keyValuePair[0]) && !string.IsNullOrWhiteSpace(keyValuePair[1]) && !keyValuePair[1].Contains(':') && !keyValuePair[1].Contains(','))
+    .Select(cookie => cookie.Split("=", 2))
+    .Where(keyValuePair => keyValuePair.Length == 2 && !string.IsNullOrWhiteSpace(keyValuePair[0]) && !string.IsNullOrWhiteSpace(keyValuePair[1]) && !keyValuePair[1].Contains(':') && !keyValuePair[1].Contains(','))
     .ToList()
     .ForEach(keyValuePair =>
     {
