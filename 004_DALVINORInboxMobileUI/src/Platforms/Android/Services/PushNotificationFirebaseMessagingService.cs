@@ -99,13 +99,14 @@ namespace DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services
 			var randomNumber = new Random();
 			var pendingIntent = AddExtraToIntent(message);
 
-			// The channel, notification id and badge keys are read by indexer, so each must be
+			// The channel and notification id keys are read by indexer, so each must be
 			// present in a non-silent payload.
 			var channelId = message.Data["android_channel_id"];
 			var notificationId = message.Data["notificationId"];
 
 			// A missing or non-numeric badge becomes 0, which also clears the launcher badge.
-			bool isValidCount = int.TryParse(message.Data["badge"], out int count);
+			message.Data.TryGetValue("badge", out var badge);
+			bool isValidCount = int.TryParse(badge, out int count);
 
 			if (!string.IsNullOrEmpty(channelId))
 			{
@@ -130,8 +131,8 @@ namespace DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services
 			});
 		}
 
-		// The "action" key sets ActionName. Every other key's value is written to InstallationId,
-		// and the last one enumerated is kept.
+		// The "action" key sets ActionName. Every other key's value except "badge" is written to
+		// InstallationId, and the last one enumerated is kept.
 		private void ProcessSilentNotification(RemoteMessage message)
 		{
 			SilentPushDetails silentPushDetails = new SilentPushDetails();
@@ -142,7 +143,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Platforms.Android.Services
 				{
 					silentPushDetails.ActionName = message.Data[key];
 				}
-				else
+				else if (key != "badge")
 				{
 					silentPushDetails.InstallationId = message.Data[key];
 				}
