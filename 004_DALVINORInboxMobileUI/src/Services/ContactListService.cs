@@ -156,10 +156,18 @@ public class ContactListService : IContactListService
 
     public async Task<DateTime> GetHotlineListLastUpdateAsync(DateTime dateTime)
     {
-        // Exceptions propagate to the caller here.
-        var apiResult = await _inboxApiSpecClientService.GetHotlineItemsMaxLastUpdateAsync(dateTime, "1.0");
+        // On any error the given date is returned, so the caller falls back to the cache.
+        try
+        {
+            var apiResult = await _inboxApiSpecClientService.GetHotlineItemsMaxLastUpdateAsync(dateTime, "1.0");
 
-        return apiResult.DateTime;
+            return apiResult.DateTime;
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, $"Error in {nameof(GetHotlineListLastUpdateAsync)}", nameof(GetHotlineListLastUpdateAsync));
+            return dateTime;
+        }
     }
 
     /// <summary>
@@ -223,7 +231,7 @@ public class ContactListService : IContactListService
             item.CategoryAbbreviation.Equals(userBase, StringComparison.InvariantCultureIgnoreCase) &&
             !item.CategoryAbbreviation.IsNullOrEmpty()).ToList();
 
-        return (result, result.IsNullOrEmpty() ? string.Empty : message);
+        return (result, result.IsNullOrEmpty() ? message : string.Empty);
     }
 
     public async Task<(IEnumerable<HotlineItem>, string)> GetMyDomRepHotlineItemsAsync()
