@@ -228,9 +228,16 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
                 // nothing is on screen yet.
                 TryAgainIsVisible = ContactExpanders.IsNullOrEmpty() && HotlineItems.IsNullOrEmpty();
 
-                // An exception thrown here is not caught by the handlers below and leaves the
-                // method, although finally still clears IsBusy.
-                await LoadAndHandleLocalContactsListAsync();
+                // An exception thrown here is caught and logged, and retry is offered.
+                try
+                {
+                    await LoadAndHandleLocalContactsListAsync();
+                }
+                catch (Exception cacheException)
+                {
+                    TryAgainIsVisible = true;
+                    Logger.LogError(cacheException, "Error loading local cache in PrepareContactListAsync", nameof(PrepareContactListAsync));
+                }
             }
             catch (Exception ex)
             {
@@ -281,7 +288,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
                 // Items with GroupId 1 are grouped under a fixed title, whatever their Category.
                 if (contactItem.GroupId == 1)
                 {
-                    if (ContactExpanders.IsNullOrEmpty())
+                    if (!ContactExpanders.Any(contactExpander => contactExpander.Title == "NATIONAL HQ"))
                     {
                         var itemsMatchingCondition = contactItemsList.Where(item => item.GroupId == 1).ToList();
 
