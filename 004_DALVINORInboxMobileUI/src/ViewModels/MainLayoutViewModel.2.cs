@@ -104,21 +104,28 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
 				{
 					IsInternetAvailable = m.IsInternetAvailable;
 
-					await Task.Run(async () =>
+					try
 					{
-						// Offline changes are pushed before InitializeAsync reloads data, so the
-						// reload sees them. The two reloads below then run in parallel.
-						await _appInsightsSettingsService.SetToPreferencesAppInsightsSettingsAsync();
-						await _dataSyncClient.PushAllTablesForCurrentUserAsync();
-
-						var tasks = new List<Task>
+						await Task.Run(async () =>
 						{
-							InitializeAsync(),
-							_statusIndicatorServive.InitializeIncidentsAsync(),
-						};
+							// Offline changes are pushed before InitializeAsync reloads data, so the
+							// reload sees them. The two reloads below then run in parallel.
+							await _appInsightsSettingsService.SetToPreferencesAppInsightsSettingsAsync();
+							await _dataSyncClient.PushAllTablesForCurrentUserAsync();
 
-						await Task.WhenAll(tasks);
-					});
+							var tasks = new List<Task>
+							{
+								InitializeAsync(),
+								_statusIndicatorServive.InitializeIncidentsAsync(),
+							};
+
+							await Task.WhenAll(tasks);
+						});
+					}
+					catch (Exception ex)
+					{
+						AppLogger.LogError(ex, "Error syncing data after reconnection.", nameof(SubscribeToMessages));
+					}
 				}
 			});
 		}
