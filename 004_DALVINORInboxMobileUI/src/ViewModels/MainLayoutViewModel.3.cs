@@ -37,6 +37,7 @@ public partial class MainLayoutViewModel : ViewModelBase, IDisposable
                 if (isTheCurrentPage)
                 {
                     _weakReferenceMessengerWrapper.SendMessage(new CloseNavSideMenuMessage());
+                    IsLoading = false;
                     return;
                 }
                 _weakReferenceMessengerWrapper.SendMessage(new NavigationRouteMessage(new NavMenuItemDetails
