@@ -30,7 +30,9 @@ using DALVINOR.Inbox.Mobile.Infrastructure.Domain.Identity;
 using DALVINOR.Inbox.Mobile.UI.Common;
 using static DALVINOR.Inbox.Mobile.CoreNative.Implementation.ModelContext;
 using DALVINOR.Inbox.Mobile.Infrastructure.NetworkCheck;
+#if ANDROID
 using Android.Webkit;
+#endif
 
 using DALVINOR.Inbox.Mobile.UI.Pages.Applications;
 using DALVINOR.Inbox.Mobile.Infrastructure.Constants;
@@ -41,8 +43,10 @@ using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.Constants;
 using System.Reflection.Metadata.Ecma335;
 using DALVINOR.Inbox.Mobile.Infrastructure.OfflineDataSync.OfflineModels;
 using Browser = Microsoft.Maui.ApplicationModel.Browser;
+#if ANDROID
 using Org.Apache.Http.Conn;
 using Java.Util.Zip;
+#endif
 using DALVINOR.Inbox.Mobile.UI.Services.Papyrus;
 
 #if ANDROID
