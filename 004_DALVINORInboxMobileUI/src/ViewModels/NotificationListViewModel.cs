@@ -666,9 +666,9 @@ public partial class NotificationListViewModel: ViewModelBase, IDisposable
         // 30, end 15 and total 40 give min(15, 10) = 10.
         var endIndex = Convert.ToInt32(Math.Min(end, total - startIndex));
 
-        // Once every matching item is loaded, no fetch is made and IsLastPage is set. Only exact
-        // equality with total counts.
-        if (NotificationsList.Count == total)
+        // When appending and every matching item is loaded, no fetch is made and IsLastPage is set.
+        // Only exact equality with total counts.
+        if (start != 0 && NotificationsList.Count == total)
         {
             IsLastPage = true;
             return;
