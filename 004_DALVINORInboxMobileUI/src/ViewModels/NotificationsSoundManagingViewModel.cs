@@ -407,7 +407,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
         public ICommand Sound_CheckedChanged => new Command(async (p) =>
         {
             var soundItem = p as NotificationSound;
-            soundItem.IsChecked = !soundItem.IsChecked;
+            soundItem.IsChecked = true;
             soundItem.ImageSource = "radio_button_checked_light";
 
             // Stops any preview still playing so two sounds never overlap.
