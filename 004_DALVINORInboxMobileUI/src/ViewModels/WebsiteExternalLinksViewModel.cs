@@ -123,7 +123,7 @@ namespace DALVINOR.Inbox.Mobile.UI.ViewModels
             string unifyUrlAuthQueryParam = AUTH_TOKEN_QUERY_PREFIX + accessToken;
             if (string.IsNullOrEmpty(customUrl))
             {
-                if (redirectUrl != null)
+                if (!string.IsNullOrEmpty(redirectUrl))
                 {
                     routeUrl = $"{GetBaseUrl(redirectUrl)}/{unifyUrlAuthQueryParam}&redirectPath={HttpUtility.UrlEncode(routeUrl)}";
                     return routeUrl;
