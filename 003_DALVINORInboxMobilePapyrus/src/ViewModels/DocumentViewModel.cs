@@ -423,9 +423,10 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
                 this.SubtitileInfo = $"{(IsNewDocument ? string.Empty : GetDateString(LastUpdated))} - {TotalSize} {SizeUnits} ({DocumentRecord.PageCount} {(DocumentRecord.PageCount == 1 ? "page" : "pages")})";
             }
 
-            // Removes every occurrence of Name from the path, then drops the trailing separator.
+            // Removes the last occurrence of Name from the path, then drops the trailing separator.
             // For example, "/A/B/Report.pdf" with Name "Report.pdf" becomes "/A/B".
-            Path = SanitzePass(System.IO.Path.TrimEndingDirectorySeparator(DocumentRecord.Path.Replace(DocumentRecord.Name, "")));
+            var nameIndex = DocumentRecord.Path.LastIndexOf(DocumentRecord.Name, StringComparison.Ordinal);
+            Path = SanitzePass(System.IO.Path.TrimEndingDirectorySeparator(nameIndex >= 0 ? DocumentRecord.Path.Remove(nameIndex, DocumentRecord.Name.Length) : DocumentRecord.Path));
 
             if (DocumentRecord.LastSyncronized < DocumentRecord.LastModified)
             {
