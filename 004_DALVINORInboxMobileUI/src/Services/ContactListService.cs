@@ -148,7 +148,7 @@ public class ContactListService : IContactListService
 
             return apiResult.DateTime;
         }
-        catch (ApiException)
+        catch (Exception)
         {
             return dateTime;
         }
