@@ -20,6 +20,7 @@ public partial class AppsManagingPage : ContentPage
 {
 	private readonly MainLayoutViewModel _viewModel;
 	private readonly IMainPageNavigationWrapper _mainPageNavigation;
+	private int _appearanceVersion;
 
 	public AppsManagingPage(MainLayoutViewModel viewModel, IMainPageNavigationWrapper mainPageNavigation)
 	{
@@ -68,8 +69,13 @@ public partial class AppsManagingPage : ContentPage
 
         // The flag shows the loader and disables Save while the list is built.
         _viewModel.IsSavingData = true;
+        var appearanceVersion = _appearanceVersion;
         await BuildViewAsync();
         _viewModel.IsSavingData = false;
+
+        // The page was left while the build was running; OnDisappearing has already unregistered.
+        if (appearanceVersion != _appearanceVersion)
+            return;
 
         // WeakReferenceMessenger throws if the same recipient registers twice for one message
         // type, so every registration here is paired with an unregister in OnDisappearing.
@@ -104,6 +110,7 @@ public partial class AppsManagingPage : ContentPage
     { 
         base.OnDisappearing();
         BindingContext = null;
+        _appearanceVersion++;
 
         WeakReferenceMessenger.Default.Unregister<MAUIPageBackButtonPressedMessage>(this);
         WeakReferenceMessenger.Default.Unregister<StateHasChangedMessage>(this);
