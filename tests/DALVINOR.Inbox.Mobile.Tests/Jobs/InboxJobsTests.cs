@@ -115,14 +115,17 @@ public class InboxJobsTests(InboxServerFixture server) : IAsyncLifetime
     [Fact]
     public async Task TheInboxListPagesFiltersAndChangesNotificationsOnTheServerWithTheUnreadBadge()
     {
-        await AddAsync("l", 16, (i, row) => { row["isFlagged"] = i % 4 == 0; row["priority"] = i == 5 ? 1 : 0; return row; });
+        await AddAsync("l", 16, (i, row) => { row["isFlagged"] = i % 4 == 0; row["priority"] = i % 4 == 1 ? 1 : 0; return row; });
         var (device, view) = await SignInAsync();
         var viewModel = view.Services.GetRequiredService<NotificationListViewModel>();
         using var context = new BunitContext();
         var page = Render<NotificationList>(view, context);
 
-        // The unseen important notification is announced; Review shows the unread important ones.
+        // The unseen important notifications are announced; Review, under the Flagged chip (as many
+        // as the important ones), shows the unread important ones.
         page.WaitForAssertion(() => Assert.Contains("new important notification", page.Markup), TimeSpan.FromSeconds(30));
+        await page.Find("#flagged-filter").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll("#notification-l-1")));
         await page.FindAll("button").Single(button => button.TextContent.Trim() == "Review").ClickAsync(new());
         page.WaitForAssertion(() => Assert.Empty(page.FindAll("#notification-l-4")));
         Assert.NotEmpty(page.FindAll("#notification-l-5"));

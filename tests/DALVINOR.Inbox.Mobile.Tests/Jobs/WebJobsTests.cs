@@ -308,6 +308,11 @@ public class WebJobsTests(InboxServerFixture server)
         await MainThread.InvokeOnMainThreadAsync(() => Popup.OpenPopups.Last().Close(true));
         await UntilAsync(() => File.Exists(Path.Combine(saver.Folder, "guide.pdf")));
 
+        // A base64 download on a page with no file name to read: the UI thread goes on.
+        await TapLinkAsync(webApp, "https://sentinel.org/download/data:video/mpeg;base64,SGVsbG8=");
+        await UntilAsync(() => _device.IsIdle);
+        Assert.Empty(_device.UiThreadExceptions);
+
         int intents = _device.StartedIntents.Count;
         await TapLinkAsync(webApp, "tel:555-010-0200");
         await UntilAsync(() => IntentsSince(intents).Any());

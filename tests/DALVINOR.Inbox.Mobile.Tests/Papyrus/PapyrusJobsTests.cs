@@ -64,6 +64,9 @@ public class PapyrusJobsTests(PapyrusDevice device) : IClassFixture<PapyrusDevic
         Assert.Equal(["Archive", "Fatigue Risk Guide", "Safety Bulletin 24-01"], Titles(list));
         Assert.True(await MainThread.InvokeOnMainThreadAsync(list.NavigateBackRequest));
         Assert.Equal(("Documents", false, DocumentListPageState.Default), (list.FolderName, list.CanGoback, list.DocumentListPageState));
+        // A pull to refresh at the root rebuilds the library in place of the old root.
+        await Ui(() => list.IsRefreshing = true);
+        await Until(() => !list.IsRefreshing, "the refresh");
         Assert.False(await MainThread.InvokeOnMainThreadAsync(list.NavigateBackRequest));
         await app.SignOutAsync();
     }

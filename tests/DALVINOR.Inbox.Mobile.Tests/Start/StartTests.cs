@@ -21,6 +21,10 @@ public class StartTests
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
         AndroidDevice device = AndroidHost.Install(folder);
+        // What the app's folders already hold (as a restored backup) goes with the first launch's wipe.
+        Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, "restored"));
+        File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, "restored", "inbox.db"), "old");
+        File.WriteAllText(Path.Combine(FileSystem.CacheDirectory, "page.html"), "old");
         var view = await AppStart.LaunchAsync(device);
 
         Assert.Contains("employee-number-input", await view.RenderAsync());
@@ -29,6 +33,7 @@ public class StartTests
         Assert.False(preferences.IsLoggedIn);
         Assert.Null(await view.Services.GetRequiredService<IUserAccountService>().GetUserAccountAsync());
         Assert.Empty(Directory.GetFiles(FileSystem.AppDataDirectory, "*", SearchOption.AllDirectories));
+        Assert.Empty(Directory.GetFiles(FileSystem.CacheDirectory, "*", SearchOption.AllDirectories));
 
         // Sent to the background, the App stores when it was closed (the app lock counts from it).
         await device.MoveToBackgroundAsync();
