@@ -134,9 +134,11 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.UserApplications
                 RollingStyle = RollingFileAppender.RollingMode.Size,
                 StaticLogFileName = true
             };
+            log4net.Repository.ILoggerRepository loggerRepository = LogManager.GetRepository(Assembly.GetExecutingAssembly());
+
             if (_rollingFileAppender is not null)
             {
-                if (LogManager.GetRepository(Assembly.GetExecutingAssembly()) is Hierarchy previousHierarchy)
+                if (loggerRepository is Hierarchy previousHierarchy)
                 {
                     previousHierarchy.Root.RemoveAppender(_rollingFileAppender);
                 }
@@ -146,8 +148,6 @@ namespace DALVINOR.Inbox.Mobile.Infrastructure.UserApplications
             // log4net options take effect only after ActivateOptions, so it must follow the
             // property assignments.
             rollingFileAppender.ActivateOptions();
-
-            log4net.Repository.ILoggerRepository loggerRepository = LogManager.GetRepository(Assembly.GetExecutingAssembly());
 
             // BasicConfigurator adds this appender to the repository; the previous file appender
             // was removed and closed above.

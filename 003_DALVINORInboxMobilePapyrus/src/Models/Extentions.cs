@@ -77,5 +77,16 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Models
                 || record.LastModified != otherRecord.LastModified
                 || record.IsRestricted != otherRecord.IsRestricted;
         }
+
+        /// <summary>
+        /// The path of the folder holding the last segment named: the path with the last occurrence
+        /// of the name cut out and the trailing separator dropped. For example, "/A/B/Report.pdf"
+        /// with "Report.pdf" gives "/A/B", and "/Safety/Safety" with "Safety" gives "/Safety".
+        /// </summary>
+        public static string ParentPathWithout(this string path, string name)
+        {
+            var nameIndex = path.LastIndexOf(name, StringComparison.Ordinal);
+            return System.IO.Path.TrimEndingDirectorySeparator(nameIndex >= 0 ? path.Remove(nameIndex, name.Length) : path);
+        }
     }
 }

@@ -332,8 +332,7 @@ namespace DALVINOR.Inbox.Mobile.Papyrus.Services
                 folderNodes.Add(path, localFolder);
                 // Steps one folder up by cutting this folder's title out of the path and trimming
                 // the trailing separator. Only the last occurrence of the title is cut.
-                var titleIndex = path.LastIndexOf(localFolder.Title, StringComparison.Ordinal);
-                path = Path.TrimEndingDirectorySeparator(titleIndex >= 0 ? path.Remove(titleIndex, localFolder.Title.Length) : path);
+                path = path.ParentPathWithout(localFolder.Title);
                 laseFolderNode = localFolder;
             }
 

@@ -425,8 +425,7 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
 
             // Removes the last occurrence of Name from the path, then drops the trailing separator.
             // For example, "/A/B/Report.pdf" with Name "Report.pdf" becomes "/A/B".
-            var nameIndex = DocumentRecord.Path.LastIndexOf(DocumentRecord.Name, StringComparison.Ordinal);
-            Path = SanitzePass(System.IO.Path.TrimEndingDirectorySeparator(nameIndex >= 0 ? DocumentRecord.Path.Remove(nameIndex, DocumentRecord.Name.Length) : DocumentRecord.Path));
+            Path = SanitzePass(DocumentRecord.Path.ParentPathWithout(DocumentRecord.Name));
 
             if (DocumentRecord.LastSyncronized < DocumentRecord.LastModified)
             {
