@@ -45,7 +45,10 @@ public class AuthJobsTests(InboxServerFixture server)
     private static async Task<(AndroidDevice Device, BlazorWebView View)> LaunchAsync()
     {
         AndroidDevice device = AndroidHost.Install(Directory.CreateTempSubdirectory().FullName);
-        return (device, await AppStart.LaunchAsync(device));
+        var view = await AppStart.LaunchAsync(device);
+        // The start goes on to the sign-in page off the UI thread; it ends before the user acts.
+        await view.RenderAsync();
+        return (device, view);
     }
 
     /// <summary>Signs in from the sign-in page's view model and goes on to the route it gives, as the page does.</summary>

@@ -44,9 +44,14 @@ public class SettingsJobsTests(InboxServerFixture server)
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
         var view = await AppStart.LaunchAsync(AndroidHost.Install(folder));
+        // A start goes on off the UI thread (to the sign-in page, or signed in to the dashboard);
+        // it ends before the user acts.
+        await view.RenderAsync();
         Assert.Equal("/dashboard", await MainThread.InvokeOnMainThreadAsync(() => Get<AuthorizationViewModel>(view).Authorize(UserId, "Inbox#2025")));
         var device = AndroidHost.Install(folder);
-        return (await AppStart.LaunchAsync(device), device);
+        view = await AppStart.LaunchAsync(device);
+        await view.RenderAsync();
+        return (view, device);
     }
 
     private static T Get<T>(BlazorWebView view) => view.Services.GetRequiredService<T>();
