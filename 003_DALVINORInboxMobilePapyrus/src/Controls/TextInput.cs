@@ -42,6 +42,10 @@ public class TextInput : Entry
     /// </summary>
     private readonly double _density = DeviceDisplay.MainDisplayInfo.Density;
     private bool _isSubscribed = false;
+    /// <summary>
+    /// The mapping below is appended once and serves every TextInput.
+    /// </summary>
+    private static bool _isMapped = false;
 
     public TextInput()
     {
@@ -51,46 +55,51 @@ public class TextInput : Entry
     internal void UpdateHandler()
     {
         // AppendToMapping changes the global EntryHandler mapper, so the action runs for every
-        // Entry and each new TextInput appends another copy. The type check narrows the styling to
-        // TextInput views.
+        // Entry. It is appended once, and the type check narrows the styling to TextInput views,
+        // each styled from its own properties.
+        if (_isMapped)
+            return;
+        _isMapped = true;
         EntryHandler.Mapper.AppendToMapping("TextInput", (handler, view) =>
         {
             if (view is TextInput element)
             {
-                SetHeight(handler);
-                SetBorder(handler);
-                SetPadding(handler);
-                SetCursorColor(handler);
+                element.SetHeight(handler);
+                element.SetBorder(handler);
+                element.SetPadding(handler);
+                element.SetCursorColor(handler);
 
-                // The flag keeps this instance from registering for touch messages more than once
-                // when the mapping runs repeatedly.
-                if (!_isSubscribed)
+                // The flag keeps each input from registering for touch messages, and from adding
+                // its change handler, more than once when the mapping runs repeatedly.
+                if (!element._isSubscribed)
                 {
-                    WeakReferenceMessenger.Default.Register<MotionEvent>(this, OnTouched);
-                    _isSubscribed = true;
+                    WeakReferenceMessenger.Default.Register<MotionEvent>(element, element.OnTouched);
+                    element._isSubscribed = true;
+
+                    // The handler styles whichever native view the input is connected to.
+                    element.PropertyChanged += (s, e) =>
+                    {
+                        if (element.Handler is not IEntryHandler current)
+                            return;
+
+                        if (e.PropertyName == nameof(HeightRequest))
+                            element.SetHeight(current);
+
+                        // BackgroundColor is included because the fill lives in the same drawable
+                        // as the stroke and must be rebuilt with it.
+                        if (e.PropertyName == nameof(BorderWidth) ||
+                            e.PropertyName == nameof(BorderColor) ||
+                            e.PropertyName == nameof(BorderRadius) ||
+                            e.PropertyName == nameof(BackgroundColor))
+                            element.SetBorder(current);
+
+                        if (e.PropertyName == nameof(Padding))
+                            element.SetPadding(current);
+
+                        if (e.PropertyName == nameof(CursorColor))
+                            element.SetCursorColor(current);
+                    };
                 }
-
-                // A new handler is attached each time the mapping runs for this view, so several
-                // handlers can react to one change.
-                element.PropertyChanged += (s, e) =>
-                {
-                    if (e.PropertyName == nameof(HeightRequest))
-                        SetHeight(handler);
-
-                    // BackgroundColor is included because the fill lives in the same drawable as
-                    // the stroke and must be rebuilt with it.
-                    if (e.PropertyName == nameof(BorderWidth) ||
-                        e.PropertyName == nameof(BorderColor) ||
-                        e.PropertyName == nameof(BorderRadius) ||
-                        e.PropertyName == nameof(BackgroundColor))
-                        SetBorder(handler);
-
-                    if (e.PropertyName == nameof(Padding))
-                        SetPadding(handler);
-
-                    if (e.PropertyName == nameof(CursorColor))
-                        SetCursorColor(handler);
-                };
             }
         });
     }
@@ -124,11 +133,13 @@ public class TextInput : Entry
     }
 
     /// <summary>
-    /// Height follows HeightRequest scaled to pixels; the default HeightRequest of -1 would give a
-    /// negative value.
+    /// Height follows HeightRequest scaled to pixels; without a request (the default of -1) the
+    /// native height stays.
     /// </summary>
     private void SetHeight(IEntryHandler handler)
     {
+        if (base.HeightRequest < 0)
+            return;
         (handler.PlatformView as Android.Widget.TextView)!.SetHeight((int)(base.HeightRequest * _density));
     }
 
@@ -142,9 +153,9 @@ public class TextInput : Entry
     /// </summary>
     private async void OnTouched (object sender, MotionEvent args)
     {
-        // Handler is assumed non-null here; the pattern match skips views that are not
-        // AppCompatEditText.
-        if ((Handler!.PlatformView as AppCompatEditText is {} plView)
+        // A disconnected input (no Handler) and views that are not AppCompatEditText are
+        // skipped.
+        if ((Handler?.PlatformView as AppCompatEditText is {} plView)
             && !plView.DidTouchInside(args))
         {
             await this.HideKeyboardAsync(CancellationToken.None);

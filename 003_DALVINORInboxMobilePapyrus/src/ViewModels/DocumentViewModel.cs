@@ -430,8 +430,8 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
             if (DocumentRecord.LastSyncronized < DocumentRecord.LastModified)
             {
                 DocumentState = DocumentState.RequiresUpdate;
-                // The constructor's call, and the first one after a stopped sync, skip starting a
-                // sync. Any other call that finds LastSyncronized still behind LastModified
+                // The constructor's call, and the first one after a stopped or failed sync, skip
+                // starting a sync. Any other call that finds LastSyncronized still behind LastModified
                 // enqueues a new one.
                 if (!_isFirstAttempt)
                     StartSyncronization();
@@ -526,6 +526,8 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
         catch (Exception ex)
         {
             _logger.LogExceptCancelledException(ex, nameof(SyncronizeAsync));
+            // The display refresh below must not start a failed sync again; a tap retries it.
+            _isFirstAttempt = true;
         }
 
         // Runs after success and after failure alike, so state, subtitle and HasFile are rebuilt

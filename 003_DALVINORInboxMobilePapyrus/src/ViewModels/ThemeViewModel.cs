@@ -179,14 +179,14 @@ public partial class ThemeViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Turns the user's choice into a concrete Light or Dark value. For Auto, only an explicit
-    /// Dark from Application.Current.UserAppTheme gives Dark; Light and Unspecified both give
-    /// Light. This needs Application.Current to exist. Unknown enum values throw.
+    /// Turns the user's choice into a concrete Light or Dark value. For Auto, the device's theme
+    /// (Application.Current.RequestedTheme) decides: only Dark gives Dark; Light and Unspecified
+    /// both give Light. This needs Application.Current to exist. Unknown enum values throw.
     /// </summary>
     public static AppTheme GetActualAppTheme() =>
         UserConfig.Default.Theme switch
         {
-            ApplicationTheme.Auto => Application.Current!.UserAppTheme switch
+            ApplicationTheme.Auto => Application.Current!.RequestedTheme switch
             {
                 AppTheme.Dark => AppTheme.Dark,
                 _ => AppTheme.Light

@@ -1,5 +1,8 @@
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using DALVINOR.Inbox.Mobile.Core.Enums;
+using DALVINOR.Inbox.Mobile.Core.Messages;
+using DALVINOR.Inbox.Mobile.Core.Models;
 using DALVINOR.Inbox.Mobile.Papyrus.Models;
 using DALVINOR.Inbox.Mobile.Papyrus.Repositories;
 using DALVINOR.Inbox.Mobile.Papyrus.Services.Queue;
@@ -41,6 +44,11 @@ public class PapyrusJobsTests(PapyrusDevice device) : IClassFixture<PapyrusDevic
         var list = await app.OpenAsync();
 
         Assert.Equal(["Contract", "Safety", "Crew Handbook"], Titles(list));
+        // A stored automatic theme on a dark phone shows Papyrus dark.
+        device.Device.SetDarkTheme(true);
+        WeakReferenceMessenger.Default.Send(new UserConfigurationUpdatedMessage(new UserConfiguration { Theme = ApplicationTheme.Auto }));
+        Assert.Equal(AppTheme.Dark, ThemeViewModel.GetActualAppTheme());
+        device.Device.SetDarkTheme(false);
         // The first entry into a folder from the library's root lists its items.
         await Ui(() => Item(list, "Contract").ItemTappedCommand.Execute(null));
         Assert.Equal(("Contract", true), (list.FolderName, list.CanGoback));
@@ -89,6 +97,15 @@ public class PapyrusJobsTests(PapyrusDevice device) : IClassFixture<PapyrusDevic
         turn.SetResult();
         await Task.Delay(1000);
         Assert.Equal((DocumentState.RequiresUpdate, false), (handbook.DocumentState, handbook.HasFile));
+
+        // A download that fails (the server has no such file) is not started again on its own.
+        var documentId = handbook.DocumentRecord.DocumentId;
+        handbook.DocumentRecord.DocumentId = Guid.NewGuid();
+        int starts = 0;
+        handbook.PropertyChanged += (_, e) => starts += e.PropertyName == nameof(handbook.DocumentState) && handbook.DocumentState == DocumentState.Updating ? 1 : 0;
+        await Ui(() => handbook.ItemTappedCommand.Execute(null));
+        await Until(() => starts == 1 && handbook.DocumentState == DocumentState.RequiresUpdate, "the failed download, once");
+        handbook.DocumentRecord.DocumentId = documentId;
 
         await Ui(() => handbook.ItemTappedCommand.Execute(null));
         await Until(() => handbook.DocumentState == DocumentState.Ready && handbook.HasFile, "the document");
