@@ -112,7 +112,7 @@ public class IncidentsView : ComponentBase, IDisposable
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "section");
-        builder.AddAttribute(1, "class", "incident-container " + (IsDarkMode ? "background-light" : "background-dark"));
+        builder.AddAttribute(1, "class", "incident-container " + (IsDarkMode ? "background-dark" : "background-light"));
         builder.AddAttribute(2, ScopeAttribute);
 
         builder.OpenElement(3, "section");

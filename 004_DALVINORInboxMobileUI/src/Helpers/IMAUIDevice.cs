@@ -15,5 +15,5 @@ public interface IMAUIDevice
     /// Helper to Run code on main thread only
     /// </summary>
     /// <param name="action">Action to run on Main thread</param>
-    Task RunOnMainThreadAsync(Task action);
+    Task RunOnMainThreadAsync(Func<Task> action);
 }

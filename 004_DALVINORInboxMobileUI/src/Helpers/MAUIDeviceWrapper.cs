@@ -24,7 +24,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Helpers
             return tcs.Task;
         }
 
-        public Task RunOnMainThreadAsync(Task action)
+        public Task RunOnMainThreadAsync(Func<Task> action)
         {
             var tcs = new TaskCompletionSource<object>();
 
@@ -32,7 +32,7 @@ namespace DALVINOR.Inbox.Mobile.UI.Helpers
             {
                 try
                 {
-                    await action;
+                    await action();
                     tcs.SetResult(null);
                 }
                 catch (Exception ex)

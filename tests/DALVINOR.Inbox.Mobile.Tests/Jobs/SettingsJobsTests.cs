@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Android;
 using Android.Host;
@@ -7,18 +8,24 @@ using DALVINOR.Inbox.Mobile.Core.Enums;
 using DALVINOR.Inbox.Mobile.Core.Interfaces;
 using DALVINOR.Inbox.Mobile.Core.Messages;
 using DALVINOR.Inbox.Mobile.Tests.Server;
+using DALVINOR.Inbox.Mobile.UI.Constants;
 using DALVINOR.Inbox.Mobile.UI.Constants.CustomThemeDetails;
+using DALVINOR.Inbox.Mobile.UI.Controls;
 using DALVINOR.Inbox.Mobile.UI.Controls.Popups;
 using DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Interfaces;
+using DALVINOR.Inbox.Mobile.UI.Pages.Common;
+using DALVINOR.Inbox.Mobile.UI.Pages.Feedback;
 using DALVINOR.Inbox.Mobile.UI.Pages.ManageNotifications;
 using DALVINOR.Inbox.Mobile.UI.Pages.NotificationsSoundManaging;
 using DALVINOR.Inbox.Mobile.UI.Pages.Settings;
+using DALVINOR.Inbox.Mobile.UI.Pages.WebsiteExternalLinks.Controls;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.MainPageNavigationWrapper;
 using DALVINOR.Inbox.Mobile.UI.PlatformSpecificServices.PopupWrapper;
 using DALVINOR.Inbox.Mobile.UI.Shared;
 using DALVINOR.Inbox.Mobile.UI.ViewModels;
 using CommunityToolkit.Mvvm.Messaging;
 using IeuanWalker.Maui.Switch;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
@@ -339,6 +346,23 @@ public class SettingsJobsTests(InboxServerFixture server)
         await WaitAsync(() => Top() is AppstatusIndicatorModal, "the incident opens");
         var modal = (AppstatusIndicatorModal)Top();
         Assert.Equal(("Crew scheduling outage", "View All"), (modal.FindByName<Label>("LabelTitleText").Text, modal.FindByName<Button>("PopupButton").Text));
+        // "View All" opens the incidents page; its side menu opens the item tapped.
+        await OnMain(() => modal.FindByName<Button>("PopupButton").SendClicked());
+        await WaitAsync(() => Top() is FeedbackPage, "the incidents page opens");
+        var menu = ((SidebarNavigationPage)((FeedbackPage)Top()).Flyout).slMenuItems;
+        SideMenuItemView[] Items() => MainThread.InvokeOnMainThreadAsync(() => menu.GetVisualTreeDescendants().OfType<SideMenuItemView>().ToArray()).GetAwaiter().GetResult();
+        await WaitAsync(() => Items().Any(), "the side menu is built");
+        var about = Items().Single(item => item.NavMenuItem.Route == ApplicationRoutes.ABOUT_APP);
+        await OnMain(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .Invoke(about.GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [about, null]));
+        var navigation = view.Services.GetRequiredService<NavigationManager>();
+        await WaitAsync(() => Top() is not FeedbackPage && navigation.Uri.EndsWith(ApplicationRoutes.ABOUT_APP), "the item's page opens");
+        await OnMain(() => popups.ShowAppStatusInfo());
+        await WaitAsync(() => Top() is AppstatusIndicatorModal, "the incident opens again");
+        await using (var context = Blazor(view))
+        {
+            Assert.Contains("background-dark", context.Render<IncidentsView>(parameters => parameters.Add(incidents => incidents.IsDarkMode, true)).Find("section").ClassName);
+        }
 
         await OnMain(() => device.SetOnline(false));
         await device.MoveToBackgroundAsync();

@@ -105,7 +105,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                         await _inboxApiSpecClientService.DeleteInstallationAsync(infrastructureDeviceInstallation.InstallationId, "1.0");
                     });
                 }
-                _retryPolicy.ExecuteAsync(async () =>
+                await _retryPolicy.ExecuteAsync(async () =>
                 {
                     await _inboxApiSpecClientService.CreateOrUpdateDeviceInstallationAsync("1.0", infrastructureDeviceInstallation);
                 });
@@ -135,7 +135,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
         /// Runs on every DeviceBecameOnline event. It sends the installation so the backend can
         /// deliver push notifications cached while the device was offline.
         /// </summary>
-        public void DeviceBecameOnline()
+        public async void DeviceBecameOnline()
         {
             try
             {
@@ -146,7 +146,7 @@ namespace DALVINOR.Inbox.Mobile.UI.MauiServicesAndUtilitiesWrappers.Services
                     return;
                 }
                 var infrastructureDeviceInstallation = new DeviceBecameOnlineRequest() { InstallationId = deviceInstallation.InstallationId, Platform = deviceInstallation.Platform, PushChannel = deviceInstallation.PushChannel, DeviceModel = deviceInstallation.DeviceModel };
-                _retryPolicy.ExecuteAsync(async () =>
+                await _retryPolicy.ExecuteAsync(async () =>
                 {
                     await _inboxApiSpecClientService.DeviceBecameOnlineAsync("1.0", infrastructureDeviceInstallation);
                 });

@@ -160,11 +160,10 @@ public partial class FeedbackPage : FlyoutPage
                 case SideMenuItemType.MenuItem:
                     var newItem = new SideMenuItemView { NavMenuItem = item };
                     var gestureRecognizer = new TapGestureRecognizer();
-                    // Every nav item sends the same dashboard route as a back press, whatever the
-                    // item holds.
+                    // Each nav item opens its own route, as the side menus of the other pages do.
                     gestureRecognizer.Tapped += async (sender, e) =>
                     {
-                        HandleBackButtonPressed();
+                        _mainLayoutViewModel.NavigateToMenuItem.Execute(item);
                     };
                     newItem.GestureRecognizers.Add(gestureRecognizer);
                     // Which background binding an item gets is fixed from IsSelected when the menu
