@@ -46,6 +46,7 @@ public class PapyrusJobsTests(PapyrusDevice device) : IClassFixture<PapyrusDevic
         Assert.Equal(["Contract", "Safety", "Crew Handbook"], Titles(list));
         // A stored automatic theme on a dark phone shows Papyrus dark.
         device.Device.SetDarkTheme(true);
+        await Ui(() => { });
         WeakReferenceMessenger.Default.Send(new UserConfigurationUpdatedMessage(new UserConfiguration { Theme = ApplicationTheme.Auto }));
         Assert.Equal(AppTheme.Dark, ThemeViewModel.GetActualAppTheme());
         device.Device.SetDarkTheme(false);
