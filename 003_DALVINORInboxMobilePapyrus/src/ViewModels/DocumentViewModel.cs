@@ -431,8 +431,8 @@ public partial class DocumentViewModel : ViewModelBase, IDocumentViewModel
             {
                 DocumentState = DocumentState.RequiresUpdate;
                 // The constructor's call, and the first one after a stopped or failed sync, skip
-                // starting a sync. Any other call that finds LastSyncronized still behind LastModified
-                // enqueues a new one.
+                // starting a sync. Any other call that finds LastSyncronized still behind
+                // LastModified enqueues a new one.
                 if (!_isFirstAttempt)
                     StartSyncronization();
                 _isFirstAttempt = false;
